@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public class TextVertical : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+        SetVerticalText(GetComponent<Text>().text);
+    }
+
+
+    public void SetVerticalText(string text)
+    {
+        string strVertical = string.Empty;
+
+        for (int i = 0; i < GetComponent<Text>().text.Length; i++)
+        {
+            if (i != GetComponent<Text>().text.Length - 1)
+            {
+                strVertical = strVertical + GetComponent<Text>().text.Substring(i, 1) + "\n";
+            }
+            else
+            {
+                strVertical += GetComponent<Text>().text.Substring(i, 1);
+            }
+        }
+        GetComponent<Text>().text = strVertical;
+
+    }
+
+
+}

@@ -1,0 +1,20 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace WELLELOR
+{
+    public class BGImage : MonoBehaviour
+    {
+        private void Awake()
+        {
+            string imagePath = GlobalClass.GetApp_FilePath() + "/bg.jpg";
+            if (File.Exists(imagePath))
+            {
+                GetComponent<Image>().sprite = ImageTool.LoadSpritByPath(imagePath, true);
+            }
+        }
+
+
+    }
+}
