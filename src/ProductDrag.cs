@@ -134,7 +134,7 @@ public class ProductDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
         }
     }
 
-    static public T FindInParents<T>(GameObject go) where T : Component
+    static public T FindInParents<T>(GameObject go) where T : UnityEngine.Component
     {
         if (go == null) return null;
         T comp = go.GetComponent<T>();

@@ -852,8 +852,8 @@ public class TextureController : MonoBehaviour
             texture.LoadImage(ps.MainTexture);
             texture.Apply();
             material.mainTexture = texture;
+            material.mainTexture.name = ps.MainTextureName;
         }
-        material.mainTexture.name = ps.MainTextureName;
         material.mainTextureOffset = GlobalClass.StringToVector2(ps.MainTextureOffset);
         material.mainTextureScale = GlobalClass.StringToVector2(ps.MainTextureScale);
         material.SetFloat("_ZFWidth", ps.ZFWidth);

@@ -106,6 +106,7 @@ internal static class Accounts
     }
 
     /// <summary>The sign-in reply: 1*brand*nickname*tel*sex*brandname*expiry*permissions*role*version*deviceid*size*name*face*recommender*identity*identityname.</summary>
+    /// <remarks>version: the brand list's, plus the user's own products' (role 5 keeps no own products, as the app's resource check expects).</remarks>
     static IResult Login(Req r, Dictionary<string, object> acc, string md5Password)
     {
         if (acc == null) return Text("-1*账号不存在");
@@ -117,7 +118,7 @@ internal static class Accounts
         string expiry = S(acc, "expiry");
         string name = S(acc, "name");
         return Text(string.Join("*", "1", brand, S(acc, "nickname"), S(acc, "tel"), S(acc, "sex"), r.B.Data.BrandName(brand), expiry,
-            r.B.Data.Permissions(brand), S(acc, "role"), r.B.Data.ListVersion(brand) + Content.UserVersion(r, name), token, r.B.Data.SizeText(brand), name,
+            r.B.Data.Permissions(brand), S(acc, "role"), r.B.Data.ListVersion(brand) + (S(acc, "role") == "5" ? "" : Content.UserVersion(r, name)), token, r.B.Data.SizeText(brand), name,
             acc["face"] == null ? "0" : "1", S(acc, "invite"), S(acc, "identity"), S(acc, "identity_alias")));
     }
 

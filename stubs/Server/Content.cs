@@ -97,8 +97,20 @@ internal class Content
             sb.Append("<scene");
             foreach (var a in new[] { "id", "name", "src", "version", "text", "FunctionSpace", "SpaceStyle", "ProductCate", "title", "istour", "area", "layout", "scene_vip" })
                 sb.Append(" " + a + "=\"" + Esc(s.GetAttribute(a)) + "\"");
-            sb.Append(" usenum=\"" + use + "\" url=\"" + Esc(r.Base + "/files/scene/" + s.GetAttribute("name") + ".unity3d") + "\"/>");
+            sb.Append(" usenum=\"" + use + "\" url=\"" + Esc(r.Base + "/files/scene/" + s.GetAttribute("name") + ".unity3d") + "\">" + s.InnerXml + "</scene>");
         }
+        return Results.Text(sb.Append("</note>").ToString(), "text/xml; charset=utf-8");
+    }
+
+    /// <summary>rlistxml (the kiosk): note@version, note/xml(title url version) for each file of the brand's own folder, titled relative to it.</summary>
+    IResult KioskList(Req r)
+    {
+        string brand = r["brandid"];
+        if (!HasBrand(brand)) return Text("-1*品牌不存在");
+        var files = Files(brand).Where(kv => kv.Key.StartsWith(brand + "/"))
+            .Select(kv => (title: kv.Key.Substring(brand.Length + 1), url: r.Base + "/files/" + kv.Key, version: Md5(Convert.ToBase64String(kv.Value())).Substring(0, 8))).ToList();
+        var sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?><note version=\"" + Md5(string.Join("|", files.Select(f => f.title + ":" + f.version))).Substring(0, 8) + "\">");
+        foreach (var f in files) sb.Append("<xml title=\"" + Esc(f.title) + "\" url=\"" + Esc(f.url) + "\" version=\"" + f.version + "\"/>");
         return Results.Text(sb.Append("</note>").ToString(), "text/xml; charset=utf-8");
     }
 
@@ -144,6 +156,22 @@ internal class Content
             "\" content=\"" + Esc(u.GetAttribute("content")) + "\" force=\"" + Esc(u.GetAttribute("force")) + "\"/></note>", "text/xml; charset=utf-8");
     }
 
+    /// <summary>Publishes an app version for an app, brand and platform: the version XML names it from then on.</summary>
+    public void Release(string app, string brand, string platform, string version)
+    {
+        lock (config)
+        {
+            if (config.SelectSingleNode("note/update[@app='" + app + "' and @brand='" + brand + "' and @platform='" + platform + "']") is not XmlElement u)
+            {
+                u = config.CreateElement("update");
+                u.SetAttribute("app", app); u.SetAttribute("brand", brand); u.SetAttribute("platform", platform); u.SetAttribute("force", "0");
+                config.DocumentElement.AppendChild(u);
+            }
+            u.SetAttribute("version", version);
+            u.SetAttribute("content", "新版本 " + version);
+        }
+    }
+
     /// <summary>The installer the version XML names: a small placeholder naming what it stands for.</summary>
     public IResult Installer(string app, string brand, string platform, string file)
     {
@@ -172,7 +200,7 @@ internal class Content
     public static void Register(Dictionary<string, Func<Req, IResult>> a)
     {
         a["rlistxml2"] = r => r.B.Data.List(r);
-        a["rlistxml"] = r => r.B.Data.List(r);
+        a["rlistxml"] = r => r.B.Data.KioskList(r);
         a["userproducts"] = r => r.B.Data.UserProducts(r);
         a["sceneuse"] = r => Xml("x", r.B.Db.Rows("SELECT key AS id, num AS usenum FROM counters WHERE kind='openscene'"));
         a["openscenenum"] = r =>
@@ -237,7 +265,7 @@ internal class Content
             {
                 int best = 255;
                 foreach (var a in new[] { "src", "puthumb" })
-                    if (made.TryGetValue(brand + "/" + p.GetAttribute(a), out var bytes) && ImageHash.Of(bytes) is byte[] ph)
+                    if (made.TryGetValue(brand + "/product/" + p.GetAttribute(a), out var bytes) && ImageHash.Of(bytes) is byte[] ph)
                         best = Math.Min(best, ImageHash.Distance(ph, h));
                 if (best <= 16) hits.Add((p.GetAttribute("cid"), best));
             }

@@ -89,8 +89,13 @@ internal static class Orders
         };
         a["share"] = SharePage;
         a["myhehuoren"] = Team;
+        // the kiosk reads a message's time as Unix seconds
         a["pushMessage"] = r => Content.Xml("x", r.B.Db.Rows("SELECT id, title, url, style, time FROM messages WHERE groupid=$0 AND id > $1 ORDER BY id",
-            r["groupid"], long.TryParse(r["id"], out var last) ? last : 0));
+            r["groupid"], long.TryParse(r["id"], out var last) ? last : 0).Select(m =>
+            {
+                if (DateTime.TryParse(Convert.ToString(m["time"]), out var d)) m["time"] = new DateTimeOffset(d).ToUnixTimeSeconds().ToString();
+                return m;
+            }));
         a["Message"] = r =>
         {
             var m = r.B.Db.Row("SELECT * FROM messages WHERE id=$0 AND groupid=$1", r["id"], r["groupid"]);
@@ -227,10 +232,18 @@ internal static class Orders
         return Text("1*<note><mem qrcode=\"" + Esc(qr) + "\" member_count=\"" + members.Count + "\" order_count=\"" + allCount + "\" order_paid=\"" + allPaid.ToString("0.00") + "\"/>" + sb + "</note>");
     }
 
+    /// <summary>The spoken part of 16-bit PCM audio: the silence (zero samples) recorded after it is left out.</summary>
+    internal static byte[] Speech(byte[] pcm)
+    {
+        int n = (pcm ?? Array.Empty<byte>()).Length & ~1;
+        while (n >= 2 && pcm[n - 1] == 0 && pcm[n - 2] == 0) n -= 2;
+        return pcm == null ? null : pcm[..n];
+    }
+
     /// <summary>/recognize: speech stand-in; the audio's hash looked up in the phrases tests registered, else an empty result.</summary>
     public static IResult Recognize(Req r)
     {
-        var p = r.B.Db.Row("SELECT text FROM phrases WHERE hash=$0", Hash(r.Body));
+        var p = r.B.Db.Row("SELECT text FROM phrases WHERE hash=$0", Hash(Speech(r.Body)));
         return Results.Json(new Dictionary<string, string>
         {
             ["request_id"] = Guid.NewGuid().ToString("N"), ["result"] = p == null ? "" : Convert.ToString(p["text"]),

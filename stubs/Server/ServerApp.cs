@@ -58,6 +58,7 @@ public static class ServerApp
             PostKey = Opt("postkey", DefaultPostKey)
         };
         b.Data = new Content(data, b.Db);
+        if (Opt("release", "").Split('/') is { Length: 4 } rel) b.Data.Release(rel[0], rel[1], rel[2], rel[3]);
         lock (live) live.Add(b);
         app.Lifetime.ApplicationStopped.Register(() => { lock (live) live.Remove(b); });
         app.Map("/{**path}", (Delegate)((HttpContext ctx) => Handle(ctx, b)));
@@ -85,6 +86,29 @@ public static class ServerApp
         return found;
     }
 
+    /// <summary>Test hook (and the option --release APP/BRAND/PLATFORM/VERSION): publishes an app version, as the back office would.</summary>
+    public static void Release(string app, string brand, string platform, string version)
+    {
+        lock (live)
+            foreach (var b in live) b.Data.Release(app, brand, platform, version);
+    }
+
+    /// <summary>Test hook (and /admin/role?name=..&amp;role=..): sets an account's role, as the back office would (5 and 6 sign in with a heartbeat).</summary>
+    public static bool SetRole(string user, string role)
+    {
+        bool found = false;
+        lock (live)
+            foreach (var b in live) found |= SetRole(b, user, role);
+        return found;
+    }
+
+    static bool SetRole(Backend b, string user, string role)
+    {
+        if (b.Db.Row("SELECT name FROM accounts WHERE name=$0", user) == null) return false;
+        b.Db.Exec("UPDATE accounts SET role=$1 WHERE name=$0", user, role);
+        return true;
+    }
+
     /// <summary>Test hook: posts a kiosk message to a group (the brand's back office would); returns its id.</summary>
     public static long AddMessage(string groupid, string title, string content, string thumb = "", string url = "")
     {
@@ -93,6 +117,15 @@ public static class ServerApp
             foreach (var b in live)
                 id = b.Db.Exec("INSERT INTO messages(groupid, title, content, thumb, url, style, time) VALUES($0,$1,$2,$3,$4,'1',$5)", groupid, title, content, thumb, url, Now());
         return id;
+    }
+
+    /// <summary>Test hook: how many heartbeats a kiosk (group and hardware id) has sent.</summary>
+    public static long Heartbeats(string groupid, string hardwareid)
+    {
+        long n = 0;
+        lock (live)
+            foreach (var b in live) n += b.Db.Count("heartbeat", groupid + "/" + hardwareid, 0);
+        return n;
     }
 
     /// <summary>Test hooks: the code drawn in the latest captcha / sent in the latest SMS (a user reads them off the picture / phone).</summary>
@@ -108,12 +141,12 @@ public static class ServerApp
         return null;
     }
 
-    /// <summary>Test hook: registers the text a speech clip stands for (looked up by the audio's hash).</summary>
+    /// <summary>Test hook: registers the text a speech clip (16-bit PCM) stands for (looked up by the hash of the audio less its trailing silence).</summary>
     public static void AddPhrase(byte[] audio, string text)
     {
         lock (live)
             foreach (var b in live)
-                b.Db.Exec("INSERT OR REPLACE INTO phrases(hash, text) VALUES($0, $1)", Hash(audio), text);
+                b.Db.Exec("INSERT OR REPLACE INTO phrases(hash, text) VALUES($0, $1)", Hash(Orders.Speech(audio)), text);
     }
 
     internal static string Hash(byte[] data) => Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(data ?? Array.Empty<byte>())).ToLowerInvariant();
@@ -168,6 +201,8 @@ public static class ServerApp
         m = Regex.Match(p, "^/pay/([^/]+)$");
         if (m.Success) return Orders.PayPage(r, m.Groups[1].Value);
         if (p.Equals("/app/index.php/yaocode", StringComparison.OrdinalIgnoreCase)) return Accounts.BindPage(r);
+        if (p.Equals("/admin/role", StringComparison.OrdinalIgnoreCase))
+            return Text(SetRole(r.B, r["name"].ToLower(), r["role"]) ? "1" : "-1*账号不存在");
         if (p.Equals("/recognize", StringComparison.OrdinalIgnoreCase)) return Orders.Recognize(r);
         if (p.Equals("/front", StringComparison.OrdinalIgnoreCase)) return r.B.Data.FrontPage(r);
         if (p.Equals("/WXfeedback2.html", StringComparison.OrdinalIgnoreCase))

@@ -93,7 +93,7 @@ public class AlignmentController : MonoBehaviour
         }
         else
         {
-            UguiMessageBox.Show("提示", "您的账号没有该功能权限，是否获取权限？", UguiMessageButtonStyle.OkAndCancel, delegate (UguiMessageButton Ubtn) { if (Ubtn == UguiMessageButton.OK) { Application.OpenURL(GlobalClass.UpdateUrl); } });
+            UguiMessageBox.Show("提示", "您的账号没有该功能权限，是否获取权限？", UguiMessageButtonStyle.OkAndCancel, delegate (UguiMessageButton Ubtn) { if (Ubtn == UguiMessageButton.OK) { Application.OpenURL(GlobalClass.AppUpdateUrl); } });
         }
     }
     public void OpenAlbum(GameObject go)
@@ -107,7 +107,7 @@ public class AlignmentController : MonoBehaviour
         }
         else
         {
-            UguiMessageBox.Show("提示", "您的账号没有该功能权限，是否获取权限？", UguiMessageButtonStyle.OkAndCancel, delegate (UguiMessageButton Ubtn) { if (Ubtn == UguiMessageButton.OK) { Application.OpenURL(GlobalClass.UpdateUrl); } });
+            UguiMessageBox.Show("提示", "您的账号没有该功能权限，是否获取权限？", UguiMessageButtonStyle.OkAndCancel, delegate (UguiMessageButton Ubtn) { if (Ubtn == UguiMessageButton.OK) { Application.OpenURL(GlobalClass.AppUpdateUrl); } });
         }
     }
     private void SuccessLoadImage(Texture2D Tex)

@@ -236,7 +236,7 @@ public class CutController : MonoBehaviour
                         TextureController.UserTexture.SetSelectTexture(newTex, newTex.width, newTex.height);
                         newTex = null;
                         Resources.UnloadUnusedAssets();
-                        if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == PutiePingmethod.Custom)
+                        if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == ProductModel.Custom)
                         {
                             UIController.UIObject.Irregular_Show();
                         }
@@ -249,7 +249,7 @@ public class CutController : MonoBehaviour
                 TextureController.UserTexture.SetSelectTexture(newTex, newTex.width, newTex.height);
                 newTex = null;
                 Resources.UnloadUnusedAssets();
-                if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == PutiePingmethod.Custom)
+                if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == ProductModel.Custom)
                 {
                     UIController.UIObject.Irregular_Show();
                 }

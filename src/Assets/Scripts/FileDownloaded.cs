@@ -683,7 +683,7 @@ public class FileDownloaded : MonoBehaviour {
 
     void OnDestroy()
     {
-        if (DownThread != null)
+        if (DownThread != null && !DownThread.Join(1000))
         {
             DownThread.Abort();
         }

@@ -22,7 +22,7 @@ public class LoadPhothAndCamera : MonoBehaviour {
         else {
             UguiMessageBox.Show("提示", "您的账号没有该功能权限，是否获取权限？", UguiMessageButtonStyle.OkAndCancel, (UguiMessageButton Ubtn) => {
                 if (Ubtn == UguiMessageButton.Ok) {
-                    Application.OpenURL(GlobalClass.UpdateUrl);
+                    Application.OpenURL(GlobalClass.AppUpdateUrl);
                 }
             });
         }
@@ -42,7 +42,7 @@ public class LoadPhothAndCamera : MonoBehaviour {
         else {
             UguiMessageBox.Show("提示", "您的账号没有该功能权限，是否获取权限？", UguiMessageButtonStyle.OkAndCancel, (UguiMessageButton Ubtn) => {
                 if (Ubtn == UguiMessageButton.Ok) {
-                    Application.OpenURL(GlobalClass.UpdateUrl);
+                    Application.OpenURL(GlobalClass.AppUpdateUrl);
                 }
             });
         }
@@ -74,7 +74,7 @@ public class LoadPhothAndCamera : MonoBehaviour {
         TextureController.UserTexture.SetSelectTexture(ResultTexture, ResultTexture.width, ResultTexture.height);
         ResultTexture = null;
         Resources.UnloadUnusedAssets();
-        if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == PaintingMethod.Self) {
+        if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == ProductModel.Self) {
             UIController.UIObject.Irregular_Show();
         }
         else {
@@ -167,7 +167,7 @@ public class LoadPhothAndCamera : MonoBehaviour {
             TextureController.UserTexture.SetSelectTexture(BigTexture, BigTexture.width, BigTexture.height);
             BigTexture = null;
             Resources.UnloadUnusedAssets();
-            if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == PaintingMethod.Self) {
+            if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == ProductModel.Self) {
                 UIController.UIObject.Irregular_Show();
             }
         });

@@ -148,6 +148,7 @@ public class ModeStaticClass : MonoBehaviour
         {
             //和已有的静态变量冲突，则删除
             Destroy(this.gameObject);
+            return;
         }
         //隐藏之前的场景
         HideOldScene();
@@ -331,10 +332,10 @@ public class ModeStaticClass : MonoBehaviour
             Transform Target = LocationObject.transform.parent.parent;
             for (int i = 0; i < Target.childCount; i++)
             {
-                GameObject Target1 = Target.GetChild(i).gameObject;
-                if (Target1.GetComponent<MeshRenderer>() != null)
+                GameObject TargetGo = Target.GetChild(i).gameObject;
+                if (TargetGo.GetComponent<MeshRenderer>() != null)
                 {
-                    if (Target1 == FloorReflectionGO || Target1 == WallReflectionGO)
+                    if (TargetGo == FloorReflectionGO || TargetGo == WallReflectionGO)
                     {
                         Target.GetChild(i).GetComponent<MeshRenderer>().material.shader = Shader.Find("Sprites/Default");
                     }

@@ -42,6 +42,7 @@ namespace WELLELOR
 
         public void Delete()
         {
+            DataHelper.DeleteMessage(Id);
             transform.Find("MainPanel").GetComponent<RectTransform>().DOScale(0, 0.5f).OnComplete(delegate ()
             {
                 Destroy(gameObject);

@@ -48,6 +48,11 @@ public class WebViewController : MonoBehaviour {
 		return webView;
 	}
 
+	public static GameObject LoadNetUrl(string Url, RectTransform rt)
+	{
+		return LoadNetUrl(Url, rt, null, null, null);
+	}
+
 	public static void LoadNetUrl(GameObject webview, string Url)
 	{
 		webview.GetComponent<UniWebView>().Load(Url.Replace(" ","%20"));

@@ -94,7 +94,7 @@ public class ManageMenu : MonoBehaviour
                     {
                         if (Ubtn == UguiMessageButton.Ok)
                         {
-                            Application.OpenURL(GlobalClass.UpdateUrl);
+                            Application.OpenURL(GlobalClass.AppUpdateUrl);
                         }
                     });
                     return;
@@ -183,7 +183,7 @@ public class ManageMenu : MonoBehaviour
                     {
                         if (Ubtn == UguiMessageButton.Ok)
                         {
-                            Application.OpenURL(GlobalClass.UpdateUrl);
+                            Application.OpenURL(GlobalClass.AppUpdateUrl);
                         }
                     });
                     return;

@@ -1128,6 +1128,10 @@ namespace DrawHome
 						Vector3 endPoint = GlobalClass.StringToVector3(note.Attributes["endPoint"].Value);
 						LineData lineData = new LineData(startPoint, endPoint, LineMaterial, LineWidth, Canvas3D);
 						Lines.Add(lineData);
+						PointData startData = DataTools.GetPointDataForPoints(Points, startPoint);
+						if (startData == null) Points.Add(new PointData(startPoint, lineData.Id, 1, Canvas3D)); else startData.AddLine(lineData.Id, 1);
+						PointData endData = DataTools.GetPointDataForPoints(Points, endPoint);
+						if (endData == null) Points.Add(new PointData(endPoint, lineData.Id, -1, Canvas3D)); else endData.AddLine(lineData.Id, -1);
 						if (Lines.Count > 1)
 						{
 							LineIntersection(lineData.StartPoint);

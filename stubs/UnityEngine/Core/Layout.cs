@@ -10,9 +10,11 @@
 //   or lies under such an object (an implicit parent of one gets it too).
 // - key=value sets a field or property: `Component.member=value`, or `member=value` on the first component
 //   of the object that has it (the line's components, then the others, then the transform).
-//   Special keys: active=false (object starts inactive), tag=..., layer=N.
+//   Special keys: active=false (object starts inactive), tag=..., layer=N or layer=NAME (the project's layer).
 // - Values: strings (quote "..." when they hold spaces; \" \n escapes), numbers, true/false, enum names
-//   (A|B for flags), vectors (1,2) (1,2,3) (1,2,3,4), colors #RRGGBB or #RRGGBBAA, lists a,b,c.
+//   (A|B for flags), vectors (1,2) (1,2,3) (1,2,3,4), colors #RRGGBB or #RRGGBBAA, lists a,b,c; a type with a
+//   one-string constructor from the text (Dropdown options). %NAME% in a string is the environment variable
+//   (the Player sets FRONTEND_SERVER to the server stand-in's URL, for addresses the code keeps in a view).
 //   Object fields: `@Path/To/Object` links an object of this layout by path (from a root object; a path
 //   relative to the first root works too; else an active scene object); the member type picks the
 //   GameObject, its Transform or its component. `@A,@B` fills arrays/lists. A bare name on an Object field
@@ -272,7 +274,7 @@ namespace UnityEngine
         {
             if (key == "active") { go.active = bool.Parse(value); return; }
             if (key == "tag") { go.tag = Unquote(value); return; }
-            if (key == "layer") { go.layer = int.Parse(value); return; }
+            if (key == "layer") { go.layer = int.TryParse(value, out int n) ? n : LayerMask.NameToLayer(Unquote(value)); return; }
             int dot = key.LastIndexOf('.');
             string compName = dot > 0 ? key.Substring(0, dot) : null, member = dot > 0 ? key.Substring(dot + 1) : key;
             var candidates = new List<Component>();
@@ -294,7 +296,7 @@ namespace UnityEngine
 
         static object Convert(string raw, Type t, Context ctx)
         {
-            if (t == typeof(string) || t == typeof(object)) return raw == "null" ? null : Unquote(raw);
+            if (t == typeof(string) || t == typeof(object)) return raw == "null" ? null : Environment.ExpandEnvironmentVariables(Unquote(raw));
             bool quoted = raw.StartsWith("\"");
             if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
@@ -339,6 +341,7 @@ namespace UnityEngine
                 if (t.Name == "Color32") return Activator.CreateInstance(t, b[0], b[1], b[2], b[3]);
                 return Activator.CreateInstance(t, b[0] / 255f, b[1] / 255f, b[2] / 255f, b[3] / 255f);
             }
+            if (t.GetConstructor(new[] { typeof(string) }) is ConstructorInfo byText) return byText.Invoke(new object[] { raw });   // e.g. Dropdown options
             throw new LayoutException("cannot read '" + raw + "' as " + t.Name);
         }
 

@@ -752,7 +752,7 @@ public class PlanController : MonoBehaviour
         WWWForm Message = new WWWForm();
         Message.AddField("a", "ordergetcode");
         Message.AddField("username", UserDataHelper.User_Name);
-        Message.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.GetDeviceId()));
+        Message.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.DevId));
         WWW  NetworkObject = new WWW(GlobalClass.NetworkApi, Message);
         UguiWaitingBox.Show("处理中...", NetworkObject, (ResultWWW) =>
         {

@@ -35,6 +35,7 @@ public class RejectController : MonoBehaviour {
         FloorReflectionScrollbar.value = floorReflection;
         WallReflectionScrollbar.value = wallReflection;
         ShadowToggle.isOn = isEnableShadow;
+        FloorReflectionDepth = floorReflection; WallReflectionDepth = wallReflection; IsEnableShadow = isEnableShadow;
     }
 
     public void InitializeReject() {
@@ -66,8 +67,7 @@ public class RejectController : MonoBehaviour {
     }
 
     public void RejectCanel() {
-        RejectWindows.gameObject.SetActive(true);
-        RejectWindows.DOAnchorPos(new Vector2(0, 700f), GlobalClass.AnimSpeed);
+        RejectWindows.DOAnchorPos(new Vector2(0, 700f), GlobalClass.AnimSpeed).OnComplete(() => RejectWindows.gameObject.SetActive(false));
         if (FloorReflectionScrollbar.interactable) {
             FloorReflectionScrollbar.value = FloorReflectionDepth;
         }

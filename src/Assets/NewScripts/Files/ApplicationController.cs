@@ -735,7 +735,9 @@ namespace WELLELOR
 
         public void SetApp(string appPath, string appName)
         {
-
+            this.AppPath = appPath;
+            this.AppName = appName;
+            this.NameText.text = appName;
         }
         public void SetApp(string appName, Sprite appico)
         {

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using DG.Tweening;
-using UguiMessageBox;
-using ModeStaticClass;
+using static UguiMessageBox;
+using static ModeStaticClass;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -1591,7 +1591,7 @@ public class UIController : MonoBehaviour
             {
                 if (Ubtn == UguiMessageButton.OK)
                 {
-                    Application.OpenURL(GlobalClass.UpdateUrl);
+                    Application.OpenURL(GlobalClass.AppUpdateUrl);
                 }
             }));
         }

@@ -110,7 +110,7 @@ public class LoginController : MonoBehaviour {
         }
         if (DeviceId == string.Empty)
         {
-            DeviceId = GlobalClass.GetDeviceId();
+            DeviceId = GlobalClass.DevId;
         }
     }
     /// <summary>

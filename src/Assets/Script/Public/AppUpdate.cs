@@ -97,6 +97,8 @@ public class AppUpdate : MonoBehaviour
                 xd.LoadXml(NetworkObject.text);
                 XmlNode note = xd.SelectSingleNode("note/xml");
                 serverVersion = note.Attributes["version"].Value;
+                SaveNetVersion(serverVersion);
+                FaceShow();
                 Url = note.Attributes["link"].Value;
                 updateText = note.Attributes["content"] != null ? note.Attributes["content"].Value : string.Empty;
                 Mandatory = note.Attributes["force"] != null ? note.Attributes["force"].Value == "1" : true;

@@ -104,6 +104,7 @@ public abstract class AreaBase : MonoBehaviour
         col.center = new Vector3(col.center.x, m_layer * LayerValue, col.center.z);
         gameObject.layer = LayerMask.NameToLayer("Pinhua");
         gameObject.tag = "area";
+        SetModeNames();
         //生成Adjust
         CreatAdjustGO();
     }

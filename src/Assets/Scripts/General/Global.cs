@@ -180,7 +180,7 @@ public class ApplicationController : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (UpdateClick != null)
+        if (UpdateClick != null && !UpdateClick.Join(1000))
         {
             UpdateClick.Abort();
         }
@@ -451,6 +451,10 @@ public class SendMessageToServer : MonoBehaviour
 
     public static void SendShareMessage(string _type, string _id)
     {
+        if (!STS)
+        {
+            Init();
+        }
         STS.StartCoroutine(STS.Share_Click(_type, _id));
     }
 

@@ -20,15 +20,24 @@ public class ImagePicker
 
     public void OpenCamera(string ObjectName, string CallBackName)
     {
+        if (jc == null) { FileDialog.ShowImage(ObjectName, CallBackName); return; }
         jc.CallStatic("OpenImagePicker", ObjectName, CallBackName, PickerType.Camera.ToString());
     }
     public void OpenAlbum(string ObjectName, string CallBackName)
     {
+        if (jc == null) { FileDialog.ShowImage(ObjectName, CallBackName); return; }
         jc.CallStatic("OpenImagePicker", ObjectName, CallBackName, PickerType.Album.ToString());
     }
 
     public bool SaveImage(string filePath,string fileName)
     {
+        if (jc == null)
+        {
+            string Gallery = Application.persistentDataPath + "/Pictures";
+            System.IO.Directory.CreateDirectory(Gallery);
+            System.IO.File.Copy(filePath, Gallery + "/" + fileName + System.IO.Path.GetExtension(filePath), true);
+            return true;
+        }
         return jc.CallStatic<bool>("SaveImageGallery", filePath, fileName, Application.productName);
     }
 

@@ -28,7 +28,17 @@ public class ImportProduct : MonoBehaviour
     /// </summary>
     public void DirClick()
     {
-
+        FileDialog.Show("请输入要导入的图片文件夹", (string folder) =>
+        {
+            if (Directory.Exists(folder))
+            {
+                StartCoroutine(ILoadDir(folder));
+            }
+            else if (folder != string.Empty)
+            {
+                UguiMessageBox.Show("提示", "文件夹不存在");
+            }
+        });
     }
 
     IEnumerator ILoadDir(string folder)

@@ -233,7 +233,7 @@ public class FLProductContent : MonoBehaviour
         WWWForm paramsWWWForm = new WWWForm();
         paramsWWWForm.AddField("a", "ordergetcode");
         paramsWWWForm.AddField("username", UserDataHelper.User_Name);
-        paramsWWWForm.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.GetDeviceId()));
+        paramsWWWForm.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.DevId));
         WWW request = new WWW(GlobalClass.NetworkApi, paramsWWWForm);
         UguiWaitingBox.Show("处理中...", request, (ResultWWW) =>
         {
@@ -264,7 +264,7 @@ public class FLProductContent : MonoBehaviour
         WWWForm paramsWWWForm = new WWWForm();
         paramsWWWForm.AddField("a", "ordergetcode");
         paramsWWWForm.AddField("username", UserDataHelper.User_Name);
-        paramsWWWForm.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.GetDeviceId()));
+        paramsWWWForm.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.DevId));
         WWW request = new WWW(GlobalClass.NetworkApi, paramsWWWForm);
         UguiWaitingBox.Show("处理中...", request, (ResultWWW) =>
         {

@@ -193,7 +193,7 @@ public class ManagePaving : MonoBehaviour {
         WWWForm wwwform = new WWWForm();
         wwwform.AddField("a", "ordergetcode");
         wwwform.AddField("username", UserDataHelper.User_Name);
-        wwwform.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.GetDeviceId()));
+        wwwform.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.DevId));
 
         WWW www = new WWW(GlobalClass.NetworkApi, wwwform);
         UguiWaitingBox.Show("处理中...", www, delegate (WWW ResultWWW) {

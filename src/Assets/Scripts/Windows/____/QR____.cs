@@ -43,7 +43,7 @@ public class QRBindingHardwareView : MonoBehaviour
             if (uuid == string.Empty)
             {
                 Debug.Log("null");
-                uid = GlobalClass.GetDeviceId();
+                uid = GlobalClass.DevId;
             }
             return uid;
         }

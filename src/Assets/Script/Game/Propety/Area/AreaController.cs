@@ -792,7 +792,7 @@ public class AreaController : MonoBehaviour
             AreaBase ThisArea = Areas[i];
             ThisArea.name = ThisArea.name.Split('*')[0] + "*" + i;
             ThisArea.Layer = i;
-            NewAreas.Insert(0, Areas[i]);
+            NewAreas.Insert(i, Areas[i]);
         }
         Areas = NewAreas;
     }
@@ -844,16 +844,15 @@ public class AreaController : MonoBehaviour
         {
             AreaBase ThisArea = Areas[i];
             TextureController.UserTexture.RemovePavingPropertie(ThisArea.ModeNames);
-            string OldNumber = ThisArea.name.Split('*')[1];
+            List<string> OldNames = new List<string>(ThisArea.ModeNames);
             ThisArea.name = ThisArea.name.Split('*')[0] + "*" + i;
             ThisArea.Layer = i;
 
             for (int j = 0; j < ThisArea.ModeNames.Count; j++)
             {
-                string ModeName = ThisArea.ModeNames[j].Split('*')[0];
-                if (NewPropertieInfo.ContainsKey(ModeName + "*" + OldNumber))
+                if (NewPropertieInfo[OldNames[j]] != null)
                 {
-                    TextureController.UserTexture.AddPavingPropertie(ModeName + "*" + i, NewPropertieInfo[ModeName + "*" + OldNumber]);
+                    TextureController.UserTexture.AddPavingPropertie(ThisArea.ModeNames[j], NewPropertieInfo[OldNames[j]]);
                 }
             }
         }

@@ -384,7 +384,7 @@ public class ASRController : MonoBehaviour {
     {
         string speech = Convert.ToBase64String(body);
         string json = "{" + "\"format\":\"pcm\",\"rate\":16000,\"dev_pid\":1536,\"channel\":1,\"token\":YOUR_BAIDU_TOKEN," +
-             "\"cuid\":" + GlobalClass.GetDeviceId() + ",\"len\":" + body.Length + ",\"speech\":" + speech + ", " + "}";
+             "\"cuid\":" + GlobalClass.DevId + ",\"len\":" + body.Length + ",\"speech\":" + speech + ", " + "}";
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("content-type", "application/json");
         WWW post = new WWW("https://vop.baidu.com/server_api", ASCIIEncoding.UTF8.GetBytes(json), headers);

@@ -47,7 +47,24 @@ public class ScanningGunViewer : MonoBehaviour {
 
     public void StartScanQR()
     {
-      
+        Stop = false;
+        StartInput = true;
+        InputResultText = string.Empty;
+        //扫码枪按键盘输入到输入框, 以回车结束
+        InputField GunInput = Windows.GetComponentInChildren<InputField>();
+        GunInput.onEndEdit.AddListener((string Text) =>
+        {
+            if (StartInput && Text != string.Empty)
+            {
+                InputResultText = Text;
+                if (CallBack != null)
+                {
+                    CallBack(InputResultText);
+                }
+                Close();
+            }
+        });
+        GunInput.ActivateInputField();
     }
     bool IsWrite;
     float FrameTime;

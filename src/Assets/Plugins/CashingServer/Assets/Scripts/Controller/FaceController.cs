@@ -100,7 +100,7 @@ public class FaceController : MonoBehaviour
       
 		if (id == string.Empty)
 		{
-			id = GlobalClass.GetDeviceId();
+			id = GlobalClass.DevId;
 		}
 		message.AddField("uuid", id);
 		message.AddField("tel", PhoneNumber);

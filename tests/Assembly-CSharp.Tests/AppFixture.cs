@@ -1,0 +1,182 @@
+extern alias server;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using ServerApp = server::ServerApp;
+using GlobalClass = WELLELOR.GlobalClass;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>All tests that drive the engine share this collection: the engine and the app's statics are process-wide.</summary>
+[CollectionDefinition("App", DisableParallelization = true)]
+public class AppCollection : ICollectionFixture<AppFixture> { }
+
+/// <summary>
+/// Starts the server stand-in on a free loopback port, points the app at it (GlobalClass URLs and the
+/// TextAssets/Url bootstrap list of a copy of the views) and drives the engine as the Player does.
+/// One server and one data folder for the whole run; Reset() starts each test from an empty engine.
+/// </summary>
+public sealed class AppFixture : IDisposable
+{
+    static readonly object gate = new object();
+    static WebApplication app;
+    static readonly HttpClient http = new HttpClient();
+
+    public static string ServerUrl { get; private set; }
+    public static string DataFolder { get; private set; }
+    public static string AssetsFolder { get; private set; }
+
+    public AppFixture()
+    {
+        lock (gate)
+        {
+            if (app != null) return;
+            string repo = RepoRoot();
+            string root = Path.Combine(Path.GetTempPath(), "frontend-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            app = ServerApp.Build(new[] { "--urls", "http://127.0.0.1:0", "--content", Path.Combine(repo, "stubs", "Server", "data") }, Path.Combine(root, "server"));
+            app.StartAsync().GetAwaiter().GetResult();
+            ServerUrl = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First().TrimEnd('/');
+            DataFolder = Path.Combine(root, "data");
+            AssetsFolder = CopyViews(Path.Combine(repo, "src", "Assets"), Path.Combine(root, "Assets"), ServerUrl);
+            Engine.Init(DataFolder, AssetsFolder);
+        }
+    }
+
+    public void Dispose() { }
+
+    static string RepoRoot([CallerFilePath] string source = "")
+    {
+        foreach (var start in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(source) })
+            for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
+                if (Directory.Exists(Path.Combine(d.FullName, "src", "Assets"))) return d.FullName;
+        throw new DirectoryNotFoundException("src/Assets not found");
+    }
+
+    /// <summary>Copies the views (Scenes and Resources folders) and writes the bootstrap address list for this server,
+    /// DES-coded with the Key the Load scene's Server component reads it with.</summary>
+    static string CopyViews(string assets, string to, string url)
+    {
+        foreach (var dir in Directory.GetDirectories(assets, "*", SearchOption.AllDirectories))
+        {
+            string name = Path.GetFileName(dir);
+            if (name != "Resources" && name != "Scenes") continue;
+            foreach (var f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+            {
+                if (f.EndsWith(".cs") || f.EndsWith(".meta")) continue;
+                string target = Path.Combine(to, Path.GetRelativePath(assets, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(f, target, true);
+            }
+        }
+        string key = Regex.Match(File.ReadAllText(Path.Combine(assets, "Scenes", "Load.layout")), @"\bKey=(\S+)").Groups[1].Value;
+        File.WriteAllText(Path.Combine(to, "Resources", "TextAssets", "Url.txt"), DESTool.DESCodePHP(url, key));
+        return to;
+    }
+
+    /// <summary>Starts a test from an empty engine, with the app pointed at this server.</summary>
+    public void Reset()
+    {
+        Engine.Reset();
+        GlobalClass.NetworkUrl = ServerUrl;
+        GlobalClass.AppUpdateUrl = ServerUrl;
+    }
+
+    // ---- driving the app as the Player does ----
+
+    public void LoadScene(string name)
+    {
+        SceneManager.LoadScene(name);
+        Engine.Step();
+        Engine.Step();
+    }
+
+    public string ActiveScene => SceneManager.GetActiveScene().name;
+
+    /// <summary>Runs frames until the condition holds (fails the test after maxSeconds of simulated time).</summary>
+    public void Until(Func<bool> cond, float maxSeconds = 20f, string what = null)
+    {
+        Assert.True(Engine.RunUntil(cond, maxSeconds), "timed out waiting for " + (what ?? "condition") + Errors());
+    }
+
+    public void Run(float seconds) => Engine.RunFor(seconds);
+
+    public GameObject Find(string path) => GameObject.Find(path);
+
+    public GameObject Get(string path) => GameObject.Find(path) ?? throw new Xunit.Sdk.XunitException("no active object " + path + Errors());
+
+    public void Type(string path, string text)
+    {
+        var field = Get(path).GetComponent<InputField>() ?? throw new Xunit.Sdk.XunitException(path + " has no InputField");
+        field.SimulateTyping(text);
+        Engine.Step();
+    }
+
+    /// <summary>A press and release on the object, as the Player's click does.</summary>
+    public void Click(string path)
+    {
+        var go = Get(path);
+        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = 1, pointerEnter = go, rawPointerPress = go };
+        Engine.SetMousePosition(go.transform.position);
+        Engine.SetMouseButton(0, true);
+        data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+        Engine.Step();
+        Engine.SetMouseButton(0, false);
+        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+        if (go.activeInHierarchy) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+        Engine.Step();
+    }
+
+    public string Text(string path) => Get(path).GetComponent<Text>().text;
+
+    public string Input(string path) => Get(path).GetComponent<InputField>().text;
+
+    /// <summary>The message of the open message box (null when none is shown).</summary>
+    public string Message => Find("MessageBoxCanvas/UIArea/Box/ScrollView/Viewport/Message")?.GetComponent<Text>().text;
+
+    /// <summary>Waits for a message box and answers it with its Ok (or, with two buttons, Cancel) button.</summary>
+    public string AnswerMessage(bool ok = true)
+    {
+        Until(() => Message != null, 20f, "a message box");
+        string msg = Message;
+        bool two = Find("MessageBoxCanvas/UIArea/Box/ButtonListDouble") != null;
+        Click("MessageBoxCanvas/UIArea/Box/" + (two ? "ButtonListDouble/" + (ok ? "Ok" : "Cancel") : "ButtonListOne/Ok"));
+        Until(() => Find("MessageBoxCanvas") == null, 5f, "the message box to close");
+        return msg;
+    }
+
+    static string Errors() => Engine.Errors.Count == 0 ? "" : "\nengine errors:\n" + string.Join("\n", Engine.Errors.Select(e => e.ToString()));
+
+    // ---- the server's side (what a user reads off the captcha picture and the phone; test-only expiry) ----
+
+    public static string LastCaptcha() => ServerApp.LastCaptcha();
+    public static string LastSms() => ServerApp.LastSms();
+    public static bool SetExpiry(string user, DateTime date) => ServerApp.SetExpiry(user, date);
+
+    /// <summary>Posts an action to the server's API as the app does; returns the reply text.</summary>
+    public static string Post(string action, params (string key, string value)[] fields)
+    {
+        var form = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("a", action) };
+        foreach (var f in fields) form.Add(new KeyValuePair<string, string>(f.key, f.value));
+        return http.PostAsync(ServerUrl + "/bluecfront/api", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+    }
+
+    /// <summary>Registers an account on the server (picture code, SMS code, m_reg), as another device of the user would.</summary>
+    public static void Register(string name, string password, string tel, string country = "+86")
+    {
+        Post("verify", ("coutrycode", country), ("tel", tel));
+        string sent = Post("sendsms", ("coutrycode", country), ("tel", tel), ("verify", LastCaptcha()), ("brandid", UserDataHelper.AppBrand));
+        Assert.StartsWith("1*", sent);
+        string reply = Post("m_reg", ("name", name), ("nickname", name), ("xingbie", "男"), ("coutrycode", country), ("tel", tel), ("password", password),
+            ("type", "4"), ("VerificationCode", LastSms()), ("VerificationId", sent.Substring(2)), ("contentAuth", "2"));
+        Assert.StartsWith("1*", reply);
+    }
+}

@@ -1,0 +1,139 @@
+extern alias server;
+using System.Xml;
+using GlobalClass = WELLELOR.GlobalClass;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>J17-J18: the scene catalogue, downloading a scene and opening it, through the app's own scenes.</summary>
+[Collection("App")]
+public class SceneTests
+{
+    const string P = "MenuController/UIWindow/PeiZhuan";
+    readonly AppFixture app;
+
+    // downloaded scene files are MySceneFile blobs (BinaryFormatter), as the Player's runtime config allows
+    static SceneTests() => AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
+
+    public SceneTests(AppFixture fixture)
+    {
+        app = fixture;
+        app.Reset();
+    }
+
+    /// <summary>Registers a paid account, signs in (answering the resource check), then opens Main's "场景配装".</summary>
+    void OpenCatalogue(string user, string tel, string role = null)
+    {
+        AppFixture.Register(user, "scene123", tel);
+        Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
+        if (role != null) server::ServerApp.SetRole(user, role);
+        app.LoadScene("Login");
+        app.Type("LoginWindows/UserNameInputField", user);
+        app.Type("LoginWindows/PassWordInputField", "scene123");
+        app.Click("LoginWindows/Login");
+        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
+        if (app.ActiveScene != "Main") app.AnswerMessage();
+        Paced(() => app.ActiveScene == "Main", "Main");
+        app.Click("MainController/MainPanel/Content/PeiZhuan");
+        Paced(() => app.Find(P + "/ScenePage/List/1") != null || app.Find(P + "/ScenePage/List/6") != null, "the scene cells");
+        app.Run(1);
+    }
+
+    /// <summary>Frames paced with real time, for work on the app's own threads and downloads.</summary>
+    void Paced(Func<bool> cond, string what, double seconds = 30)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!cond())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what + string.Concat(Engine.Errors.Select(e => "\n" + e)));
+            Engine.Step();
+            Thread.Sleep(5);
+        }
+    }
+
+    /// <summary>The scene numbers the page shows (after the cells have filled, one a frame).</summary>
+    string[] Numbers()
+    {
+        app.Run(0.5f);
+        return Enumerable.Range(0, app.Get(P + "/ScenePage/List").transform.childCount)
+        .Select(i => app.Get(P + "/ScenePage/List").transform.GetChild(i).gameObject).Where(g => g.activeSelf)
+        .Select(g => g.transform.Find("UISceneNumberText").GetComponent<UnityEngine.UI.Text>().text.Replace("编号：", "")).ToArray();
+    }
+
+    [Fact]
+    public void J17_Catalogue_Tabs_Search_Paging_Favourites()
+    {
+        OpenCatalogue("j17user", "13800001701");
+        Assert.Equal(new[] { "canting01", "weishengjian01", "keting02", "chufang01" }, Numbers());
+        Assert.Equal("风格：现代", app.Text(P + "/ScenePage/List/6/UISceneText"));
+        app.Click(P + "/ScenePage/Next");
+        Assert.Equal(new[] { "keting01" }, Numbers());
+
+        app.Type(P + "/Top/Search", "厨房");   // a type name searches by that type
+        Assert.Equal(new[] { "chufang01" }, Numbers());
+        app.Type(P + "/Top/Search", "");
+        app.Click(P + "/Top/Filter");
+        app.Click(P + "/FilterPanel/Scene/FunctionList/101");
+        Assert.Equal(new[] { "canting01", "keting02", "keting01" }, Numbers());
+
+        app.Click(P + "/ScenePage/List/4/Collection");
+        Assert.Equal("已关注，请到【风格分类-状态-关注】查看", app.Text("NoticeBoxCanvas/ContentBox/Message"));
+        Assert.Contains("id=\"4\"", File.ReadAllText(GlobalClass.GetUser_FilePath() + "/SceneCollection.xml"));
+        app.Click(P + "/FilterPanel/Scene/StateList/Favorites");
+        Assert.Equal(new[] { "keting02" }, Numbers());
+
+        app.Click(P + "/Top/Tabs/HX");
+        Assert.Equal(new[] { "hx01" }, Numbers());
+        app.Click(P + "/Top/Tabs/City");
+        app.Click(P + "/FilterPanel/City/CityList/702");
+        Assert.Empty(Numbers());
+        app.Click(P + "/FilterPanel/City/CityList/701");
+        Assert.Equal("珠江新城", app.Text(P + "/FilterPanel/City/HouseList/801/Label"));
+        Assert.Equal(new[] { "hx01" }, Numbers());
+    }
+
+    [Fact]
+    public void J18_DownloadScenes_OpenOne_WalkByHotspot_CountsTheOpening()
+    {
+        OpenCatalogue("j18user", "13800001801");
+        app.Click(P + "/ScenePage/List/2/DownLoadBtn");
+        app.Click(P + "/ScenePage/Next");
+        app.Until(() => app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null, 5f, "keting01's cell");
+        app.Click(P + "/ScenePage/List/1/DownLoadBtn");
+        Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
+
+        string file = GlobalClass.GetApp_FilePath() + "/scene/keting01.unity3d";
+        MySceneFile scene = PressData.ByteToStruct(File.ReadAllBytes(file));
+        Assert.Equal("1", scene.Version);
+        Assert.StartsWith("placeholder scene bundle keting01", System.Text.Encoding.ASCII.GetString(scene.AbByte));
+        Assert.True(File.Exists(GlobalClass.GetApp_FilePath() + "/scene/chufang01.unity3d"));
+        Assert.Empty(new XmlDocument { InnerXml = File.ReadAllText(GlobalClass.GetApp_FilePath() + "/DownList.xml").Trim('\uFEFF') }.SelectNodes("note/xml"));
+
+        string before = UseCount("1");
+        app.Click(P + "/ScenePage/List/1");
+        app.Until(() => app.ActiveScene == "keting01" && ModeStaticClass.ModeClass != null, 10f, "keting01 open");
+        Assert.Equal("keting01", GlobalClass.OpenSceneName);
+        Assert.NotNull(PublicModeClass.UserMode);
+        Assert.All(SceneManager.GetSceneByName("PeiZhuan").GetRootGameObjects(), g => Assert.False(g.activeSelf));   // the catalogue is hidden, not gone
+        Paced(() => UseCount("1") != before, "the opening counted");
+        Assert.Equal(int.Parse(before) + 1, int.Parse(UseCount("1")));
+
+        app.Click("keting01/Hotspots/Panel/chufang01");
+        app.Until(() => app.ActiveScene == "chufang01" && ModeStaticClass.ModeClass != null && ModeStaticClass.ModeClass.gameObject.scene.name == "chufang01", 10f, "chufang01 open");
+        Assert.False(SceneManager.GetSceneByName("keting01").isLoaded);
+        Assert.Equal("回客厅", app.Text("chufang01/Hotspots/Panel/keting01/TextBG/Label"));
+    }
+
+    static string UseCount(string id) =>
+        new XmlDocument { InnerXml = AppFixture.Post("sceneuse") }.SelectSingleNode("note/x[@id='" + id + "']")?.Attributes["usenum"].Value ?? "0";
+
+    [Fact]
+    public void VipScene_IsClosedToFreeAccounts()
+    {
+        OpenCatalogue("j18free", "13800001802", "5");
+        Assert.True(app.Find(P + "/ScenePage/List/2/VIP") != null);
+        app.Click(P + "/ScenePage/List/2");
+        Assert.Equal("这个场景是VIP场景，暂未向免费用户开放使用", app.AnswerMessage());
+        Assert.False(File.Exists(GlobalClass.GetApp_FilePath() + "/DownList.xml") && File.ReadAllText(GlobalClass.GetApp_FilePath() + "/DownList.xml").Contains("chufang01"));
+    }
+}
