@@ -19,6 +19,9 @@ using UnityEngine.UI;
 // (Canvas/Login/OK) or an active object's name. Each command answers `ok` or `error: ...`.
 static class Program
 {
+    // The server address the program's own settings name (src/Assets/Resources/TextAssets/Url).
+    const string DefaultServer = "http://127.0.0.1:5080";
+
     static int Main(string[] args)
     {
         string server = null, data = null, scene = "Start";
@@ -35,6 +38,7 @@ static class Program
         if (server != null)
         {
             server = server.TrimEnd('/');
+            Engine.UrlMap[DefaultServer] = server;
             Environment.SetEnvironmentVariable("FRONTEND_SERVER", server);
             var global = app?.GetType("WELLELOR.GlobalClass");
             foreach (var name in new[] { "NetworkUrl", "AppUpdateUrl" })

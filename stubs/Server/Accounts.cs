@@ -43,6 +43,7 @@ internal static class Accounts
         else return Text("-1*请输入手机号");
         string code = Random.Shared.Next(0, 10000).ToString("0000");
         r.B.Db.Exec("INSERT INTO codes(kind, target, code) VALUES('captcha', $0, $1)", target, code);
+        Console.WriteLine("Picture code for " + target + ": " + code);
         return Results.Bytes(Png.Captcha(code), "image/png");
     }
 

@@ -126,11 +126,13 @@ internal class Content
         return Results.Text(sb.Append("</note>").ToString(), "text/xml; charset=utf-8");
     }
 
-    public IResult File(string rel)
+    /// <summary>A content file; in XML lists "{server}" stands for this server's address (e.g. a showroom's picture host).</summary>
+    public IResult File(string rel, string server = null)
     {
         if (rel.Contains("..")) return Results.NotFound();
         byte[] data = made.TryGetValue(rel, out var m) ? m : System.IO.File.Exists(Path.Combine(dir, rel)) ? System.IO.File.ReadAllBytes(Path.Combine(dir, rel)) : null;
         if (data == null) return Results.NotFound("no such file: " + rel);
+        if (server != null && rel.EndsWith(".xml")) data = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(data).Replace("{server}", server));
         return Results.Bytes(data, Type(rel));
     }
 

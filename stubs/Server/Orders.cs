@@ -42,6 +42,7 @@ internal static class Orders
             if (!User(r, r["username"])) return Text("-1*账号不存在");
             string code = Md5(r["username"] + r["uuid"] + Guid.NewGuid()).Substring(0, 16);
             r.B.Db.Exec("INSERT INTO addresses(code, username, uuid) VALUES($0,$1,$2)", code, r["username"], r["uuid"]);
+            Console.WriteLine("Address page (QR) for " + r["username"] + ": " + r.Base + "/addr/" + code);
             return Text("1*" + r.Base + "/addr/" + code);
         };
         a["userPostPlan"] = r =>

@@ -193,7 +193,7 @@ public static class ServerApp
         if (m.Success) return r.B.Data.Installer(m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value, m.Groups[4].Value);
         if (p.Equals("/bluecfront/api", StringComparison.OrdinalIgnoreCase)) return Act(r, r["a"]);
         if (p.StartsWith("/bluecfront/api/", StringComparison.OrdinalIgnoreCase)) return Act(r, p.Substring(16));
-        if (p.StartsWith("/files/")) return r.B.Data.File(Uri.UnescapeDataString(p.Substring(7)));
+        if (p.StartsWith("/files/")) return r.B.Data.File(Uri.UnescapeDataString(p.Substring(7)), r.Base);
         m = Regex.Match(p, "^/u/(\\d+)/");
         if (m.Success) return r.B.Data.Stored(long.Parse(m.Groups[1].Value));
         m = Regex.Match(p, "^/addr/([0-9a-f]+)$");

@@ -20,7 +20,7 @@ public class DownloadAndUpkeepTests
         app.Reset();
     }
 
-    /// <summary>Frames paced with real time, for work the app does on its own threads (the file download).</summary>
+    /// <summary>Frames paced with real time as the Player runs them, for work the app does on its own threads (the file download).</summary>
     void UntilPaced(Func<bool> cond, double seconds, string what)
     {
         var clock = Stopwatch.StartNew();
@@ -28,7 +28,7 @@ public class DownloadAndUpkeepTests
         {
             Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what + string.Concat(Engine.Errors.Select(e => "\n" + e)));
             Engine.Step();
-            Thread.Sleep(5);
+            Thread.Sleep((int)(Engine.FrameTime * 1000));
         }
     }
 
@@ -198,6 +198,21 @@ public class DownloadAndUpkeepTests
         Assert.StartsWith("1*", AppFixture.Post("nlogin", ("name", "j8shared"), ("password", GlobalClass.MD5Encrypt(Password).ToLower()), ("brandid", UserDataHelper.AppBrand)));
         app.Run(31);
         Assert.Equal("您的账号在其他地方登录，您被迫下线", app.AnswerMessage());
+        app.Until(() => app.ActiveScene == "Login", 5f, "Login");
+    }
+
+    [Fact]
+    public void Heartbeat_ThreeFailuresInARow_EndTheSession()
+    {
+        AppFixture.Register("j8offline", Password, "13900000084");
+        AppFixture.SetExpiry("j8offline", DateTime.Today.AddDays(30));
+        ServerApp.SetRole("j8offline", "5");
+        SignInToMain("j8offline");
+        GlobalClass.NetworkUrl = "http://127.0.0.1:9";
+        app.Run(61);
+        Assert.Null(app.Message);
+        app.Run(31);
+        Assert.Equal("与服务器的连接已中断", app.AnswerMessage());
         app.Until(() => app.ActiveScene == "Login", 5f, "Login");
     }
 }

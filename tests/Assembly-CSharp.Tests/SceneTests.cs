@@ -124,6 +124,59 @@ public class SceneTests
         Assert.Equal("回客厅", app.Text("chufang01/Hotspots/Panel/keting01/TextBG/Label"));
     }
 
+    [Fact]
+    public void J18_Showroom_PanoramaEffectsCasesAndVideo()
+    {
+        OpenCatalogue("j18room", "13800001803");
+        app.Click("MenuController/Top/MenuButton");
+        app.Run(0.5f);
+        app.Click("MenuController/Menu/List/Product/Product");
+        const string series = "Product/MenuPanel/ScrollView/Viewport/MenuList/10/MenuList/Menu2Base(Clone)";
+        app.Until(() => app.Find(series) != null, 10f, "the product menu");
+        app.Click(series);
+        app.Run(0.5f);
+        app.Click("Product/ProductPanel/ProductPage/List/102");
+        const string R = "SceneVR(Clone)/";
+        Paced(() => File.Exists(GlobalClass.GetApp_Temp() + "/d.png"), "the panorama's six faces");
+        Assert.Equal("深灰哑光砖", app.Text(R + "Left/ZHNameText"));
+        Assert.Contains("产品编号：PG6002", app.Text(R + "Left/InformationText"));
+        Assert.NotNull(app.Get(R + "SkyBox").GetComponent<Skybox>().material.GetTexture("_DownTex"));
+
+        app.Click(R + "Left/ButtonList/e1");
+        Assert.Equal("1/2", app.Text(R + "RightPanel/Adv/AdvPage"));
+        app.Click(R + "RightPanel/Adv/Next");
+        Assert.Equal("2/2", app.Text(R + "RightPanel/Adv/AdvPage"));
+        app.Click(R + "Left/ButtonList/v1");
+        app.Run(0.5f);
+        Assert.Null(app.Find(R + "RightPanel/Adv"));
+        Assert.True(app.Get(R + "RightPanel/VPlayer").GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>().Control.IsPlaying());
+
+        app.Click(R + "Back");
+        Assert.Null(app.Find("SceneVR(Clone)"));
+        Assert.NotNull(app.Find("Product/ProductPanel/ProductPage/List/102"));
+    }
+
+    [Fact]
+    public void RoomVersion_MissingOne_IsDownloadedThenOpened()
+    {
+        OpenCatalogue("j18psb", "13800001804");
+        app.Click(P + "/ScenePage/Next");
+        app.Until(() => app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null || app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, 5f, "keting01's cell");
+        if (app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null) app.Click(P + "/ScenePage/List/1/DownLoadBtn");
+        Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
+        File.Delete(GlobalClass.GetScene_Path() + "/keting02.unity3d");
+        app.Click(P + "/ScenePage/List/1");
+        const string L = "keting01/PSBCanvas/ScrollView/Viewport/ProductList/";
+        app.Until(() => app.Find(L + "p2") != null, 10f, "the room's versions");
+        Assert.True(app.Get(L + "p1").GetComponent<UnityEngine.UI.Toggle>().isOn);
+        Assert.Equal(0.5f, app.Get(L + "p2").GetComponent<ImageItem>().ImageBase.color.a);   // not downloaded yet
+
+        app.Click(L + "p2");
+        Paced(() => app.ActiveScene == "keting02" && ModeStaticClass.ModeClass != null, "keting02 open");
+        Assert.Equal("1", PressData.ByteToStruct(File.ReadAllBytes(GlobalClass.GetScene_Path() + "/keting02.unity3d")).Version);
+        Assert.False(SceneManager.GetSceneByName("keting01").isLoaded);
+    }
+
     static string UseCount(string id) =>
         new XmlDocument { InnerXml = AppFixture.Post("sceneuse") }.SelectSingleNode("note/x[@id='" + id + "']")?.Attributes["usenum"].Value ?? "0";
 

@@ -51,6 +51,7 @@ public class StartAndAccountTests
         app.Until(() => app.Find("AppList/-1") != null, 10f, "the app's own icon");
         app.Click("AppList/-1");
         app.Until(() => app.Find("AgreementCanvas") != null, 20f, "the agreement");
+        app.Run(0.1f);
 
         Assert.Equal(AppFixture.ServerUrl, GlobalClass.NetworkUrl);
         Assert.Equal(AppFixture.ServerUrl, GlobalClass.AppUpdateUrl);

@@ -20,6 +20,15 @@ namespace UnityEngine
         // Called once per frame after Update (tweens, pending web requests, UI).
         public static event Action OnFrame;
 
+        /// <summary>Host-level address map (as a hosts file would do): requests to a key's address go to its value.</summary>
+        public static readonly Dictionary<string, string> UrlMap = new Dictionary<string, string>();
+        public static string MapUrl(string url)
+        {
+            foreach (var pair in UrlMap)
+                if (url != null && url.StartsWith(pair.Key)) return pair.Value + url.Substring(pair.Key.Length);
+            return url;
+        }
+
         static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();

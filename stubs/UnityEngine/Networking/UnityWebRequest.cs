@@ -66,7 +66,7 @@ namespace UnityEngine.Networking
                 var headers = new List<KeyValuePair<string, string>>(requestHeaders);
                 byte[] body = uploadHandler?.data;
                 string type = uploadHandler?.contentType ?? "application/octet-stream";
-                string u = url, m = method;
+                string u = Engine.MapUrl(url), m = method;
                 var token = cancel.Token;
                 frame = OnFrame;
                 Engine.OnFrame += frame;

@@ -56,6 +56,13 @@ namespace UnityEngine
     {
     }
 
+    // An upright box (the project puts one on a UI panel, so clicks on it can be told apart).
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+        public Vector2 offset = Vector2.zero;
+    }
+
     public struct RaycastHit2D
     {
         public Collider2D collider;
@@ -69,7 +76,17 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        // No 2D colliders exist in this project's objects, so a 2D ray meets nothing.
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return new RaycastHit2D(); }
+        // The project casts with a zero direction: the collider that holds the point, if any.
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
+        {
+            foreach (BoxCollider2D c in Object.FindObjectsOfType<BoxCollider2D>())
+            {
+                if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) continue;
+                Vector3 s = c.transform.lossyScale, p = c.transform.position;
+                if (Mathf.Abs(origin.x - p.x - c.offset.x * s.x) <= c.size.x * Mathf.Abs(s.x) / 2 && Mathf.Abs(origin.y - p.y - c.offset.y * s.y) <= c.size.y * Mathf.Abs(s.y) / 2)
+                    return new RaycastHit2D { collider = c, point = origin };
+            }
+            return new RaycastHit2D();
+        }
     }
 }

@@ -145,6 +145,7 @@ public class ItemOrderController : MonoBehaviour
                 ProductData data = GlobalClass.Products[id];
                 Sprite MaxSprite = ImageTool.LoadSpritSelfZoomByPath(data.MinPath, 200, 200);
                 SceneImage.sprite = MaxSprite;
+                Product_Id = id;
 
 
                 GameObject go = Instantiate(Resources.Load("Order/OrderProductBase")) as GameObject;

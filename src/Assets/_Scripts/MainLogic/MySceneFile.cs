@@ -31,6 +31,9 @@ public class PressData {
 			if (typeName == expected.FullName) {
 				return expected;
 			}
+			if (expected.Assembly.GetType (typeName) != null) {
+				return expected.Assembly.GetType (typeName);
+			}
 			throw new SerializationException ("Unexpected type: " + typeName);
 		}
 	}

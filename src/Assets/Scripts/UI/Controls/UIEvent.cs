@@ -22,6 +22,11 @@ public class UIEvent : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public event UnityUIHandle<Toggle> OnToggleValueChange;
 
+    /// <summary>
+    /// 点击时发送的物体(如按钮所在的列表条目), 未设置时为本物体
+    /// </summary>
+    public GameObject Sender;
+
     Button SelfButton;
 
     void Awake()
@@ -50,7 +55,7 @@ public class UIEvent : MonoBehaviour, IPointerClickHandler
     {
         if (OnClick != null)
         {
-            OnClick(gameObject);
+            OnClick(Sender != null ? Sender : gameObject);
         }
     }
 

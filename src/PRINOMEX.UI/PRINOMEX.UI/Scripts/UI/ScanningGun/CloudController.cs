@@ -251,7 +251,7 @@ public class CloudController : MonoBehaviour {
             {
                 if (CallBack != null)
                 {
-                    CallBack("diy", PId);
+                    CallBack("diyButton", PId);
                 }
             });
             item.transform.Find("Delete").GetComponent<Button>().onClick.AddListener(delegate ()

@@ -1,0 +1,291 @@
+extern alias server;
+using System.Xml;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using GlobalClass = WELLELOR.GlobalClass;
+using ServerApp = server::ServerApp;
+
+/// <summary>J13 find products by scanner, camera QR, voice and image; J14 the local product library and the folder import, through the app's own screens.</summary>
+[Collection("App")]
+public class SearchAndLibraryTests : IDisposable
+{
+    readonly AppFixture app;
+    readonly string files = Path.Combine(AppFixture.DataFolder, "j13-input");
+    const string Cloud = "CloudCanvas(Clone)/";
+    const string Lib = "FunctionMenu/Content/EditProduct/";
+    const string Create = Lib + "EditProductPanel/CreatProductPanel/";
+
+    public SearchAndLibraryTests(AppFixture fixture)
+    {
+        app = fixture;
+        app.Reset();
+        Environment.SetEnvironmentVariable("FRONTEND_SERVER", AppFixture.ServerUrl);
+        Directory.CreateDirectory(files);
+    }
+
+    public void Dispose()
+    {
+        Microphone.InputFile = null;
+        WebCamTexture.InputFile = null;
+    }
+
+    void SignInToMain(string user, string tel)
+    {
+        AppFixture.Register(user, "pass123", tel);
+        Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
+        app.LoadScene("Login");
+        app.Type("LoginWindows/UserNameInputField", user);
+        app.Type("LoginWindows/PassWordInputField", "pass123");
+        app.Click("LoginWindows/Login");
+        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
+        if (app.ActiveScene != "Main") app.AnswerMessage();
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (app.ActiveScene != "Main" && clock.Elapsed.TotalSeconds < 30)
+        {
+            Engine.Step();
+            Thread.Sleep(5);
+        }
+        app.Until(() => GlobalClass.Products != null, 10f, "the product data");
+    }
+
+    /// <summary>Picks a file in the file chooser that stands in for the phone's album and camera.</summary>
+    void PickFile(string path)
+    {
+        app.Until(() => app.Find("FileDialogCanvas") != null, 5f, "the file chooser");
+        app.Type("FileDialogCanvas/Box/PathInputField", path);
+        app.Click("FileDialogCanvas/Box/Ok");
+        app.Run(0.5f);
+    }
+
+    string History => File.ReadAllText(CloudController.XMLPath);
+
+    [Fact]
+    public void J13_ScannerGunAndCameraQR_FindProducts_AndKeepTheScanHistory()
+    {
+        SignInToMain("j13scan", "13800000131");
+        app.Click("MainController/MainPanel/Content/Product");
+        app.Until(() => app.Find("Product/Top/Cloud") != null, 10f, "the catalogue");
+        app.Click("Product/Top/Cloud");
+
+        app.Click(Cloud + "ButtonList/Gun");
+        app.Run(0.5f);
+        app.Type("SGViewerCanvas/Windows/GunInput", AppFixture.ServerUrl + "/front/?a=product&id=101");
+        app.Until(() => app.Find(Cloud + "SVG/Viewport/List/0*101") != null, 5f, "the scanned product");
+        Assert.StartsWith("米白抛光砖\n", app.Text(Cloud + "SVG/Viewport/List/0*101/Text"));
+        Assert.Contains("cid=\"101\"", History);
+        app.Until(() => app.Find("PCCanvas(Clone)") != null, 5f, "the product page");
+        Assert.Equal("米白抛光砖", app.Text("PCCanvas(Clone)/Content/ProductText/ProducnName"));
+
+        string qr = Path.Combine(files, "qr102.png");
+        File.WriteAllBytes(qr, QRTool.CreatQRTextureForString(AppFixture.ServerUrl + "/front/?a=product&id=102").EncodeToPNG());
+        WebCamTexture.InputFile = qr;
+        app.Click(Cloud + "ButtonList/Camera");
+        app.Until(() => app.Find(Cloud + "SVG/Viewport/List/1*102") != null, 5f, "the product read by the camera");
+        app.Until(() => app.Find("QRViewerCanvas") == null, 2f, "the scanner to close");
+
+        app.Click(Cloud + "SVG/Viewport/List/0*101/Delete");
+        app.Run(0.2f);
+        Assert.Null(app.Find(Cloud + "SVG/Viewport/List/0*101"));
+        Assert.DoesNotContain("cid=\"101\"", History);
+        Assert.Contains("cid=\"102\"", History);
+    }
+
+    [Fact]
+    public void QR_FromAPictureWithoutCode_AndScansOfOtherAddresses_AddNothing()
+    {
+        SignInToMain("j13noqr", "13800000132");
+        CloudController.Show((action, id) => { });
+        app.Run(0.2f);
+        app.Click(Cloud + "ButtonList/Gun");
+        app.Run(0.5f);
+        app.Type("SGViewerCanvas/Windows/GunInput", AppFixture.ServerUrl + "/front/?a=product&id=999");
+        app.Click(Cloud + "ButtonList/Camera");
+        string blank = Path.Combine(files, "blank.png");
+        File.WriteAllBytes(blank, new Texture2D(64, 64).EncodeToPNG());
+        app.Click("QRViewerCanvas/Windows/Album");
+        PickFile(blank);
+        Assert.Equal("没有识别到二维码", app.AnswerMessage());
+        Assert.Equal(0, app.Get(Cloud + "SVG/Viewport/List").transform.childCount);
+    }
+
+    [Fact]
+    public void J13_Voice_FillsTheSceneSearch_WithTheSpeechServicesText()
+    {
+        SignInToMain("j13voice", "13800000133");
+        // half a second of a 440 Hz tone, 16 kHz mono 16-bit
+        var samples = new short[8000];
+        for (int i = 0; i < samples.Length; i++) samples[i] = (short)(8000 * Math.Sin(2 * Math.PI * 440 * i / 16000.0));
+        string wav = Path.Combine(files, "speech.wav");
+        using (var w = new BinaryWriter(File.Create(wav)))
+        {
+            w.Write("RIFF"u8); w.Write(36 + samples.Length * 2); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
+            w.Write(16000); w.Write(32000); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(samples.Length * 2);
+            foreach (short s in samples) w.Write(s);
+        }
+        var clip = AudioClip.Create("speech", samples.Length, 1, 16000, false);
+        clip.SetData(samples.Select(s => s / 32768f).ToArray(), 0);
+        ServerApp.AddPhrase(ASRController.GetClipData(clip), "现代客厅");
+        Microphone.InputFile = wav;
+
+        app.Click("MainController/MainPanel/Content/PeiZhuan");
+        app.Until(() => app.Find("PeiZhuan/Top/ASR") != null, 10f, "the scene catalogue");
+        app.Click("PeiZhuan/Top/ASR");
+        app.Click("ASRCanvas(Clone)/Box/ListenBtn");
+        app.Run(1f);
+        Assert.Equal("录音中...", app.Text("ASRCanvas(Clone)/Box/ListenBtn/Text"));
+        app.Get("ASRCanvas(Clone)").GetComponent<ASRController>().EndRecording();
+        app.Until(() => app.Input("PeiZhuan/Top/Search") != "", 10f, "the recognised text");
+        Assert.Equal("现代客厅", app.Input("PeiZhuan/Top/Search"));
+
+        Microphone.InputFile = null;
+        app.Click("ASRCanvas(Clone)/Box/ListenBtn");
+        app.Run(0.5f);
+        app.Get("ASRCanvas(Clone)").GetComponent<ASRController>().EndRecording();
+        app.Until(() => app.Find("NoticeBoxCanvas/ContentBox/Message") != null, 10f, "the notice");
+        Assert.Equal("很抱歉，我听不到你在说什么", app.Text("NoticeBoxCanvas/ContentBox/Message"));
+    }
+
+    [Fact]
+    public void J13_Image_FindsTheProductsThatLookLikeThePicture()
+    {
+        SignInToMain("j13image", "13800000134");
+        string picture = Path.Combine(files, "wall.png");
+        File.WriteAllBytes(picture, new HttpClient().GetByteArrayAsync(AppFixture.ServerUrl + "/files/312/product/images/p201.png").Result);
+        string result = null;
+        ImageSearchController.Show(r => result = r);
+        app.Run(0.5f);
+
+        app.Click("ImageSearchCanvas(Clone)/Box/Album");
+        PickFile(Path.Combine(files, "missing.png"));
+        Assert.Equal("图片文件不存在", app.AnswerMessage());
+
+        app.Click("ImageSearchCanvas(Clone)/Box/Album");
+        PickFile(picture);
+        app.Until(() => app.Find("TransFormCanvas(Clone)") != null, 5f, "the crop window");
+        app.Click("TransFormCanvas(Clone)/Box/Save");
+        app.Until(() => result != null, 10f, "the search result");
+        Assert.StartsWith("1*201-", result);
+        Assert.Null(app.Find("ImageSearchCanvas(Clone)"));
+    }
+
+    void OpenLibrary()
+    {
+        app.Click("MainController/MainPanel/Content/EditProduct");
+        app.Until(() => app.Find(Lib + "Menu/SR/Viewport/MenuList/10") != null, 10f, "the product library");
+    }
+
+    [Fact]
+    public void J14_Library_AddsEditsAndDeletesSeriesAndProducts()
+    {
+        SignInToMain("j14lib", "13800000141");
+        string xml = GlobalClass.GetXml_Path(), pictures = GlobalClass.GetProduct_Path();
+        OpenLibrary();
+        app.Type(Lib + "EditMenuPanel/MenuNameInputField", "仿古砖");
+        app.Get(Lib + "EditMenuPanel/MenuTypeDropdown").GetComponent<Dropdown>().value = 1;
+        app.Click(Lib + "EditMenuPanel/Add");
+        Assert.Contains("title=\"仿古砖\" parentid=\"6\" prodiy=\"0\" protype=\"beijingqiang\"", File.ReadAllText(xml + "/products_menu.xml"));
+
+        app.Click(Lib + "Menu/SR/Viewport/MenuList/21");
+        Assert.Equal("背景墙", app.Text(Lib + "EditProductPanel/TypeText"));
+        app.Click(Lib + "EditProductPanel/ProductPanel/AddProduct");
+        string picture = Path.Combine(files, "tile.png");
+        File.WriteAllBytes(picture, new Texture2D(200, 100).EncodeToPNG());
+        app.Click(Create + "OpenImage");
+        PickFile(picture);
+        Assert.Equal("尺寸：200x100", app.Text(Create + "SizeText"));
+        app.Type(Create + "ProductName", "FG-6001");
+        app.Type(Create + "Width", "600");
+        app.Type(Create + "Height", "300");
+        app.Click(Create + "Save");
+        const string Item = Lib + "EditProductPanel/ProductPanel/ProductGridView/SR/Viewport/ProductList/305/MainPanel/";
+        Assert.Equal("600X300mm", app.Text(Item + "Size"));
+        var row = Row(xml, "305");
+        Assert.Equal("FG-6001", row.GetAttribute("title"));
+        Assert.Equal("仿古砖", row.GetAttribute("ptitle"));
+        Assert.True(File.Exists(pictures + "/" + row.GetAttribute("puthumb")) && File.Exists(pictures + "/" + row.GetAttribute("src")));
+
+        app.Click(Item + "Edit/Edit");
+        Assert.Equal("FG-6001", app.Input(Create + "ProductName"));
+        app.Type(Create + "ProductName", "FG-6002");
+        app.Click(Create + "Save");
+        Assert.Equal("FG-6002", app.Text(Item + "Name"));
+        Assert.Equal("FG-6002", Row(xml, "305").GetAttribute("title"));
+        Assert.False(File.Exists(pictures + "/" + row.GetAttribute("puthumb")));
+
+        app.Click(Item + "Edit/Delete");
+        Assert.Equal("您确定要删除这个产品吗？", app.AnswerMessage());
+        Assert.Null(Row(xml, "305"));
+        app.Click(Lib + "Menu/EditMenuToggle");
+        const string Series = Lib + "EditMenuPanel/MenuGridView/SR/Viewport/List/21/";
+        app.Click(Series + "Information/ButtonList/Edit");
+        app.Type(Series + "Edit/NameInputField", "仿古砖2");
+        app.Click(Series + "Edit/ButtonList/Save");
+        Assert.Equal("仿古砖2", app.Text(Series + "Information/Name"));
+        Assert.Equal("仿古砖2", app.Text(Lib + "Menu/SR/Viewport/MenuList/21/Text"));
+        app.Click(Series + "Information/ButtonList/Delete");
+        Assert.Equal("删除之后会清除该系列下边所有产品\n确定要删除吗?", app.AnswerMessage());
+        Assert.DoesNotContain("仿古砖", File.ReadAllText(xml + "/products_menu.xml"));
+        Assert.Null(app.Find(Lib + "Menu/SR/Viewport/MenuList/21"));
+    }
+
+    static XmlElement Row(string xml, string cid)
+    {
+        var doc = new XmlDocument();
+        doc.Load(xml + "/products_content.xml");
+        return doc.SelectSingleNode("note/xml[@cid='" + cid + "']") as XmlElement;
+    }
+
+    [Fact]
+    public void Library_EmptyAndRepeatedNames_ShowTheCodesMessages()
+    {
+        SignInToMain("j14names", "13800000142");
+        OpenLibrary();
+        app.Click(Lib + "EditMenuPanel/Add");
+        Assert.Equal("请输入分类名称", app.AnswerMessage());
+        app.Type(Lib + "EditMenuPanel/MenuNameInputField", "地砖");
+        app.Click(Lib + "EditMenuPanel/Add");
+        Assert.Equal("分类名称已经存在", app.AnswerMessage());
+
+        app.Click(Lib + "Menu/SR/Viewport/MenuList/1");
+        app.Click(Lib + "EditProductPanel/ProductPanel/AddProduct");
+        app.Click(Create + "Save");
+        Assert.Equal("请输入产品编号", app.AnswerMessage());
+        app.Type(Create + "ProductName", "米白抛光砖");
+        app.Click(Create + "Save");
+        Assert.Equal("请输入产品宽度", app.AnswerMessage());
+        app.Type(Create + "Width", "800");
+        app.Click(Create + "Save");
+        Assert.Equal("请输入产品高度", app.AnswerMessage());
+        app.Type(Create + "Height", "800");
+        app.Click(Create + "Save");
+        Assert.Equal("产品编号已经存在", app.AnswerMessage());
+    }
+
+    [Fact]
+    public void J14_ImportFolder_AddsItsPicturesAsProducts()
+    {
+        SignInToMain("j14import", "13800000143");
+        string folder = Path.Combine(files, "import");
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, "a.png"), new Texture2D(80, 40).EncodeToPNG());
+        File.WriteAllBytes(Path.Combine(folder, "b.jpg"), new Texture2D(30, 30).EncodeToJPG(90));
+        File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a picture");
+        ImportProduct.Show(id => { });
+        app.Run(0.2f);
+
+        app.Click("ImportCanvas(Clone)/Box/Dir");
+        PickFile(Path.Combine(files, "no-such-folder"));
+        Assert.Equal("文件夹不存在", app.AnswerMessage());
+
+        app.Click("ImportCanvas(Clone)/Box/Dir");
+        PickFile(folder);
+        app.Until(() => app.Find("NoticeBoxCanvas") != null, 10f, "the import");
+        Assert.Equal("保存成功，请手动刷新产品[文件夹导入]栏目", app.Text("NoticeBoxCanvas/ContentBox/Message"));
+        var titles = new[] { GlobalClass.Products["Dir0"].ZHName, GlobalClass.Products["Dir1"].ZHName };
+        Assert.Contains(titles, t => t.EndsWith("(80x40)"));
+        Assert.Contains(titles, t => t.EndsWith("(30x30)"));
+        Assert.Contains("cid=\"Dir1\"", File.ReadAllText(GlobalClass.GetUser_DirImportPath() + "/products_content.xml"));
+        Assert.Null(app.Find("ImportCanvas(Clone)"));
+    }
+}
