@@ -15,7 +15,7 @@ using UnityEngine.UI;
 
 // dotnet run --project stubs/Player -- [--server URL] [--data DIR] [SCENE]
 // Commands, one a line: type PATH TEXT | click PATH | select PATH N | call PATH Component.Method [ARG] |
-// wait SECONDS | dump [PATH] | scene NAME | key KEYCODE | quit. PATH: an object path from a root
+// wait SECONDS | dump [PATH] | scene NAME | key KEYCODE | mic WAVFILE | camera IMAGEFILE | card ID | quit. PATH: an object path from a root
 // (Canvas/Login/OK) or an active object's name. Each command answers `ok` or `error: ...`.
 static class Program
 {
@@ -123,6 +123,9 @@ static class Program
                     Engine.SetKey(k, true); Engine.Step(); Engine.SetKey(k, false);
                     break;
                 }
+            case "mic": Microphone.InputFile = rest; break;
+            case "camera": WebCamTexture.InputFile = rest; break;
+            case "card": NFC_USB.NFCController.CardId = rest; break;
             case "quit": Application.Quit(); break;
             default: throw new Exception("unknown command " + verb);
         }

@@ -95,6 +95,7 @@ public class SceneTests
     [Fact]
     public void J18_DownloadScenes_OpenOne_WalkByHotspot_CountsTheOpening()
     {
+        foreach (string f in Directory.GetFiles(GlobalClass.GetScene_Path(), "*.unity3d*")) File.Delete(f);   // rooms other tests fetched
         OpenCatalogue("j18user", "13800001801");
         app.Click(P + "/ScenePage/List/2/DownLoadBtn");
         app.Click(P + "/ScenePage/Next");
@@ -114,6 +115,7 @@ public class SceneTests
         app.Until(() => app.ActiveScene == "keting01" && ModeStaticClass.ModeClass != null, 10f, "keting01 open");
         Assert.Equal("keting01", GlobalClass.OpenSceneName);
         Assert.NotNull(PublicModeClass.UserMode);
+        Assert.True(ModeStaticClass.ModeClass.FocusToPanoramic.ContainsKey("Focus01"));   // the scene start ran through
         Assert.All(SceneManager.GetSceneByName("PeiZhuan").GetRootGameObjects(), g => Assert.False(g.activeSelf));   // the catalogue is hidden, not gone
         Paced(() => UseCount("1") != before, "the opening counted");
         Assert.Equal(int.Parse(before) + 1, int.Parse(UseCount("1")));

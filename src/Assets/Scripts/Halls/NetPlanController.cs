@@ -195,7 +195,7 @@ public class NetPlanController : MonoBehaviour
         //删除方案操作
         WWWForm RequestForm = new WWWForm();
         RequestForm.AddField("a", "userDelPlan");
-        RequestForm.AddField("id", Btn.name);
+        RequestForm.AddField("id", Btn.transform.parent.name);
         WWW NetWorkObject = new WWW(GlobalClass.NetworkApi, RequestForm);
         UguiWaitingBox.Show("删除中...", NetWorkObject, (WWWResult) =>
         {
@@ -211,8 +211,8 @@ public class NetPlanController : MonoBehaviour
                         break;
                     case "1":
                         UguiNoticeBox.Show("删除成功", 1);
-                        Datas.Remove(Btn.name);
-                        Destroy(Btn.gameObject);
+                        Datas.Remove(Btn.transform.parent.name);
+                        Destroy(Btn.transform.parent.gameObject);
                         break;
                     default:
                         break;
