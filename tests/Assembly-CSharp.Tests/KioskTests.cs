@@ -19,12 +19,19 @@ public class KioskTests
         app.Reset();
     }
 
+    /// <summary>The kiosk started from its first scene, as far as its home.</summary>
+    void Kiosk()
+    {
+        app.LoadScene("Start");
+        app.Until(() => app.ActiveScene == "WELLELORMain", 20f, "the kiosk home");
+    }
+
     static string Files => GlobalClass.GetApp_FilePath();
 
     /// <summary>The kiosk home, with the server's files synced (the first visit downloads them; the next one plays them).</summary>
     void Home()
     {
-        app.LoadScene("WELLELORMain");
+        Kiosk();
         app.Until(() => File.Exists(Files + "/xml/FileList.xml") && !FileDownload.Init.IsDownStart, 30f, "the file sync");
     }
 
@@ -60,7 +67,7 @@ public class KioskTests
     public void J34_PushedMessage_ShowsOnHome_AndReadsInSettings()
     {
         long id = ServerApp.AddMessage(GlobalClass.Brand, "周末促销", "全场瓷砖八折", "72/images/msg1.png", "http://vip.kiosk-portal.example/sale");
-        app.LoadScene("WELLELORMain");
+        Kiosk();
         app.Until(() => app.Find("MessageList/" + id) != null, 10f, "the pushed message");
         Assert.Equal("周末促销", app.Text("MessageList/" + id + "/TitleText"));
         Assert.True(KioskDb.ExistsMessage(id.ToString()));
@@ -115,7 +122,7 @@ public class KioskTests
         File.Delete(Files + "/adv/adv2.png");
         File.WriteAllText(Files + "/adv/old.png", "gone from the server");
 
-        app.LoadScene("WELLELORMain");
+        Kiosk();
         app.Until(() => File.Exists(Files + "/adv/adv2.png") && !FileDownload.Init.IsDownStart, 20f, "the missing file");
         Assert.False(File.Exists(Files + "/adv/old.png"));
     }
@@ -124,7 +131,7 @@ public class KioskTests
     public void Heartbeat_ReportsTheKioskEvery30Seconds()
     {
         long before = ServerApp.Heartbeats(GlobalClass.Brand, GlobalClass.DevId);
-        app.LoadScene("WELLELORMain");
+        Kiosk();
         app.Run(31f);
         app.Until(() => ServerApp.Heartbeats(GlobalClass.Brand, GlobalClass.DevId) == before + 1, 10f, "a heartbeat");
     }
@@ -134,7 +141,7 @@ public class KioskTests
     {
         KioskDb.CreateAllSceneDataBase();
         KioskDb.InsertMessage("0", "旧消息", "1", "", "1767607200");
-        app.LoadScene("WELLELORMain");
+        Kiosk();
         app.Until(() => app.Find("MessageList/0") != null, 10f, "the stored message");
         app.Click("MessageList/0");
         Assert.Equal("消息不存在", app.AnswerMessage());

@@ -206,6 +206,8 @@ public class PavingTests
         app.Click(UI + "Top/MoveButton");
         Press(FloorPoint);                                               // select the first area
         Assert.Equal("1200", app.Get(UI + "UIPanel/WidthInput").GetComponent<InputField>().text);
+        app.Type(UI + "UIPanel/WidthInput", "99999");                  // past the 15 m limit: held at it
+        Assert.Equal("15000", app.Get(UI + "UIPanel/WidthInput").GetComponent<InputField>().text);
         app.Type(UI + "UIPanel/WidthInput", "2000");
         Assert.Equal(2f, app.Get("keting01/Area03*0").GetComponent<AreaBase>().Width);
         app.Click(UI + "UIPanel/FristLayer");

@@ -72,11 +72,16 @@ public class PlanTests
         data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
         Engine.Step();
         var dragged = ExecuteEvents.GetEventHandler<IBeginDragHandler>(go);
-        ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
-        data.position = FloorPoint;
-        Engine.SetMousePosition(FloorPoint);
-        ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
-        Engine.Step();
+        for (int i = 1; i <= 10; i++)
+        {
+            Vector2 p = from + (FloorPoint - from) * (i / 10f);
+            data.delta = p - data.position;
+            data.position = p;
+            Engine.SetMousePosition(p);
+            if (i == 1) ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+            Engine.Step();
+        }
         Engine.SetMouseButton(0, false);
         ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
         ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
@@ -93,11 +98,13 @@ public class PlanTests
         app.Until(() => app.Find("MenuController/Top/MenuButton") != null, 5f, "the catalogue");
         app.Click("MenuController/Top/MenuButton");
         app.Click("MenuController/Menu/List/Manage/Manage");
-        app.Until(() => app.Find(Plans) != null, 5f, "the plan list");
+        app.Until(() => app.Find(Plans.TrimEnd('/')) != null, 5f, "the plan list");
         app.Run(0.5f);
     }
 
-    GameObject FirstPlan => app.Get(Plans).transform.GetChild(0).gameObject;
+    static void DumpTree(Transform t, string ind) { Console.WriteLine(ind + t.name + (t.gameObject.activeSelf ? "" : " (off)")); foreach (Transform c in t) DumpTree(c, ind + "  "); }
+
+    GameObject FirstPlan => app.Get(Plans.TrimEnd('/')).transform.GetChild(0).gameObject;
 
     [Fact]
     public void J24_LocalPlan_Save_List_PavingList_Restore_Delete()
@@ -108,7 +115,8 @@ public class PlanTests
 
         PaveFloor();
         app.Click(Buttons + "SavePlanBtn");
-        Paced(() => UserDataHelper.GetPlan().Rows.Count == 1 && app.Find("WaitingBoxCanvas") == null, "the plan saved");
+        Paced(() => app.Find("Canvas(Clone)/OrderUI/OrderWindows/Close") != null, "the plan saved and its order window");
+        app.Click("Canvas(Clone)/OrderUI/OrderWindows/Close");
         DataRow row = UserDataHelper.GetPlan().Rows[0];
         Assert.Equal("keting01", row["scene_number"]);
         string dir = GlobalClass.GetUserPlan_Path() + "/" + row["plan_name"];
@@ -126,6 +134,7 @@ public class PlanTests
 
         app.Click(Plans + item.name + "/Paving");                     // the plan's paving list
         const string Pav = "MenuController/UIWindow/Manage/ContentPanel/Plan/PackagePanel/";
+        app.Run(1f); DumpTree(app.Get("MenuController/UIWindow/Manage/ContentPanel").transform, ""); Console.WriteLine("MSG " + app.Message + " " + (GlobalClass.Products == null ? "null" : GlobalClass.Products.Count.ToString()));
         app.Until(() => app.Find(Pav + "ScrollView/Viewport/PavingList/cg01/ProductList/102") != null, 5f, "the paving list");
         Assert.Equal("常规铺贴\nCG01", app.Text(Pav + "ScrollView/Viewport/PavingList/cg01/PavingText"));
         Assert.Equal("1", app.Text(Pav + "ScrollView/Viewport/PavingList/cg01/ProductList/102/Num/Text"));

@@ -18,7 +18,8 @@
 //   Object fields: `@Path/To/Object` links an object of this layout by path (from a root object; a path
 //   relative to the first root works too; else an active scene object); the member type picks the
 //   GameObject, its Transform or its component. `@A,@B` fills arrays/lists. A bare name on an Object field
-//   loads from Resources (a prefab, Sprite, Texture2D, TextAsset).
+//   loads from Resources (a prefab, Sprite, Texture2D, TextAsset). A Material field takes NAME or NAME:SHADER (a new
+//   material of that name; no shader given = a bundle's stripped shader, named "").
 // - Fields of app components left unset whose type is GameObject/Transform/a component are linked to the
 //   object of the SAME NAME below their object (depth-first; exact name, then ignoring case).
 // - Events: `onClick=Component.Method(arg)` or `onClick=@Path/To/Obj:Component.Method(arg)` adds a persistent
@@ -74,10 +75,17 @@ namespace UnityEngine
             return roots[0];
         }
 
-        static List<GameObject> Build(string file, bool asset, SceneData scene)
+        /// <summary>A prefab from layout text (an asset bundle's placeholder model): the root object named `name`, or null.</summary>
+        internal static GameObject LoadPrefab(string[] text, string source, string name)
+        {
+            var roots = Build(source, true, null, text);
+            return roots.Find(r => r.name == name);
+        }
+
+        static List<GameObject> Build(string file, bool asset, SceneData scene, string[] text = null)
         {
             var ctx = new Context { file = Path.GetFileName(file) };
-            var lines = Parse(File.ReadAllLines(file), ctx);
+            var lines = Parse(text ?? File.ReadAllLines(file), ctx);
             foreach (var l in lines)
                 if (l.comps.Exists(DemandsRect))
                 {
@@ -314,6 +322,11 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t))
             {
                 if (raw == "null" || raw.Length == 0) return null;
+                if (t == typeof(Material))   // a model's material: NAME or NAME:SHADER (a bundle's stripped shader has an empty name)
+                {
+                    int c = raw.IndexOf(':');
+                    return new Material(Shader.Find(c < 0 ? "" : raw.Substring(c + 1))) { name = c < 0 ? raw : raw.Substring(0, c) };
+                }
                 var o = Resources.Load(raw, t);
                 if (o == null) Debug.LogWarning("Layout: no resource '" + raw + "' of type " + t.Name);
                 return o;

@@ -58,7 +58,7 @@ public class ManageOrderBase : MonoBehaviour
         GetUIControls();
         OrderNumber = _orderNumber;
         OrderTime = _orderTime;
-        OrderWay = _orderWay == "0" ? "物流" : "自提";
+        OrderWay = _orderWay == "0" ? "自提" : "物流";
         OrderTotal = _orderTotal;
         OrderPay = _orderPay;
         OrderState = _orderState;

@@ -56,6 +56,7 @@ public class OrderPage : PageListBase
                 {
                     OrderData tempOD = (OrderData)Items[ItemsIndex];
                     Sprite tempImage = GameObjectItems[j + 1].GetComponent<ManageOrderBase>().MinImage;
+                    GameObjectItems[j].name = tempOD.OrderId;
                     GameObjectItems[j].GetComponent<ManageOrderBase>().SetOrderInformation(tempOD.OrderNumber,tempOD.OrderTime,tempOD.OrderWay,tempOD.OrderTotal,tempOD.OrderPay,tempOD.OrderState,tempOD.CustomerName,tempOD.CustomerPhone,tempOD.CustomerAddress, tempImage, tempOD.OrderBigImage);
                     GameObjectItems[j].SetActive(true);
                 }
