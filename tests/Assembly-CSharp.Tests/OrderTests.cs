@@ -68,7 +68,7 @@ public class OrderTests
         app.Until(() => app.Find(Plans.TrimEnd('/')).transform.GetChild(0).name.Contains("*"), 5f, "the plan list");
         string row = app.Get(Plans.TrimEnd('/')).transform.GetChild(0).name;
         app.Click(Plans + row + "/Sumbit");
-        app.Until(() => app.Find(Form + "Sumbit") != null && app.Find("WaitingBoxCanvas") == null, 10f, "the order window");
+        app.Until(() => app.Find(Form + "Sumbit") != null && app.Find("WaitingBoxCanvas") == null, 10f, "the order window" + app.Message + (ManageOrderController.Init == null) + (object.ReferenceEquals(ManageOrderController.Init, null)) + (ManagePaving.UserPaving == null) + (app.Get(M + "ContentPanel/Plan").GetComponent<ManageOrderController>() == ManageOrderController.Init) + (app.Get(M + "ContentPanel/Plan").GetComponent<ManagePaving>() == ManagePaving.UserPaving));
     }
 
     /// <summary>A swipe across the object, as the event system sends it (begin and end of a drag).</summary>

@@ -134,7 +134,6 @@ public class PlanTests
 
         app.Click(Plans + item.name + "/Paving");                     // the plan's paving list
         const string Pav = "MenuController/UIWindow/Manage/ContentPanel/Plan/PackagePanel/";
-        app.Run(1f); DumpTree(app.Get("MenuController/UIWindow/Manage/ContentPanel").transform, ""); Console.WriteLine("MSG " + app.Message + " " + (GlobalClass.Products == null ? "null" : GlobalClass.Products.Count.ToString()));
         app.Until(() => app.Find(Pav + "ScrollView/Viewport/PavingList/cg01/ProductList/102") != null, 5f, "the paving list");
         Assert.Equal("常规铺贴\nCG01", app.Text(Pav + "ScrollView/Viewport/PavingList/cg01/PavingText"));
         Assert.Equal("1", app.Text(Pav + "ScrollView/Viewport/PavingList/cg01/ProductList/102/Num/Text"));

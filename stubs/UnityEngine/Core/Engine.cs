@@ -97,18 +97,20 @@ namespace UnityEngine
             {
                 if (Time.unscaledTime >= end) return false;
                 Step();
-                PaceIO();
+                if (!PaceIO()) Thread.Sleep(1);
             }
             return true;
         }
 
-        // Lets real time pass while a coroutine waits on I/O, so HTTP and file reads can complete.
-        static void PaceIO()
+        // Lets real time pass while a coroutine waits on I/O, so HTTP and file reads can complete
+        // (RunUntil also gives each frame a millisecond, so the app's own threads get on too).
+        static bool PaceIO()
         {
             bool io;
             lock (AsyncOperation.pending) io = AsyncOperation.pending.Count > 0;
             foreach (var c in coroutines) io |= !c.done && c.WaitsOnIO;
             if (io) Thread.Sleep(10);
+            return io;
         }
 
         public static void SetMousePosition(Vector3 position) { Input.mousePos = position; }

@@ -106,7 +106,10 @@ public class UserInformationController : MonoBehaviour {
                             UserDataHelper.Sex = sex;
                             ModifyInformationClose();
                             SetUserInfromation();
-                            MenuController.Init.SetSexIcon(UserDataHelper.Sex);
+                            if (MenuController.Init != null)
+                            {
+                                MenuController.Init.SetSexIcon(UserDataHelper.Sex);
+                            }
                             break;
                         case "-1":
                             UguiMessageBox.Show("提示", result[1]);
