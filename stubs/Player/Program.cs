@@ -15,7 +15,7 @@ using UnityEngine.UI;
 
 // dotnet run --project stubs/Player -- [--server URL] [--data DIR] [SCENE]
 // Commands, one a line: type PATH TEXT | click PATH | select PATH N | call PATH Component.Method [ARG] |
-// wait SECONDS | dump [PATH] | scene NAME | key KEYCODE | mic WAVFILE | camera IMAGEFILE | card ID | quit. PATH: an object path from a root
+// press X Y | drag PATH X Y | drag X Y X2 Y2 | wait SECONDS | dump [PATH] | scene NAME | key KEYCODE | mic WAVFILE | camera IMAGEFILE | card ID | quit. PATH: an object path from a root
 // (Canvas/Login/OK) or an active object's name. Each command answers `ok` or `error: ...`.
 static class Program
 {
@@ -111,6 +111,8 @@ static class Program
                     break;
                 }
             case "call": Call(Find(NextPath(ref rest)), rest); break;
+            case "press": { var a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries); Press(new Vector2(Num(a[0]), Num(a[1]))); break; }
+            case "drag": Drag(rest); break;
             case "wait": Engine.RunFor(float.Parse(rest, CultureInfo.InvariantCulture)); break;
             case "dump":
                 if (rest.Length > 0) Dump(Find(NextPath(ref rest)).transform, 0);
@@ -166,6 +168,57 @@ static class Program
         Engine.SetMouseButton(0, false);
         ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
         if (go.activeInHierarchy) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+    }
+
+    static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    // A press and release at a screen point: a finger on the 3D view, where no UI object takes it.
+    static void Press(Vector2 point)
+    {
+        Engine.SetMousePosition(point);
+        Engine.SetMouseButton(0, true);
+        Engine.Step();
+        Engine.SetMouseButton(0, false);
+    }
+
+    // drag PATH X Y | drag X Y X2 Y2: press, move to (X2, Y2) over ten frames, release. An object at the start
+    // gets pointer down/up and the drag events (begin, drag, end) as the event system sends them.
+    static void Drag(string rest)
+    {
+        GameObject go = null;
+        var a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        Vector2 from;
+        if (a.Length != 4 || !float.TryParse(a[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x0))
+        {
+            go = Find(NextPath(ref rest));
+            from = go.transform.position;
+            a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        }
+        else { from = new Vector2(x0, Num(a[1])); a = new[] { a[2], a[3] }; }
+        var to = new Vector2(Num(a[0]), Num(a[1]));
+        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from, pointerEnter = go, rawPointerPress = go };
+        Engine.SetMousePosition(from);
+        Engine.SetMouseButton(0, true);
+        if (go != null) data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+        Engine.Step();
+        var dragged = go == null ? null : ExecuteEvents.GetEventHandler<IBeginDragHandler>(go);
+        data.pointerDrag = dragged;
+        for (int i = 1; i <= 10; i++)
+        {
+            var p = from + (to - from) * (i / 10f);
+            data.delta = p - data.position;
+            data.position = p;
+            Engine.SetMousePosition(p);
+            if (dragged != null)
+            {
+                if (i == 1) ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+            }
+            Engine.Step();
+        }
+        Engine.SetMouseButton(0, false);
+        if (go != null) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+        if (dragged != null) ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
     }
 
     static void Call(GameObject go, string rest)

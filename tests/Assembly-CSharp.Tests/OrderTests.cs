@@ -20,6 +20,8 @@ public class OrderTests
     {
         app = fixture;
         app.Reset();
+        SettingController.Type = "0";                                          // quote settings as a fresh start has them
+        SettingController.Multiple = "1";
     }
 
     /// <summary>A paid account (the test's own) signs in and opens the management centre from Main (after what it found there).</summary>
@@ -68,7 +70,7 @@ public class OrderTests
         app.Until(() => app.Find(Plans.TrimEnd('/')).transform.GetChild(0).name.Contains("*"), 5f, "the plan list");
         string row = app.Get(Plans.TrimEnd('/')).transform.GetChild(0).name;
         app.Click(Plans + row + "/Sumbit");
-        app.Until(() => app.Find(Form + "Sumbit") != null && app.Find("WaitingBoxCanvas") == null, 10f, "the order window" + app.Message + (ManageOrderController.Init == null) + (object.ReferenceEquals(ManageOrderController.Init, null)) + (ManagePaving.UserPaving == null) + (app.Get(M + "ContentPanel/Plan").GetComponent<ManageOrderController>() == ManageOrderController.Init) + (app.Get(M + "ContentPanel/Plan").GetComponent<ManagePaving>() == ManagePaving.UserPaving));
+        app.Until(() => app.Find(Form + "Sumbit") != null && app.Find("WaitingBoxCanvas") == null, 10f, "the order window");
     }
 
     /// <summary>A swipe across the object, as the event system sends it (begin and end of a drag).</summary>
@@ -102,9 +104,17 @@ public class OrderTests
     [Fact]
     public void J26_OrderFromPlan_PickCustomer_AddressByQR_Submit_PayWindow()
     {
-        SignInToManage("j26user", "13800002611", () => SavedPlan("keting01plan", "101$102"));
+        SignInToManage("j26user", "13800002611", () => SavedPlan("keting01plan", "101"));
         AppFixture.Post("addcustomer", ("username", "j26user"), ("customername", "孙八"), ("customerphone", "13600000001"), ("customeraddress", "南京市鼓楼区8号"));
         OrderFirstPlan();
+        Assert.Equal("128.00", app.Text(Form + "Other/Total/TotalText"));
+        app.Click(Form + "Product/ProductEditor/AddProduct");                // add a product line from the catalogue
+        const string Pick = "ProductViewerCanvas(Clone)/Windows/PList/List/";
+        app.Until(() => app.Find(Pick + "102") != null, 10f, "the product picker");
+        Assert.Null(app.Find(Pick + "101"));
+        app.Click(Pick + "102");
+        app.Click("ProductViewerCanvas(Clone)/Windows/Add");
+        app.Until(() => app.Find(Form + "Product/ProductPanel/Viewport/List/102") != null && app.Find("WaitingBoxCanvas") == null, 5f, "the new line");
         Assert.Equal("名称：深灰哑光砖\n规格：600X600mm", app.Text(Form + "Product/ProductPanel/Viewport/List/102/ProductText"));
         Assert.Equal("224.00", app.Text(Form + "Other/Total/TotalText"));
 
@@ -243,10 +253,14 @@ public class OrderTests
         Assert.Equal("赵六六", app.Text(c1 + "/CustomerInformation/NameText"));
         Assert.Contains("title=\"赵六六\"", AppFixture.Post("cuslist", ("username", "j28user")));
 
+        app.Type(Customers + "SelectInputField", "钱");                         // delete a found one
         Swipe(c2, -200);
         app.Click(c2 + "/ButtonPanel/Delete");
         Assert.Equal("删除客户成功", app.AnswerMessage());
         Assert.Null(app.Find(c2));
         Assert.DoesNotContain("钱七", AppFixture.Post("cuslist", ("username", "j28user")));
+        app.Type(Customers + "SelectInputField", "");
+        Assert.Null(app.Find(c2));
+        Assert.Equal("赵六六", app.Text(c1 + "/CustomerInformation/NameText"));
     }
 }

@@ -23,6 +23,7 @@ public class PavingTests
     {
         app = fixture;
         app.Reset();
+        MouseInput.IsMove = false;      // process-wide drag state another test's pointer may have left
     }
 
     /// <summary>A paid account of role 4 signs in, downloads the room keting01 in the catalogue and opens it.</summary>
@@ -240,6 +241,22 @@ public class PavingTests
         Assert.NotNull(app.Find("keting01/Area04*0/Center0"));
         Assert.Equal(paving, TextureController.UserTexture.GetPavingPropertie("Center0"));
         Assert.Null(TextureController.UserTexture.GetPavingPropertie("Center1"));
+    }
+
+    [Fact]
+    public void AreaResize_PastTheSmallestSize_KeepsTheOppositeEdge()
+    {
+        OpenRoom("j20edge", "13800002003");
+        AddArea("Area04", FloorPoint);
+        app.Run(0.2f);
+        Transform area = app.Get("keting01/Area04*0").transform;
+        float left = area.TransformPoint(new Vector3(-0.6f, 0, 0)).x;
+        app.Click(UI + "Top/MoveButton");
+        Vector2 handle = Camera.main.WorldToScreenPoint(area.Find("Right").position);
+        Drag(null, handle, handle - new Vector2(500, 0));            // the right edge dragged far past the left one
+        var a = area.GetComponent<AreaBase>();
+        Assert.Equal(a.MinSize.x, a.Width, 4);
+        Assert.Equal(left, area.TransformPoint(new Vector3(-a.Width / 2, 0, 0)).x, 3);
     }
 
     [Fact]

@@ -41,8 +41,8 @@ public class PlanTests
         app.Click("MainController/MainPanel/Content/PeiZhuan");
         Paced(() => app.Find(P + "/ScenePage/Next") != null, "the catalogue");
         app.Click(P + "/ScenePage/Next");
-        app.Until(() => app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null, 5f, "keting01's cell");
-        app.Click(P + "/ScenePage/List/1/DownLoadBtn");
+        app.Until(() => app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null || app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, 5f, "keting01's cell");
+        if (app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null) app.Click(P + "/ScenePage/List/1/DownLoadBtn");
         Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
         app.Click(P + "/ScenePage/List/1");
         app.Until(() => app.Find(Products + "102") != null, 10f, "the design screen and its products");
@@ -102,8 +102,6 @@ public class PlanTests
         app.Run(0.5f);
     }
 
-    static void DumpTree(Transform t, string ind) { Console.WriteLine(ind + t.name + (t.gameObject.activeSelf ? "" : " (off)")); foreach (Transform c in t) DumpTree(c, ind + "  "); }
-
     GameObject FirstPlan => app.Get(Plans.TrimEnd('/')).transform.GetChild(0).gameObject;
 
     [Fact]
@@ -113,13 +111,9 @@ public class PlanTests
         app.Click(Buttons + "SavePlanBtn");
         Assert.Equal("必须使用一种产品才可以保存方案", app.AnswerMessage());
 
-        PaveFloor();
-        app.Click(Buttons + "SavePlanBtn");
-        Paced(() => app.Find("Canvas(Clone)/OrderUI/OrderWindows/Close") != null, "the plan saved and its order window");
-        app.Click("Canvas(Clone)/OrderUI/OrderWindows/Close");
-        DataRow row = UserDataHelper.GetPlan().Rows[0];
+        string dir = SavePlan();
+        DataRow row = Assert.Single(UserDataHelper.GetPlan().Rows.Cast<DataRow>());
         Assert.Equal("keting01", row["scene_number"]);
-        string dir = GlobalClass.GetUserPlan_Path() + "/" + row["plan_name"];
         string plan = File.ReadAllText(dir + "/plan.xml");
         Assert.Contains("<version content='7.0'/>", plan);
         Assert.Contains("modename='Floor' type='zhuan' texturename='Floor.jpg' productname='常规铺贴@cg01@102'", plan);
@@ -135,6 +129,7 @@ public class PlanTests
         app.Click(Plans + item.name + "/Paving");                     // the plan's paving list
         const string Pav = "MenuController/UIWindow/Manage/ContentPanel/Plan/PackagePanel/";
         app.Until(() => app.Find(Pav + "ScrollView/Viewport/PavingList/cg01/ProductList/102") != null, 5f, "the paving list");
+        app.Run(0.2f);
         Assert.Equal("常规铺贴\nCG01", app.Text(Pav + "ScrollView/Viewport/PavingList/cg01/PavingText"));
         Assert.Equal("1", app.Text(Pav + "ScrollView/Viewport/PavingList/cg01/ProductList/102/Num/Text"));
         app.Click(Pav + "Back");
@@ -149,6 +144,126 @@ public class PlanTests
         Assert.Equal("您确定要删除该方案吗", app.AnswerMessage());
         Assert.Equal(0, UserDataHelper.GetPlan().Rows.Count);
         Assert.False(Directory.Exists(dir));
-        Assert.False(FirstPlan.activeSelf);
+        Assert.False(item.activeSelf);
+    }
+
+    /// <summary>Paves the floor, saves the plan and closes its order window; returns the plan's folder.</summary>
+    string SavePlan()
+    {
+        PaveFloor();
+        app.Click(Buttons + "SavePlanBtn");
+        Paced(() => app.Find("Canvas(Clone)/OrderUI/OrderWindows/Close") != null, "the plan saved and its order window");
+        app.Click("Canvas(Clone)/OrderUI/OrderWindows/Close");
+        return GlobalClass.GetUserPlan_Path() + "/" + UserDataHelper.GetPlan().Rows[0]["plan_name"];
+    }
+
+    [Fact]
+    public void OlderPlan_Version4_IsConverted_AndAnUnknownVersionIsRefused()
+    {
+        OpenRoom("j24old", "13800002405");
+        string dir = SavePlan();
+        // a plan left by the app's 4.0 version: grout by index, an old floor-plan medallion (now an Area04)
+        File.WriteAllText(dir + "/plan.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><note><scenenumber psbparent=''>keting01</scenenumber>"
+            + "<version content='4.0'/><xml type='reject' floorReflection='0.3' wallReflection='0' isEnableShadow='True' />"
+            + "<xml modename='Floor' type='zhuan' texturename='Floor.jpg' productname='常规铺贴@cg01@102' tiling='(2.000, 2.000)' offset='(0.000, 0.000)' angle='0.000' openzf='1' zftiling='(1.000, 1.000)' zfindex='2' zfcolorindex='1' chamferzfid='1'/>"
+            + "<xml modename='Product1' type='housepinhua' texturename='Floor.jpg' productname='常规铺贴@cg01@102' position='(0.000, -1.490, 0.000)' rotation='(0.000, 0.000, 0.000)' scale='(2.000, 1.000, 1.500)' angle='0' iszhuanfeng='True' zfindex='3' zfcolorindex='0'/></note>");
+        OpenManagePlans();
+        string item = FirstPlan.name;
+        app.Click(Plans + item + "/Restore");
+        Paced(() => app.ActiveScene == "keting01" && PlanController.UserPlan != null && !PlanController.IsLoadPlan, "the 4.0 plan restored");
+        Assert.Equal("常规铺贴@cg01@102", Floor.mainTexture.name);
+        Assert.Equal(new Vector2(2, 2), Floor.mainTextureScale);
+        var zf = (ZhuanFeng)ModeStaticClass.ModeClass.HaveZhuanFeng["Floor"];
+        Assert.Equal((6, 1, 1), (zf.ZFWidth, zf.ZFType, zf.ColorIndex));
+        AreaBase area = Assert.Single(AreaController.Init.Areas);
+        Assert.Equal("Area04*1", area.name);
+        Assert.Equal((2f, 1.5f), (area.Width, area.Height));
+        Assert.Equal(0.3f, RejectController.Init.FloorReflectionDepth, 3);
+
+        File.WriteAllText(dir + "/plan.xml", File.ReadAllText(dir + "/plan.xml").Replace("content='4.0'", "content='3.0'"));
+        app.Click(UI + "BackBtn");
+        app.Until(() => app.Find(Plans + item) != null, 5f, "the plan list again");
+        app.Click(Plans + item + "/Restore");
+        Paced(() => app.Message != null, "the plan refused");
+        Assert.Equal("由于系统功能更新，您当前的方案已经不可用！", app.AnswerMessage());
+    }
+
+    [Fact]
+    public void J24_CloudPlan_Upload_List_Open_Delete()
+    {
+        OpenRoom("j24cloud", "13800002402");
+        PaveFloor();
+        app.Click(Buttons + "NetPlanBtn");
+        app.Until(() => app.Find("WaitingBoxCanvas") == null, 10f, "the cloud plan list");
+        Assert.Equal(0, app.Get(Net + "ScrollView/Viewport/PlanList").transform.childCount);
+
+        app.Click(Net + "ButtonPanel/UpLoadBtn");
+        Paced(() => app.Find(Net + "ScrollView/Viewport/PlanList") != null && app.Get(Net + "ScrollView/Viewport/PlanList").transform.childCount == 1 && app.Find("WaitingBoxCanvas") == null, "the plan uploaded and listed");
+        GameObject item = app.Get(Net + "ScrollView/Viewport/PlanList").transform.GetChild(0).gameObject;
+        Assert.Equal("方案1", item.transform.Find("MainPanel/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Contains("id=\"" + item.name + "\"", AppFixture.Post("userGetPlan", ("username", "j24cloud"), ("scene_number", "keting01")));
+
+        app.Click(Net + "Close");                                            // undo the paving, then open the cloud plan
+        app.Click(UI + "Top/ChexiaoBtn");
+        Assert.Null(Floor.mainTexture);
+        app.Click(Buttons + "NetPlanBtn");
+        Paced(() => app.Find(Net + "ScrollView/Viewport/PlanList/" + item.name) != null && app.Find("WaitingBoxCanvas") == null, "the cloud plan list");
+        app.Click(Net + "ScrollView/Viewport/PlanList/" + item.name);
+        Paced(() => Floor.mainTexture != null && app.Find("WaitingBoxCanvas") == null, "the cloud plan opened");
+        Assert.Equal("常规铺贴@cg01@102", Floor.mainTexture.name);
+        Assert.True(File.Exists(GlobalClass.persistentDataPath + "/Temp/j24cloud_netplan/plan_" + item.name + "/plan.xml"));
+
+        app.Click(Net + "ButtonPanel/DeleteBtn");                            // delete mode: each plan shows its Close
+        app.Click(Net + "ScrollView/Viewport/PlanList/" + item.name + "/Close");
+        Paced(() => app.Find(Net + "ScrollView/Viewport/PlanList/" + item.name) == null, "the plan deleted");
+        Assert.Equal("删除成功", app.Text("NoticeBoxCanvas/ContentBox/Message"));
+        Assert.DoesNotContain("<x", AppFixture.Post("userGetPlan", ("username", "j24cloud"), ("scene_number", "keting01")));
+        app.Click(Net + "Close");
+        Assert.True(app.Get(UI.TrimEnd('/')).activeSelf);
+    }
+
+    /// <summary>From the catalogue's floor-plan tab: downloads hx01's rooms and opens the plan.</summary>
+    void OpenFloorPlan()
+    {
+        app.Click(P + "/Top/Tabs/HX");
+        app.Until(() => app.Find(P + "/ScenePage/List/3/UpdateBtn") != null || app.Find(P + "/ScenePage/List/3/DeleteBtn") != null, 5f, "hx01's cell");
+        if (app.Find(P + "/ScenePage/List/3/UpdateBtn") != null) app.Click(P + "/ScenePage/List/3/UpdateBtn");   // the plan file is there, its rooms are not yet
+        Paced(() => app.Find(P + "/ScenePage/List/3/DeleteBtn") != null, "hx01's rooms downloaded");
+        app.Click(P + "/ScenePage/List/3");
+        app.Until(() => app.Find(P + "/HXDetail/HXParent/3/chufang01") != null, 5f, "the floor plan");
+        Assert.Equal("厨房", app.Text(P + "/HXDetail/HXParent/3/chufang01/TextBG/Label"));
+    }
+
+    [Fact]
+    public void J24_FloorPlanLayoutShare_WithTheVRCaptureOfItsRoom()
+    {
+        OpenRoom("j24share", "13800002403");
+        PaveFloor();
+        app.Click(UI + "Top/ShareBtn");                                     // a VR capture of the room (J25)
+        app.Click("PhoneShareCanvas/Box/VRShare");
+        Paced(() => app.Find("ShareCanvas/Window/UrlText") != null, "the room's VR capture");
+        app.Click("ShareCanvas/Window/Close");
+        app.Click(UI + "BackBtn");
+        app.Until(() => app.Find(P + "/Top/Tabs/HX") != null, 5f, "the catalogue");
+
+        OpenFloorPlan();
+        app.Click(P + "/HXDetail/Share");
+        const string Item = P + "/HXDetail/SharePanel/ScrollView/Viewport/List/0";
+        app.Until(() => app.Find(Item) != null, 5f, "the room's capture in the share panel");
+        Assert.StartsWith("编号：keting01\n风格：", app.Text(Item + "/Title"));
+        app.Click(P + "/HXDetail/SharePanel/Submit");
+        Paced(() => app.Find("ShareCanvas/Window/UrlText") != null, "the layout share");
+        Assert.Equal("hx01", app.Text("ShareCanvas/Window/Title"));
+        string page = System.Net.WebUtility.HtmlDecode(new System.Net.Http.HttpClient().GetStringAsync(app.Text("ShareCanvas/Window/UrlText")).Result);
+        Assert.Contains("j24share 的分享 3", page);
+        Assert.Contains("keting01*客厅*share?id=", page);
+        app.Click("ShareCanvas/Window/Close");
+
+        app.Click(Item);                                                     // view the capture, then back to the plan
+        Assert.NotNull(app.Get("SkyBox/Front").GetComponent<MeshRenderer>().material.mainTexture);
+        Assert.Null(app.Find("MenuController"));
+        app.Click("Panoramic/Canvas/Close");
+        Assert.NotNull(app.Find(P + "/HXDetail/HXParent/3"));
+        Assert.Null(app.Find("SkyBox"));
     }
 }

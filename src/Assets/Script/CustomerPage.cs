@@ -106,7 +106,9 @@ public class CustomerPage : PageListBase
                     case "1":
                         UguiMessageBox.Show("提示", "删除客户成功");
                         item.GetComponent<Customer>().HideEdit();
+                        string cid = item.name;
                         DeleteItem(item);
+                        CViewer.DeleteCustomer(cid);
                         break;
                     case "-1":
                         UguiMessageBox.Show("提示", result[1]);
@@ -126,7 +128,7 @@ public class CustomerPage : PageListBase
 
     public void UpdateItem(GameObject Item,string cName,string cPhone,string cAddress)
     {
-        Items[GetChildIndex(Item, List)] = new CustomerData(Item.name, cName, cPhone, cAddress);
+        Items[GetIndexInItems(Item)] = new CustomerData(Item.name, cName, cPhone, cAddress);
         CViewer.UpdateCustomer(Item.name, cName, cPhone, cAddress);
     }
 

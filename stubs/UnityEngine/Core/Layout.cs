@@ -18,8 +18,8 @@
 //   Object fields: `@Path/To/Object` links an object of this layout by path (from a root object; a path
 //   relative to the first root works too; else an active scene object); the member type picks the
 //   GameObject, its Transform or its component. `@A,@B` fills arrays/lists. A bare name on an Object field
-//   loads from Resources (a prefab, Sprite, Texture2D, TextAsset). A Material field takes NAME or NAME:SHADER (a new
-//   material of that name; no shader given = a bundle's stripped shader, named "").
+//   loads from Resources (a prefab, Sprite, Texture2D, TextAsset). A Material field takes NAME[:SHADER[:TEXTURE]] (a new
+//   material of that name; no shader given = a bundle's stripped shader, named ""; TEXTURE from Resources).
 // - Fields of app components left unset whose type is GameObject/Transform/a component are linked to the
 //   object of the SAME NAME below their object (depth-first; exact name, then ignoring case).
 // - Events: `onClick=Component.Method(arg)` or `onClick=@Path/To/Obj:Component.Method(arg)` adds a persistent
@@ -322,10 +322,12 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t))
             {
                 if (raw == "null" || raw.Length == 0) return null;
-                if (t == typeof(Material))   // a model's material: NAME or NAME:SHADER (a bundle's stripped shader has an empty name)
+                if (t == typeof(Material))   // a model's material: NAME[:SHADER[:TEXTURE]] (a bundle's stripped shader has an empty name)
                 {
-                    int c = raw.IndexOf(':');
-                    return new Material(Shader.Find(c < 0 ? "" : raw.Substring(c + 1))) { name = c < 0 ? raw : raw.Substring(0, c) };
+                    var m = raw.Split(':');
+                    var mat = new Material(Shader.Find(m.Length > 1 ? m[1] : "")) { name = m[0] };
+                    if (m.Length > 2) mat.mainTexture = (Texture)Convert(m[2], typeof(Texture2D), ctx);
+                    return mat;
                 }
                 var o = Resources.Load(raw, t);
                 if (o == null) Debug.LogWarning("Layout: no resource '" + raw + "' of type " + t.Name);

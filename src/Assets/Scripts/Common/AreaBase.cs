@@ -341,7 +341,7 @@ public abstract class AreaBase : MonoBehaviour
                                 }
                                 else
                                 {
-                                    w = -(Width - MinSize.x);
+                                    w = (Width - MinSize.x);
                                     Width = MinSize.x;
                                     sw = 0;
                                 }
@@ -359,7 +359,7 @@ public abstract class AreaBase : MonoBehaviour
                                 }
                                 else
                                 {
-                                    h = (Height - MinSize.y);
+                                    h = -(Height - MinSize.y);
                                     Height = MinSize.y;
                                     sh = 0;
                                 }
@@ -380,7 +380,7 @@ public abstract class AreaBase : MonoBehaviour
                                 }
                                 else
                                 {
-                                    w = (Width - MinSize.x);
+                                    w = -(Width - MinSize.x);
                                     Width = MinSize.x;
                                     sw = 0;
                                 }
@@ -398,7 +398,7 @@ public abstract class AreaBase : MonoBehaviour
                                 }
                                 else
                                 {
-                                    h = (Height - MinSize.y);
+                                    h = -(Height - MinSize.y);
                                     Height = MinSize.y;
                                     sh = 0;
                                 }
@@ -419,7 +419,7 @@ public abstract class AreaBase : MonoBehaviour
                                 }
                                 else
                                 {
-                                    w = -(Width - MinSize.x);
+                                    w = (Width - MinSize.x);
                                     Width = MinSize.x;
                                     sw = 0;
                                 }
@@ -437,7 +437,7 @@ public abstract class AreaBase : MonoBehaviour
                                 }
                                 else
                                 {
-                                    h = -(Height - MinSize.y);
+                                    h = (Height - MinSize.y);
                                     Height = MinSize.y;
                                     sh = 0;
                                 }
@@ -448,7 +448,7 @@ public abstract class AreaBase : MonoBehaviour
                                 xdw = Width + sw;
                                 if (xdw > MaxSize.x)
                                 {
-                                    w = -(MaxSize.x - Width);
+                                    w = (MaxSize.x - Width);
                                     Width = MaxSize.x;
                                     sw = 0;
                                 }
@@ -476,7 +476,7 @@ public abstract class AreaBase : MonoBehaviour
                                 }
                                 else
                                 {
-                                    h = -(Height - MinSize.y);
+                                    h = (Height - MinSize.y);
                                     Height = MinSize.y;
                                     sh = 0;
                                 }
@@ -486,7 +486,7 @@ public abstract class AreaBase : MonoBehaviour
                                 xdh = Height + sh;
                                 if (xdh > MaxSize.y)
                                 {
-                                    h = -(MaxSize.y - Height);
+                                    h = (MaxSize.y - Height);
                                     Height = MaxSize.y;
                                     sh = 0;
                                 }
@@ -508,7 +508,7 @@ public abstract class AreaBase : MonoBehaviour
                                 xdh = Height + sh;
                                 if (xdh > MaxSize.y)
                                 {
-                                    h = MaxSize.y - Height;
+                                    h = -(MaxSize.y - Height);
                                     Height = MaxSize.y;
                                     sh = 0;
                                 }
@@ -541,7 +541,7 @@ public abstract class AreaBase : MonoBehaviour
                                 }
                                 else
                                 {
-                                    w = -(Width - MinSize.x);
+                                    w = (Width - MinSize.x);
                                     Width = MinSize.x;
                                     sw = 0;
                                 }
@@ -563,7 +563,7 @@ public abstract class AreaBase : MonoBehaviour
                                 }
                                 else
                                 {
-                                    w = (Width - MinSize.x);
+                                    w = -(Width - MinSize.x);
                                     Width = MinSize.x;
                                     sw = 0;
                                 }

@@ -690,6 +690,7 @@ public class CombinationClass : MonoBehaviour
                     switch (Type)
                     {
                         case CombinationType.huapian:
+                            IsChangedTexture = true;
                             CombinationHuapianMode.GetComponent<MeshRenderer>().materials[Index].mainTexture = texture;
                             break;
                         case CombinationType.zjbdx:

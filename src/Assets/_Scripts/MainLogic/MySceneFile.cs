@@ -31,6 +31,11 @@ public class PressData {
 			if (typeName == expected.FullName) {
 				return expected;
 			}
+			//本程序集类型的列表(如户型观察点)
+			System.Type list = System.Type.GetType (typeName + ", " + assemblyName);
+			if (list != null && list.IsGenericType && list.GetGenericTypeDefinition () == typeof (System.Collections.Generic.List<>) && list.GetGenericArguments () [0].Assembly == expected.Assembly) {
+				return list;
+			}
 			if (expected.Assembly.GetType (typeName) != null) {
 				return expected.Assembly.GetType (typeName);
 			}

@@ -406,7 +406,7 @@ public class PlanPage : PageListBase
                     {
                         Directory.Delete(plan_path_local, true);
                     }
-                    if (!UserDataHelper.ExistsSceneNumber(scene_number))
+                    if (!UserDataHelper.ExistsSceneNumber(scene_number) && File.Exists(GlobalClass.GetUser_FilePath() + "/DHPlan/" + scene_number + ".xml"))
                     {
                         File.Delete(GlobalClass.GetUser_FilePath() + "/DHPlan/" + scene_number + ".xml");
                     }

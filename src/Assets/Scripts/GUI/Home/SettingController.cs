@@ -19,7 +19,7 @@ public class SettingController : MonoBehaviour
 
     public static void Initialize()
     {
-        FilePath = GlobalClass.GetUser_FilePath() + "/Setting";
+        FilePath = GlobalClass.GetPath(GlobalClass.GetUser_FilePath() + "/" + UserDataHelper.User_Name) + "/Setting";
 
         if (File.Exists(FilePath))
         {

@@ -158,7 +158,7 @@ public class TeamController : MonoBehaviour {
     /// <summary>分享</summary>
     public void Share()
     {
-        Bill.Show("garnoria", "garnoria", delegate (Texture2D Tex)
+        Bill.Show("garnoria", QRString, delegate (Texture2D Tex)
         {
             string FilePath = GlobalClass.GetApp_Temp() + "/" + UserDataHelper.User_Name + "Bill.jpg";
             File.WriteAllBytes(FilePath, Tex.EncodeToJPG(100));

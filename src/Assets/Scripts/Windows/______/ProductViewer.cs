@@ -127,9 +127,9 @@ public class ProductViewer : MonoBehaviour
         { 
             ProductData Data = GlobalClass.Products[key];
             bool Show = false;
-            if (IrregularController.UserIrregular.UIMode != null)
+            if (ModeName != null)
             {  
-                if (Data.PutieModel.Contains(IrregularController.UserIrregular.UIMode.name))
+                if (Data.PutieModel.Contains(ModeName))
                 {
                     Show = true;                 
                 }
