@@ -245,6 +245,14 @@ static class Program
         if (result is IEnumerator routine && comp is MonoBehaviour mb) mb.StartCoroutine(routine);
     }
 
+    // What a phone pointed at the screen reads from a QR code shown in a picture.
+    static string QR(Texture2D tex)
+    {
+        if (tex == null || tex.width < 21) return "";
+        var result = new ZXing.BarcodeReader().Decode(tex.GetPixels32(), tex.width, tex.height);
+        return result == null ? "" : " [qr: " + result.Text + "]";
+    }
+
     static void Dump(Transform t, int depth)
     {
         if (!t.gameObject.activeInHierarchy) return;
@@ -255,7 +263,10 @@ static class Program
             else if (c is InputField input) sb.Append("  [input: ").Append(input.text).Append(']');
             else if (c is Toggle toggle) sb.Append(toggle.isOn ? "  [x]" : "  [ ]");
             else if (c is Dropdown dd) sb.Append("  [select ").Append(dd.value).Append(dd.options.Count > dd.value && dd.value >= 0 ? ": " + dd.options[dd.value].text : "").Append(']');
-            else if (c is Image image && image.sprite != null) sb.Append("  <").Append(image.sprite.name).Append('>');
+            else if (c is Image image && image.sprite != null) sb.Append("  <").Append(image.sprite.name).Append('>').Append(QR(image.sprite.texture));
+            else if (c is RawImage raw && raw.texture != null) sb.Append("  <").Append(raw.texture.name).Append('>').Append(QR(raw.texture as Texture2D));
+            else if (c is Slider slider) sb.Append("  [").Append(slider.value).Append('/').Append(slider.maxValue).Append(']');
+            else if (c is UniWebView web && web.Url != null) sb.Append("  [page: ").Append(web.Url).Append(']');
             else if (c is Button) sb.Append("  (button)");
         }
         Console.WriteLine(sb.ToString());
