@@ -14,7 +14,7 @@ CREATE TABLE IF NOT EXISTS accounts(name TEXT PRIMARY KEY, password TEXT, nickna
   role TEXT, identity TEXT, identity_alias TEXT, brand TEXT, invite TEXT, regdate TEXT, expiry TEXT, icid TEXT, face BLOB, token TEXT);
 CREATE TABLE IF NOT EXISTS codes(id INTEGER PRIMARY KEY, kind TEXT, target TEXT, code TEXT, used INTEGER DEFAULT 0);
 CREATE TABLE IF NOT EXISTS customers(id INTEGER PRIMARY KEY, username TEXT, title TEXT, phone TEXT, address TEXT);
-CREATE TABLE IF NOT EXISTS orders(id INTEGER PRIMARY KEY, orderid TEXT, username TEXT, time TEXT, total TEXT, paid TEXT, state TEXT,
+CREATE TABLE IF NOT EXISTS orders(id INTEGER PRIMARY KEY AUTOINCREMENT, orderid TEXT, username TEXT, time TEXT, total TEXT, paid TEXT, state TEXT,
   shipping TEXT, other TEXT, remaks TEXT, sname TEXT, saddress TEXT, stel TEXT, otype TEXT, pro TEXT, post INTEGER, paving INTEGER);
 CREATE TABLE IF NOT EXISTS favorites(id INTEGER PRIMARY KEY, username TEXT, brand TEXT, proid TEXT);
 CREATE TABLE IF NOT EXISTS plans(id INTEGER PRIMARY KEY, username TEXT, scene TEXT, title TEXT, thumb INTEGER, file INTEGER);
