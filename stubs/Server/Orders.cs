@@ -60,7 +60,7 @@ internal static class Orders
             var rows = r.B.Db.Rows("SELECT id, title, thumb, file FROM plans WHERE username=$0 AND scene=$1 ORDER BY id", r["username"], r["scene_number"]);
             foreach (var p in rows)
             {
-                p["thumb"] = p["thumb"] == null ? "" : r.Base + "/u/" + p["thumb"] + "/thumb.jpg";
+                p["thumb"] = p["thumb"] == null ? "" : r.Base + "/u/" + p["thumb"] + "/thumb" + p["thumb"] + ".jpg";   // a name of its own: the app caches thumbs by file name
                 p["file"] = r.Base + "/u/" + p["file"] + "/plan.zip";
             }
             return Content.Xml("x", rows);

@@ -60,12 +60,12 @@ public class DiyTileTests
         }
     }
 
-    /// <summary>A photo file: the left half red, the right half (the tile) blue.</summary>
-    static string Photo(string name)
+    /// <summary>A 200x100 photo file, red where red(x, y), else blue.</summary>
+    static string Photo(string name, Func<int, int, bool> red)
     {
         var tex = new Texture2D(200, 100);
         for (int y = 0; y < 100; y++)
-            for (int x = 0; x < 200; x++) tex.SetPixel(x, y, x < 100 ? Red : Blue);
+            for (int x = 0; x < 200; x++) tex.SetPixel(x, y, red(x, y) ? Red : Blue);
         string path = Path.Combine(AppFixture.DataFolder, "..", name + ".png");
         File.WriteAllBytes(path, tex.EncodeToPNG());
         return Path.GetFullPath(path);
@@ -118,11 +118,11 @@ public class DiyTileTests
     public void J15_PhotoToTile_PerspectiveCropAndSize_SavedOnServerAndLocally()
     {
         OpenRoom("j15photo", "13800001501");
-        ChoosePhoto(UI + "Left/ScrollView/Viewport/ButtonList/PhotoBtn", Photo("j15"));
+        ChoosePhoto(UI + "Left/ScrollView/Viewport/ButtonList/PhotoBtn", Photo("j15", (x, y) => x < 100));
         app.Until(() => app.Find(Trans + "Save") != null, 5f, "the perspective window");
         app.Run(0.1f);
 
-        // the tile's left edge is the photo's middle: drag both left corners there (the photo shows 600 units wide)
+        // the photo's right half (blue) is the tile: drag both left corners to the middle (the photo shows 600 units wide)
         DragBy(Mask + "LeftTop", new Vector2(300, 0));
         DragBy(Mask + "LeftBottom", new Vector2(300, 0));
         app.Type(Trans + "Size/TransWidth", "120");
@@ -155,8 +155,14 @@ public class DiyTileTests
         Assert.Equal("图片文件不存在", app.AnswerMessage());
         Assert.Null(app.Find("TransFormCanvas(Clone)"));
 
-        ChoosePhoto(UI + "Left/ScrollView/Viewport/ButtonList/PhotoBtn", Photo("j15local"));
+        ChoosePhoto(UI + "Left/ScrollView/Viewport/ButtonList/PhotoBtn", Photo("j15local", (x, y) => x < 100));
         app.Until(() => app.Find(Trans + "Save") != null, 5f, "the perspective window");
+        app.Run(0.1f);
+        var corner = app.Get(Mask + "LeftTop").GetComponent<RectTransform>();
+        Vector2 start = corner.anchoredPosition;
+        DragBy(Mask + "LeftTop", new Vector2(600, 0));                    // onto the right corner: the quad would fold, the corner stays
+        Assert.Equal(start, corner.anchoredPosition);
+        app.Click(Trans + "Transform");
         app.Click(Trans + "Save");
         app.AnswerMessage(false);
         Assert.StartsWith("Default", TextureController.UserTexture.SelectTextureName);
@@ -174,7 +180,7 @@ public class DiyTileTests
         app.Click(DIY + "Alignment/Save");
         Assert.Equal("请选择类型", app.Text("NoticeBoxCanvas/ContentBox/Message"));
 
-        ChoosePhoto(DIY + "Alignment/Photo", Photo("j16"));
+        ChoosePhoto(DIY + "Alignment/Photo", Photo("j16", (x, y) => y >= 75));
         app.Until(() => app.Find(Trans + "Save") != null, 5f, "the perspective window");
         app.Click(Trans + "Save");
         app.Until(() => app.Find(DIY + "Alignment/ProductImage") != null, 5f, "the photo in the mirror tab");

@@ -113,6 +113,17 @@ public class DownloadAndUpkeepTests
     }
 
     [Fact]
+    public void ResourceCheck_AfterAFullDownload_NextSignInGoesStraightToMain()
+    {
+        AppFixture.Register("j6again", Password, "13900000064");
+        SignInToMain("j6again");
+        app.Reset();
+        SignIn("j6again");
+        Assert.Null(app.Message);
+        Assert.Equal("Main", app.ActiveScene);
+    }
+
+    [Fact]
     public void ResourceCheck_ListUnreachable_OffersRetry_AndSkipOpensMain()
     {
         AppFixture.Register("j6fail", Password, "13900000063");

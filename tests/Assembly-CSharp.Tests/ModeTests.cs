@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using GlobalClass = WELLELOR.GlobalClass;
@@ -72,25 +73,25 @@ public class ModeTests
     {
         GameObject go = app.Get(path);
         Vector2 from = go.transform.position;
-        var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left, position = from, pressPosition = from, pointerEnter = go, rawPointerPress = go };
+        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from, pointerEnter = go, rawPointerPress = go };
         Engine.SetMousePosition(from);
         Engine.SetMouseButton(0, true);
-        data.pointerPress = UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(go, data, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+        data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
         Engine.Step();
-        var dragged = UnityEngine.EventSystems.ExecuteEvents.GetEventHandler<UnityEngine.EventSystems.IBeginDragHandler>(go);
+        var dragged = ExecuteEvents.GetEventHandler<IBeginDragHandler>(go);
         for (int i = 1; i <= 10; i++)
         {
             Vector2 p = from + (to - from) * (i / 10f);
             data.delta = p - data.position;
             data.position = p;
             Engine.SetMousePosition(p);
-            if (i == 1) UnityEngine.EventSystems.ExecuteEvents.Execute(dragged, data, UnityEngine.EventSystems.ExecuteEvents.beginDragHandler);
-            UnityEngine.EventSystems.ExecuteEvents.Execute(dragged, data, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+            if (i == 1) ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
             Engine.Step();
         }
         Engine.SetMouseButton(0, false);
-        UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(go, data, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
-        UnityEngine.EventSystems.ExecuteEvents.Execute(dragged, data, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
+        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
         Engine.Step();
     }
 
@@ -280,5 +281,38 @@ public class ModeTests
         var saved = new Texture2D(1, 1);
         Assert.True(saved.LoadImage(File.ReadAllBytes(GlobalClass.GetZDYHP_Path() + "/hp01@" + picked + "@public.jpg")));
         Assert.Equal(new Vector2(800, 600), new Vector2(saved.width, saved.height));
+    }
+
+    [Fact]
+    public void WaistLine_NameTaken_ShowsTheMessage_AndKeepsTheDrawing()
+    {
+        OpenRoom("j22name", "13800002202");
+        const string B = "Canvas(Clone)/BodaxianUI/";
+        PickProduct("102");
+        for (int n = 0; n < 2; n++)
+        {
+            app.Click(UI + "Left/ScrollView/Viewport/ButtonList/BodaxianBtn");
+            app.Run(0.5f);
+            app.Click(B + "Windows/Creat");
+            app.Click(B + "EditWindows/EditButtonList/Brush");
+            Press(new Vector2(500, 150 + 50 * n));
+            Press(new Vector2(1100, 150 + 50 * n));
+            app.Click(B + "EditWindows/Save");
+            app.Type(B + "SaveWindows/NameInputField", "门口");
+            app.Click(B + "SaveWindows/Save");
+        }
+        Assert.Equal("名称已存在", app.AnswerMessage());
+        Assert.Equal(2, DrawWaveLineController.Init.Points.Count);          // the second drawing is still there
+        app.Type(B + "SaveWindows/NameInputField", "门口2");
+        app.Click(B + "SaveWindows/Save");
+        Assert.Equal(new[] { "门口", "门口2" }, BodaxianController.Init.BodaxianList.Select(l => l.Name).ToArray());
+
+        app.Click(UI + "Left/ScrollView/Viewport/ButtonList/BodaxianBtn");  // the list: delete the first
+        app.Run(0.5f);
+        app.Click(B + "Windows/List");
+        app.Click(B + "BodaxianListWindows/BodaxianUIList/门口/Delete");
+        Assert.Equal("门口2", Assert.Single(BodaxianController.Init.BodaxianList).Name);
+        app.Run(0.1f);
+        Assert.Null(app.Find("Canvas3D/门口"));
     }
 }

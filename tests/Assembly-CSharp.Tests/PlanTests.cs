@@ -238,7 +238,6 @@ public class PlanTests
     public void J24_FloorPlanLayoutShare_WithTheVRCaptureOfItsRoom()
     {
         OpenRoom("j24share", "13800002403");
-        PaveFloor();
         app.Click(UI + "Top/ShareBtn");                                     // a VR capture of the room (J25)
         app.Click("PhoneShareCanvas/Box/VRShare");
         Paced(() => app.Find("ShareCanvas/Window/UrlText") != null, "the room's VR capture");
@@ -256,7 +255,7 @@ public class PlanTests
         Assert.Equal("hx01", app.Text("ShareCanvas/Window/Title"));
         string page = System.Net.WebUtility.HtmlDecode(new System.Net.Http.HttpClient().GetStringAsync(app.Text("ShareCanvas/Window/UrlText")).Result);
         Assert.Contains("j24share 的分享 3", page);
-        Assert.Contains("keting01*客厅*share?id=", page);
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(page, @"keting01\*客厅\*share\?id=\d+"));
         app.Click("ShareCanvas/Window/Close");
 
         app.Click(Item);                                                     // view the capture, then back to the plan
@@ -265,5 +264,7 @@ public class PlanTests
         app.Click("Panoramic/Canvas/Close");
         Assert.NotNull(app.Find(P + "/HXDetail/HXParent/3"));
         Assert.Null(app.Find("SkyBox"));
+        app.Click(P + "/HXDetail/HXParent/3/chufang01");                    // a room's hotspot opens the room
+        Paced(() => app.ActiveScene == "chufang01" && ModeStaticClass.ModeClass != null, "chufang01 open");
     }
 }

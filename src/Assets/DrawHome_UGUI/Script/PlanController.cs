@@ -746,7 +746,7 @@ public class PlanController : MonoBehaviour
         CreatPlanXml(Dirpath);
 
         // 注入数据库
-        UserDataHelper.InsertPlan(PlanName, GlobalClass.OpenSceneName, time.ToString("yyyy-MM-dd hh:mm"));
+        UserDataHelper.InsertPlan(PlanName, GlobalClass.OpenSceneName, time.ToString("yyyy-MM-dd HH:mm"));
 
         //获取支付码
         WWWForm Message = new WWWForm();

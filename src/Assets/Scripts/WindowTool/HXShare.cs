@@ -161,7 +161,6 @@ public class HXShare : MonoBehaviour
         content = content.Remove(content.Length - 1);
         From.AddField("content", content);
             string address = string.Empty;
-            From.AddField("content", content);
             for (int i = 0; i < HXPoints.Count; i++)
             {
                 address += HXPoints[i].Text + "*" + HXPoints[i].Position + "$";

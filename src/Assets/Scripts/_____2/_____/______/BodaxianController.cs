@@ -283,6 +283,7 @@ public class BodaxianController : MonoBehaviour
                 else
                 {
                     UguiMessageBox.Show("提示", "名称已存在");
+                    return;
                 }
             }
             else
