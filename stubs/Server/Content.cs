@@ -39,7 +39,8 @@ internal class Content
     /// <summary>The brand's feature flags for its accounts (0 plans, 1 own pictures, 2 paving modes, 4-5 offline sign-ins, 6 plans read-only).</summary>
     public string Permissions(string id) => Brand(id)?.GetAttribute("permissions") ?? "";
 
-    /// <summary>The brand's downloadable files (relative path, bytes or disk path): its folder, scene/ and help/ on disk, plus generated images.</summary>
+    /// <summary>The brand's downloadable files (relative path, bytes or disk path): its folder, scene/ and help/ on disk, plus generated images.
+    /// Scene packages (.unity3d, .hx) are not among them: the app fetches each by its scene's url when the user downloads the scene.</summary>
     SortedDictionary<string, Func<byte[]>> Files(string brand)
     {
         var list = new SortedDictionary<string, Func<byte[]>>(StringComparer.Ordinal);
@@ -50,6 +51,7 @@ internal class Content
                 foreach (var f in Directory.GetFiles(d, "*", SearchOption.AllDirectories))
                 {
                     string file = f;
+                    if (top == "scene" && (f.EndsWith(".hx") || f.EndsWith(".unity3d"))) continue;
                     list[Path.GetRelativePath(dir, f).Replace('\\', '/')] = () => System.IO.File.ReadAllBytes(file);
                 }
             foreach (var kv in made)
@@ -97,7 +99,7 @@ internal class Content
             sb.Append("<scene");
             foreach (var a in new[] { "id", "name", "src", "version", "text", "FunctionSpace", "SpaceStyle", "ProductCate", "title", "istour", "area", "layout", "scene_vip" })
                 sb.Append(" " + a + "=\"" + Esc(s.GetAttribute(a)) + "\"");
-            sb.Append(" usenum=\"" + use + "\" url=\"" + Esc(r.Base + "/files/scene/" + s.GetAttribute("name") + ".unity3d") + "\">" + s.InnerXml + "</scene>");
+            sb.Append(" usenum=\"" + use + "\" url=\"" + Esc(r.Base + "/files/" + s.GetAttribute("title")) + "\">" + s.InnerXml + "</scene>");
         }
         return Results.Text(sb.Append("</note>").ToString(), "text/xml; charset=utf-8");
     }

@@ -124,6 +124,29 @@ public class DownloadAndUpkeepTests
     }
 
     [Fact]
+    public void UserTile_SavedAfterTheDownload_KeepsItsPicturesAtTheNextSignIn()
+    {
+        AppFixture.Register("j6tile", Password, "13900000065");
+        SignInToMain("j6tile");
+        // a tile saved as DIYProcess.UpLoadImage saves it: saveuserproduct, then its pictures and the list's new version kept locally
+        byte[] jpg = new Texture2D(8, 8).EncodeToJPG();
+        var form = new MultipartFormDataContent { { new StringContent("saveuserproduct"), "a" }, { new StringContent("j6tile"), "name" },
+            { new StringContent("8X8mm"), "size" }, { new ByteArrayContent(jpg), "thumb", "thumb.jpg" }, { new ByteArrayContent(jpg), "minthumb", "minthumb.jpg" } };
+        string[] saved = new HttpClient().PostAsync(AppFixture.ServerUrl + "/bluecfront/api", form).Result.Content.ReadAsStringAsync().Result.Split('*');
+        string dir = GlobalClass.GetUserProduct_Path();
+        File.WriteAllBytes(dir + "/" + saved[3], jpg);
+        File.WriteAllBytes(dir + "/" + saved[4], jpg);
+        var list = new XmlDocument();
+        list.Load(dir + "/products_content.xml");
+        ((XmlElement)list.DocumentElement).SetAttribute("version", saved[5]);
+        list.Save(dir + "/products_content.xml");
+
+        app.Reset();
+        SignInToMain("j6tile");
+        Assert.True(File.Exists(dir + "/" + saved[3]) && File.Exists(dir + "/" + saved[4]), "the tile's pictures");
+    }
+
+    [Fact]
     public void ResourceCheck_ListUnreachable_OffersRetry_AndSkipOpensMain()
     {
         AppFixture.Register("j6fail", Password, "13900000063");

@@ -226,8 +226,9 @@ public class PlanTests
     void OpenFloorPlan()
     {
         app.Click(P + "/Top/Tabs/HX");
-        app.Until(() => app.Find(P + "/ScenePage/List/3/UpdateBtn") != null || app.Find(P + "/ScenePage/List/3/DeleteBtn") != null, 5f, "hx01's cell");
-        if (app.Find(P + "/ScenePage/List/3/UpdateBtn") != null) app.Click(P + "/ScenePage/List/3/UpdateBtn");   // the plan file is there, its rooms are not yet
+        app.Until(() => app.Find(P + "/ScenePage/List/3/DownLoadBtn") != null || app.Find(P + "/ScenePage/List/3/UpdateBtn") != null || app.Find(P + "/ScenePage/List/3/DeleteBtn") != null, 5f, "hx01's cell");
+        foreach (string button in new[] { "DownLoadBtn", "UpdateBtn" })
+            if (app.Find(P + "/ScenePage/List/3/" + button) != null) app.Click(P + "/ScenePage/List/3/" + button);   // the plan and its rooms are fetched by the download queue
         Paced(() => app.Find(P + "/ScenePage/List/3/DeleteBtn") != null, "hx01's rooms downloaded");
         app.Click(P + "/ScenePage/List/3");
         app.Until(() => app.Find(P + "/HXDetail/HXParent/3/chufang01") != null, 5f, "the floor plan");
