@@ -1,5 +1,6 @@
 // Stand-in for Unity's player loop and UnityEngine.Time (engine not available here): a frame loop driven by the Player and tests.
 using System;
+using System.Diagnostics;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -90,14 +91,18 @@ namespace UnityEngine
             while (Time.unscaledTime < end) { Step(); PaceIO(); }
         }
 
+        // Up to maxSeconds of simulated time; while I/O is outstanding, also up to maxSeconds of real time.
         public static bool RunUntil(Func<bool> cond, float maxSeconds)
         {
             float end = Time.unscaledTime + maxSeconds;
+            var real = Stopwatch.StartNew();
+            bool io = false;
             while (!cond())
             {
-                if (Time.unscaledTime >= end) return false;
+                if (Time.unscaledTime >= end && (!io || real.Elapsed.TotalSeconds >= maxSeconds)) return false;
                 Step();
-                if (!PaceIO()) Thread.Sleep(1);
+                io = PaceIO();
+                if (!io) Thread.Sleep(1);
             }
             return true;
         }
