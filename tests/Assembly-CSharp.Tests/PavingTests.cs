@@ -27,7 +27,7 @@ public class PavingTests
     }
 
     /// <summary>A paid account of role 4 signs in, downloads the room keting01 in the catalogue and opens it.</summary>
-    void OpenRoom(string user, string tel)
+    internal void OpenRoom(string user, string tel)
     {
         AppFixture.Register(user, "pave123", tel);
         Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
@@ -125,12 +125,24 @@ public class PavingTests
         Assert.Equal(1000f / w, floor.mainTextureScale.x, 3);
         Assert.True(Interactable(UI + "Top/ChexiaoBtn"));
 
-        ZFController.Init.SetValue(5, 1, 10, 2, 2);        // the grout panel's choice: 5 mm, black
+        app.Click(UI + "Bottom/BottomList/ZFButton");       // grout: 5 mm, chamfered, direction 0, black
+        app.Type(UI + "ZFWindows/WidthInput", "5");
+        app.Click(UI + "ZFWindows/TypeList/Chamfer");
+        app.Click(UI + "ZFWindows/DirectionList/0");
+        app.Click(UI + "ZFWindows/ColorList/Black");
+        app.Type(UI + "ZFWindows/TypeWidthInput", "");           // left empty: keeps its value
+        Assert.Equal("10", app.Input(UI + "ZFWindows/TypeWidthInput"));
+        app.Click(UI + "ZFWindows/Close");
+        app.Run(0.5f);
+        Assert.Null(app.Find(UI + "ZFWindows"));
         Drag(Products + "102", default, WallPoint);
         Material wall = Surface("Wall");
         Assert.Equal("常规铺贴@cg01@102", wall.mainTexture.name);
         Assert.Equal(5f, wall.GetFloat("_ZFWidth"));
+        Assert.Equal(1f, wall.GetFloat("_ZFType"));
+        Assert.Equal(0f, wall.GetFloat("_TypeDirection"));
         Assert.Equal(Color.black, wall.GetColor("_ZFColor"));
+        Assert.Equal(3f, floor.GetFloat("_ZFWidth"));      // paved before the change
 
         app.Click(UI + "Top/RotateButton");
         Press(FloorPoint);

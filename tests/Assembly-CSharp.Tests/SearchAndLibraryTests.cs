@@ -169,6 +169,30 @@ public class SearchAndLibraryTests : IDisposable
         Assert.Null(app.Find("ImageSearchCanvas(Clone)"));
     }
 
+    [Fact]
+    public void DesignScreen_ProductPanel_FindsByImage_AndImportsAFolder()
+    {
+        new PavingTests(app).OpenRoom("j13room", "13800000135");       // keting01's design screen, series 1 listed
+        const string Panel = "Canvas(Clone)/UIWindow/ProductPanel/";
+        string picture = Path.Combine(files, "room-wall.png");
+        File.WriteAllBytes(picture, new HttpClient().GetByteArrayAsync(AppFixture.ServerUrl + "/files/312/product/images/p201.png").Result);
+        app.Click(Panel + "ProductButtonPanel/ImageSearch");
+        app.Click("ImageSearchCanvas(Clone)/Box/Album");
+        PickFile(picture);
+        app.Until(() => app.Find("TransFormCanvas(Clone)") != null, 5f, "the crop window");
+        app.Click("TransFormCanvas(Clone)/Box/Save");
+        app.Until(() => app.Find(Panel + "Product/ScrollView/Viewport/ProductList/201") != null, 10f, "the wall tile found");
+
+        string folder = Path.Combine(files, "room-import");
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, "c.png"), new Texture2D(60, 20).EncodeToPNG());
+        app.Click(Panel + "ProductButtonPanel/ReadCard");
+        app.Click("ImportCanvas(Clone)/Box/Dir");
+        PickFile(folder);
+        app.Until(() => app.Find("NoticeBoxCanvas") != null, 10f, "the import");
+        Assert.EndsWith("(60x20)", GlobalClass.Products["Dir0"].ZHName);
+    }
+
     void OpenLibrary()
     {
         app.Click("MainController/MainPanel/Content/EditProduct");

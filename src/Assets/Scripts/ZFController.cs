@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// 砖缝控制: 当前砖缝设置, 并把砖缝写入材质
@@ -64,6 +65,59 @@ public class ZFController : MonoBehaviour
         {
             ZFValueChange();
         }
+    }
+
+    /// <summary>
+    /// 砖缝宽度(mm)输入完成
+    /// </summary>
+    public void WidthEndEdit(InputField field)
+    {
+        int value;
+        if (int.TryParse(field.text, out value) && value >= 0)
+        {
+            SetValue(value, ZF.ZFType, ZF.TypeWidth, ZF.TypeDirection, ZF.ColorIndex);
+        }
+        field.text = ZF.ZFWidth.ToString();
+    }
+
+    /// <summary>
+    /// 倒角宽度输入完成
+    /// </summary>
+    public void TypeWidthEndEdit(InputField field)
+    {
+        int value;
+        if (int.TryParse(field.text, out value) && value >= 0)
+        {
+            SetValue(ZF.ZFWidth, ZF.ZFType, value, ZF.TypeDirection, ZF.ColorIndex);
+        }
+        field.text = ZF.TypeWidth.ToString();
+    }
+
+    /// <summary>
+    /// 倒角开关(与普通砖缝同组)
+    /// </summary>
+    public void ChamferChange(bool isOn)
+    {
+        SetValue(ZF.ZFWidth, isOn ? 1 : 0, ZF.TypeWidth, ZF.TypeDirection, ZF.ColorIndex);
+    }
+
+    /// <summary>
+    /// 倒角方向: 选中项在列表中的序号
+    /// </summary>
+    public void DirectionChange(Toggle tog)
+    {
+        if (tog.isOn)
+        {
+            SetValue(ZF.ZFWidth, ZF.ZFType, ZF.TypeWidth, tog.transform.GetSiblingIndex(), ZF.ColorIndex);
+        }
+    }
+
+    /// <summary>
+    /// 砖缝颜色按钮
+    /// </summary>
+    public void ColorClick(int index)
+    {
+        SetValue(ZF.ZFWidth, ZF.ZFType, ZF.TypeWidth, ZF.TypeDirection, index);
     }
 
     public ZhuanFeng GetZhuanFeng()
