@@ -178,8 +178,8 @@ internal static class Accounts
         string ic = S(acc, "icid");
         if (ic == "")
         {
-            ic = Md5(S(acc, "name") + Guid.NewGuid()).Substring(0, 16);
-            r.B.Db.Exec("UPDATE accounts SET icid=$1 WHERE name=$0", acc["name"], ic);
+            r.B.Db.Exec("UPDATE accounts SET icid=$1 WHERE name=$0 AND IFNULL(icid, '')=''", acc["name"], Md5(S(acc, "name") + Guid.NewGuid()).Substring(0, 16));
+            ic = S(Find(r, r["userid"]), "icid");      // a request at the same time may have made it first
         }
         return Text("1*" + ic);
     }

@@ -200,7 +200,7 @@ public class DiyTileTests
         app.Click(UI + "Bottom/BottomList/DIYProcess");
         app.Click(DIY + "TabList/Cut");
         app.Click(Products + "102");
-        app.Until(() => TextureController.UserTexture.SelectTextureName == "102" && app.Input(DIY + "Cut/Width") != "0", 5f, "the product in the cut tab");
+        app.Until(() => TextureController.UserTexture.SelectTextureName == "102" && app.Input(DIY + "Cut/Width") is not ("" or "0"), 5f, "the product in the cut tab");
         Texture2D product = TextureController.UserTexture.SelectTexture;
         w = product.width; h = product.height;
         Assert.Equal(w.ToString(), app.Input(DIY + "Cut/Width"));
