@@ -35,6 +35,9 @@ public sealed class AppFixture : IDisposable
     public static string DataFolder { get; private set; }
     public static string AssetsFolder { get; private set; }
 
+    // downloaded rooms, scene files and undo steps are BinaryFormatter blobs, as the Player's runtime config allows
+    static AppFixture() => AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
+
     public AppFixture()
     {
         lock (gate)
@@ -151,6 +154,123 @@ public sealed class AppFixture : IDisposable
         Click("MessageBoxCanvas/UIArea/Box/" + (two ? "ButtonListDouble/" + (ok ? "Ok" : "Cancel") : "ButtonListOne/Ok"));
         Until(() => Find("MessageBoxCanvas") == null, 5f, "the message box to close");
         return msg;
+    }
+
+    /// <summary>Frames paced with real time, for work the app does on its own threads (downloads); fails after that many real seconds.</summary>
+    public void Paced(Func<bool> cond, string what, double seconds = 30)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!cond())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what + Errors());
+            Engine.Step();
+            Thread.Sleep(5);
+        }
+    }
+
+    /// <summary>A press and release at a screen point (the Player's press X Y).</summary>
+    public void Press(Vector2 point)
+    {
+        Engine.SetMousePosition(point);
+        Engine.SetMouseButton(0, true);
+        Engine.Step();
+        Engine.SetMouseButton(0, false);
+        Engine.Step();
+    }
+
+    /// <summary>Press on an object (or, with no path, at a point), move to a screen point over ten frames, release (the Player's drag).</summary>
+    public void Drag(string path, Vector2 from, Vector2 to)
+    {
+        GameObject go = path == null ? null : Get(path);
+        if (go != null) from = go.transform.position;
+        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from, pointerEnter = go, rawPointerPress = go };
+        Engine.SetMousePosition(from);
+        Engine.SetMouseButton(0, true);
+        if (go != null) data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+        Engine.Step();
+        var dragged = go == null ? null : ExecuteEvents.GetEventHandler<IBeginDragHandler>(go);
+        for (int i = 1; i <= 10; i++)
+        {
+            Vector2 p = from + (to - from) * (i / 10f);
+            data.delta = p - data.position;
+            data.position = p;
+            Engine.SetMousePosition(p);
+            if (dragged != null)
+            {
+                if (i == 1) ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+                ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+            }
+            Engine.Step();
+        }
+        Engine.SetMouseButton(0, false);
+        if (go != null) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+        if (dragged != null) ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+        Engine.Step();
+    }
+
+    /// <summary>Picks a file in the file chooser that stands in for the phone's album and camera.</summary>
+    public void PickFile(string path)
+    {
+        Until(() => Find("FileDialogCanvas") != null, 5f, "the file chooser");
+        Type("FileDialogCanvas/Box/PathInputField", path);
+        Click("FileDialogCanvas/Box/Ok");
+        Run(0.5f);
+    }
+
+    // ---- the user's way in ----
+
+    /// <summary>Signs in through the Login scene, up to the resource check (its dialog, or Main when all is there).</summary>
+    public void SignIn(string user, string password)
+    {
+        LoadScene("Login");
+        Type("LoginWindows/UserNameInputField", user);
+        Type("LoginWindows/PassWordInputField", password);
+        Click("LoginWindows/Login");
+        Until(() => Message != null || ActiveScene == "Main", 30f, "the resource check");
+    }
+
+    /// <summary>Signs in and answers the resource check with its download button, until Main shows the user.</summary>
+    public void SignInToMain(string user, string password)
+    {
+        SignIn(user, password);
+        if (ActiveScene != "Main") AnswerMessage();
+        Paced(() => ActiveScene == "Main", "Main");
+        Until(() => Find("MainController/UserPanel/UserName")?.GetComponent<Text>().text.Length > 0, 5f, "Main");
+    }
+
+    /// <summary>Registers the test's own account (paid for 30 days unless told otherwise, of the given role), signs it in and takes the resource download to Main.</summary>
+    public void NewAccountToMain(string user, string password, string tel, bool paid = true, string role = null)
+    {
+        Register(user, password, tel);
+        if (paid) Assert.True(SetExpiry(user, DateTime.Today.AddDays(30)));
+        if (role != null) ServerApp.SetRole(user, role);
+        SignInToMain(user, password);
+    }
+
+    /// <summary>A paid account signs in, downloads the room keting01 in the scene catalogue and opens it, up to the design screen's products.</summary>
+    public void OpenRoom(string user, string password, string tel)
+    {
+        const string P = "MenuController/UIWindow/PeiZhuan/ScenePage/";
+        NewAccountToMain(user, password, tel);
+        Click("MainController/MainPanel/Content/PeiZhuan");
+        Paced(() => Find(P + "Next") != null, "the catalogue");
+        Click(P + "Next");
+        Until(() => Find(P + "List/1/UISceneNumberText") != null, 5f, "keting01's cell");
+        Run(0.5f);
+        if (Find(P + "List/1/DownLoadBtn") != null) Click(P + "List/1/DownLoadBtn");
+        Paced(() => Find(P + "List/1/DeleteBtn") != null, "keting01 downloaded");
+        Click(P + "List/1");
+        Until(() => Find(Products + "102") != null, 10f, "the design screen and its products");
+    }
+
+    /// <summary>The product list of the design screen of an open room.</summary>
+    const string Products = "Canvas(Clone)/UIWindow/ProductPanel/Product/ScrollView/Viewport/ProductList/";
+
+    /// <summary>Picks a product in the design screen's list and waits for its paving picture.</summary>
+    public void PickProduct(string id)
+    {
+        Click(Products + id);
+        Until(() => TextureController.UserTexture.SelectTexture != null && TextureController.UserTexture.SelectTextureName == id, 5f, "product " + id);
     }
 
     static string Errors() => Engine.Errors.Count == 0 ? "" : "\nengine errors:\n" + string.Join("\n", Engine.Errors.Select(e => e.ToString()));

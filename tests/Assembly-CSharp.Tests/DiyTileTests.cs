@@ -17,47 +17,10 @@ public class DiyTileTests
     static readonly Color32 Red = new Color32(220, 30, 30, 255), Blue = new Color32(30, 40, 210, 255);
     readonly AppFixture app;
 
-    static DiyTileTests() => AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
-
     public DiyTileTests(AppFixture fixture)
     {
         app = fixture;
         app.Reset();
-    }
-
-    /// <summary>A paid account of role 4 signs in, downloads the room keting01 and opens it.</summary>
-    void OpenRoom(string user, string tel)
-    {
-        AppFixture.Register(user, "diy123", tel);
-        Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
-        app.LoadScene("Login");
-        app.Type("LoginWindows/UserNameInputField", user);
-        app.Type("LoginWindows/PassWordInputField", "diy123");
-        app.Click("LoginWindows/Login");
-        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
-        if (app.ActiveScene != "Main") app.AnswerMessage();
-        Paced(() => app.ActiveScene == "Main", "Main");
-        const string P = "MenuController/UIWindow/PeiZhuan";
-        app.Click("MainController/MainPanel/Content/PeiZhuan");
-        Paced(() => app.Find(P + "/ScenePage/Next") != null, "the catalogue");
-        app.Click(P + "/ScenePage/Next");
-        app.Until(() => app.Find(P + "/ScenePage/List/1/UISceneNumberText") != null, 5f, "keting01's cell");
-        app.Run(0.5f);
-        if (app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null) app.Click(P + "/ScenePage/List/1/DownLoadBtn");
-        Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
-        app.Click(P + "/ScenePage/List/1");
-        app.Until(() => app.Find(Products + "102") != null, 10f, "the design screen and its products");
-    }
-
-    void Paced(Func<bool> cond, string what)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!cond())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < 30, "timed out waiting for " + what + string.Concat(Engine.Errors.Select(e => "\n" + e)));
-            Engine.Step();
-            Thread.Sleep(5);
-        }
     }
 
     /// <summary>A 200x100 photo file, red where red(x, y), else blue.</summary>
@@ -89,9 +52,7 @@ public class DiyTileTests
     void ChoosePhoto(string button, string path)
     {
         app.Click(button);
-        app.Until(() => app.Find("FileDialogCanvas") != null, 5f, "the file chooser");
-        app.Type("FileDialogCanvas/Box/PathInputField", path);
-        app.Click("FileDialogCanvas/Box/Ok");
+        app.PickFile(path);
     }
 
     static Texture2D Load(string file)
@@ -117,7 +78,7 @@ public class DiyTileTests
     [Fact]
     public void J15_PhotoToTile_PerspectiveCropAndSize_SavedOnServerAndLocally()
     {
-        OpenRoom("j15photo", "13800001501");
+        app.OpenRoom("j15photo", "diy123", "13800001501");
         ChoosePhoto(UI + "Left/ScrollView/Viewport/ButtonList/PhotoBtn", Photo("j15", (x, y) => x < 100));
         app.Until(() => app.Find(Trans + "Save") != null, 5f, "the perspective window");
         app.Run(0.1f);
@@ -150,7 +111,7 @@ public class DiyTileTests
     [Fact]
     public void PhotoTile_AMissingFileIsTold_AndADeclinedUploadPavesWithoutSaving()
     {
-        OpenRoom("j15local", "13800001502");
+        app.OpenRoom("j15local", "diy123", "13800001502");
         ChoosePhoto(UI + "Left/ScrollView/Viewport/ButtonList/PhotoBtn", Path.Combine(AppFixture.DataFolder, "no-such-photo.png"));
         Assert.Equal("图片文件不存在", app.AnswerMessage());
         Assert.Null(app.Find("TransFormCanvas(Clone)"));
@@ -174,7 +135,7 @@ public class DiyTileTests
     [Fact]
     public void J16_MirrorTileSaved_CutTileCropsAndZooms()
     {
-        OpenRoom("j16diy", "13800001601");
+        app.OpenRoom("j16diy", "diy123", "13800001601");
         app.Click(UI + "Bottom/BottomList/DIYProcess");
         app.Until(() => app.Find(DIY + "Alignment/Save") != null, 5f, "the DIY window");
         app.Click(DIY + "Alignment/Save");

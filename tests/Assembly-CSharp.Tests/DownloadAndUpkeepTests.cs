@@ -1,5 +1,4 @@
 extern alias server;
-using System.Diagnostics;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,35 +19,6 @@ public class DownloadAndUpkeepTests
         app.Reset();
     }
 
-    /// <summary>Frames paced with real time as the Player runs them, for work the app does on its own threads (the file download).</summary>
-    void UntilPaced(Func<bool> cond, double seconds, string what)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!cond())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what + string.Concat(Engine.Errors.Select(e => "\n" + e)));
-            Engine.Step();
-            Thread.Sleep((int)(Engine.FrameTime * 1000));
-        }
-    }
-
-    void SignIn(string name)
-    {
-        app.LoadScene("Login");
-        app.Type("LoginWindows/UserNameInputField", name);
-        app.Type("LoginWindows/PassWordInputField", Password);
-        app.Click("LoginWindows/Login");
-        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
-    }
-
-    /// <summary>Signs in and answers the resource check with its download button, until Main.</summary>
-    void SignInToMain(string name)
-    {
-        SignIn(name);
-        if (app.ActiveScene != "Main") app.AnswerMessage();
-        UntilPaced(() => app.ActiveScene == "Main", 30, "Main");
-    }
-
     static Dictionary<string, string> ServerSceneUse()
     {
         var doc = new XmlDocument();
@@ -66,11 +36,11 @@ public class DownloadAndUpkeepTests
         Slider progress;
         try
         {
-            SignIn("j6user");
+            app.SignIn("j6user", Password);
             Assert.StartsWith("需要下载资源文件，确认下载吗", app.AnswerMessage());
             app.Until(() => app.Find("LoginController/DownLoadWindows/DownLoadProgress") != null, 10f, "the download window");
             progress = app.Get("LoginController/DownLoadWindows/DownLoadProgress").GetComponent<Slider>();
-            UntilPaced(() => app.ActiveScene == "Main", 30, "Main");
+            app.Paced(() => app.ActiveScene == "Main", "Main");
         }
         finally
         {
@@ -101,14 +71,14 @@ public class DownloadAndUpkeepTests
     public void ResourceCheck_MissingFile_AsksToDownloadItAgain()
     {
         AppFixture.Register("j6defect", Password, "13900000062");
-        SignInToMain("j6defect");
+        app.SignInToMain("j6defect", Password);
         string help = GlobalClass.GetApp_FilePath() + "/help/help.txt";
         File.Delete(help);
 
         app.Reset();
-        SignIn("j6defect");
+        app.SignIn("j6defect", Password);
         Assert.StartsWith("检测到本地文件不全，是否需要继续下载？", app.AnswerMessage());
-        UntilPaced(() => app.ActiveScene == "Main", 30, "Main");
+        app.Paced(() => app.ActiveScene == "Main", "Main");
         Assert.True(File.Exists(help));
     }
 
@@ -116,9 +86,9 @@ public class DownloadAndUpkeepTests
     public void ResourceCheck_AfterAFullDownload_NextSignInGoesStraightToMain()
     {
         AppFixture.Register("j6again", Password, "13900000064");
-        SignInToMain("j6again");
+        app.SignInToMain("j6again", Password);
         app.Reset();
-        SignIn("j6again");
+        app.SignIn("j6again", Password);
         Assert.Null(app.Message);
         Assert.Equal("Main", app.ActiveScene);
     }
@@ -127,7 +97,7 @@ public class DownloadAndUpkeepTests
     public void UserTile_SavedAfterTheDownload_KeepsItsPicturesAtTheNextSignIn()
     {
         AppFixture.Register("j6tile", Password, "13900000065");
-        SignInToMain("j6tile");
+        app.SignInToMain("j6tile", Password);
         // a tile saved as DIYProcess.UpLoadImage saves it: saveuserproduct, then its pictures and the list's new version kept locally
         byte[] jpg = new Texture2D(8, 8).EncodeToJPG();
         var form = new MultipartFormDataContent { { new StringContent("saveuserproduct"), "a" }, { new StringContent("j6tile"), "name" },
@@ -142,7 +112,7 @@ public class DownloadAndUpkeepTests
         list.Save(dir + "/products_content.xml");
 
         app.Reset();
-        SignInToMain("j6tile");
+        app.SignInToMain("j6tile", Password);
         Assert.True(File.Exists(dir + "/" + saved[3]) && File.Exists(dir + "/" + saved[4]), "the tile's pictures");
     }
 
@@ -150,7 +120,7 @@ public class DownloadAndUpkeepTests
     public void ResourceCheck_ListUnreachable_OffersRetry_AndSkipOpensMain()
     {
         AppFixture.Register("j6fail", Password, "13900000063");
-        SignIn("j6fail");
+        app.SignIn("j6fail", Password);
         GlobalClass.NetworkUrl = "http://127.0.0.1:9";
         app.AnswerMessage();
         Assert.Equal("获取配置文件失败，是否需要重试", app.AnswerMessage(ok: false));
@@ -192,14 +162,14 @@ public class DownloadAndUpkeepTests
     {
         AppFixture.Register("j8user", Password, "13900000081");
         AppFixture.SetExpiry("j8user", DateTime.Today.AddDays(30));
-        SignInToMain("j8user");
+        app.SignInToMain("j8user", Password);
         AppFixture.Post("openscenenum", ("username", "someone"), ("sceneid", "2"), ("brandid", "312"));
         string count = ServerSceneUse()["2"];
 
         app.Run(61);
         Assert.Equal("Main", app.ActiveScene);
         Assert.Equal(count, GlobalClass.SceneClicks["2"]);
-        UntilPaced(() => DataHelper.SelectSceneBySceneId("2").Rows[0]["scene_clicksum"].ToString() == count, 5, "the local click count");
+        app.Paced(() => DataHelper.SelectSceneBySceneId("2").Rows[0]["scene_clicksum"].ToString() == count, "the local click count", 5);
 
         SendMessageToServer.SendSceneMessage("2");
         string next = (int.Parse(count) + 1).ToString();
@@ -212,7 +182,7 @@ public class DownloadAndUpkeepTests
     public void UnpaidAccount_IsSentBackToLogin_ByTheMinuteExpiryCheck()
     {
         AppFixture.Register("j8unpaid", Password, "13900000082");
-        SignInToMain("j8unpaid");
+        app.SignInToMain("j8unpaid", Password);
         app.Run(58);
         Assert.Equal("Main", app.ActiveScene);
         app.Run(3);
@@ -225,7 +195,7 @@ public class DownloadAndUpkeepTests
         AppFixture.Register("j8shared", Password, "13900000083");
         AppFixture.SetExpiry("j8shared", DateTime.Today.AddDays(30));
         ServerApp.SetRole("j8shared", "5");
-        SignInToMain("j8shared");
+        app.SignInToMain("j8shared", Password);
         app.Run(31);
         Assert.Null(app.Message);
 
@@ -241,7 +211,7 @@ public class DownloadAndUpkeepTests
         AppFixture.Register("j8offline", Password, "13900000084");
         AppFixture.SetExpiry("j8offline", DateTime.Today.AddDays(30));
         ServerApp.SetRole("j8offline", "5");
-        SignInToMain("j8offline");
+        app.SignInToMain("j8offline", Password);
         GlobalClass.NetworkUrl = "http://127.0.0.1:9";
         app.Run(61);
         Assert.Null(app.Message);

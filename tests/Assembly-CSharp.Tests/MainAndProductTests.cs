@@ -17,27 +17,6 @@ public class MainAndProductTests
         app.Reset();
     }
 
-    /// <summary>Signs in a paid account (the test's own) and takes the resource download to Main, as the user does.</summary>
-    void SignInToMain(string user, string tel, bool paid = true)
-    {
-        AppFixture.Register(user, "pass123", tel);
-        if (paid) Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
-        app.LoadScene("Login");
-        app.Type("LoginWindows/UserNameInputField", user);
-        app.Type("LoginWindows/PassWordInputField", "pass123");
-        app.Click("LoginWindows/Login");
-        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
-        if (app.ActiveScene != "Main") app.AnswerMessage();
-        // the download runs on the app's own threads: frames paced with real time
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (app.ActiveScene != "Main" && clock.Elapsed.TotalSeconds < 30)
-        {
-            Engine.Step();
-            Thread.Sleep(5);
-        }
-        app.Until(() => app.Find("MainController/UserPanel/UserName")?.GetComponent<Text>().text.Length > 0, 5f, "Main");
-    }
-
     void OpenProducts(string series)
     {
         app.Click("MainController/MainPanel/Content/Product");
@@ -49,7 +28,7 @@ public class MainAndProductTests
     [Fact]
     public void J9_Main_ShowsUser_OpensProductsAndFunctions_SignsOut()
     {
-        SignInToMain("j9main", "13800000091");
+        app.NewAccountToMain("j9main", "pass123", "13800000091");
         Assert.Equal("j9main[退出]", app.Text("MainController/UserPanel/UserName"));
 
         OpenProducts("10");
@@ -78,7 +57,7 @@ public class MainAndProductTests
     [Fact]
     public void UnpaidAccount_IsSentBackToLogin_ByTheExpiryCheck()
     {
-        SignInToMain("j9unpaid", "13800000092", paid: false);
+        app.NewAccountToMain("j9unpaid", "pass123", "13800000092", paid: false);
         app.Run(30f);
         Assert.Equal("Main", app.ActiveScene);
         app.Until(() => app.ActiveScene == "Login", 40f, "the expiry check");
@@ -87,7 +66,7 @@ public class MainAndProductTests
     [Fact]
     public void J10_Catalogue_SeriesProducts_DetailPictures_Variants()
     {
-        SignInToMain("j10user", "13800000101");
+        app.NewAccountToMain("j10user", "pass123", "13800000101");
         OpenProducts("10");
         Assert.Equal("耐磨防滑的地面砖", app.Text("Product/ProductPanel/DescribeBox/Summary/Describe"));
         Assert.Equal("米白抛光砖 Ivory Polished", app.Text("Product/ProductPanel/ProductPage/List/101/ProductName"));
@@ -119,7 +98,7 @@ public class MainAndProductTests
     [Fact]
     public void J11_Favourites_Add_List_Delete()
     {
-        SignInToMain("j11user", "13800000111");
+        app.NewAccountToMain("j11user", "pass123", "13800000111");
         OpenProducts("10");
         app.Click("Product/ProductPanel/ProductPage/List/102/Collection");
         app.Until(() => app.Find("NoticeBoxCanvas/ContentBox/Message")?.GetComponent<Text>().text == "关注成功", 10f, "关注成功");
@@ -140,7 +119,7 @@ public class MainAndProductTests
     [Fact]
     public void J12_ProductPage_Share_Print_ShopCar_Order()
     {
-        SignInToMain("j12user", "13800000121");
+        app.NewAccountToMain("j12user", "pass123", "13800000121");
         OpenProducts("10");
         app.Click("Product/ProductPanel/ProductPage/List/101");
         app.Until(() => app.Find("PCCanvas(Clone)/Content/QrCodeImage/Share") != null, 5f, "the product detail");

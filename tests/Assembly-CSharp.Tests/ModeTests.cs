@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using GlobalClass = WELLELOR.GlobalClass;
@@ -8,15 +7,11 @@ using GlobalClass = WELLELOR.GlobalClass;
 [Collection("App")]
 public class ModeTests
 {
-    const string P = "MenuController/UIWindow/PeiZhuan";
     const string UI = "Canvas(Clone)/UIWindow/";
     const string Products = UI + "ProductPanel/Product/ScrollView/Viewport/ProductList/";
     const string Bottom = UI + "Bottom/BottomList/";
     const string Middle = UI + "Bottom/BottomMiddle/";
     readonly AppFixture app;
-
-    // the downloaded room is a BinaryFormatter blob, as the Player's runtime config allows
-    static ModeTests() => AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
 
     public ModeTests(AppFixture fixture)
     {
@@ -24,88 +19,11 @@ public class ModeTests
         app.Reset();
     }
 
-    /// <summary>A paid account signs in, downloads the room keting01 in the catalogue and opens it.</summary>
-    void OpenRoom(string user, string tel)
-    {
-        AppFixture.Register(user, "mode123", tel);
-        Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
-        app.LoadScene("Login");
-        app.Type("LoginWindows/UserNameInputField", user);
-        app.Type("LoginWindows/PassWordInputField", "mode123");
-        app.Click("LoginWindows/Login");
-        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
-        if (app.ActiveScene != "Main") app.AnswerMessage();
-        Paced(() => app.ActiveScene == "Main", "Main");
-        app.Click("MainController/MainPanel/Content/PeiZhuan");
-        Paced(() => app.Find(P + "/ScenePage/Next") != null, "the catalogue");
-        app.Click(P + "/ScenePage/Next");
-        app.Until(() => app.Find(P + "/ScenePage/List/1/UISceneNumberText") != null, 5f, "keting01's cell");
-        app.Run(0.5f);
-        if (app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null) app.Click(P + "/ScenePage/List/1/DownLoadBtn");
-        Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
-        app.Click(P + "/ScenePage/List/1");
-        app.Until(() => app.Find(Products + "102") != null, 10f, "the design screen and its products");
-    }
-
-    void Paced(Func<bool> cond, string what, double seconds = 30)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!cond())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what + string.Concat(Engine.Errors.Select(e => "\n" + e)));
-            Engine.Step();
-            Thread.Sleep(5);
-        }
-    }
-
-    /// <summary>A press and release at a screen point.</summary>
-    void Press(Vector2 point)
-    {
-        Engine.SetMousePosition(point);
-        Engine.SetMouseButton(0, true);
-        Engine.Step();
-        Engine.SetMouseButton(0, false);
-        Engine.Step();
-    }
-
-    /// <summary>Press on an object, move to a screen point over ten frames, release (the Player's drag).</summary>
-    void Drag(string path, Vector2 to)
-    {
-        GameObject go = app.Get(path);
-        Vector2 from = go.transform.position;
-        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from, pointerEnter = go, rawPointerPress = go };
-        Engine.SetMousePosition(from);
-        Engine.SetMouseButton(0, true);
-        data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
-        Engine.Step();
-        var dragged = ExecuteEvents.GetEventHandler<IBeginDragHandler>(go);
-        for (int i = 1; i <= 10; i++)
-        {
-            Vector2 p = from + (to - from) * (i / 10f);
-            data.delta = p - data.position;
-            data.position = p;
-            Engine.SetMousePosition(p);
-            if (i == 1) ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
-            ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
-            Engine.Step();
-        }
-        Engine.SetMouseButton(0, false);
-        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-        ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
-        Engine.Step();
-    }
-
-    void PickProduct(string id)
-    {
-        app.Click(Products + id);
-        app.Until(() => TextureController.UserTexture.SelectTexture != null && TextureController.UserTexture.SelectTextureName == id, 5f, "product " + id);
-    }
-
     [Fact]
     public void J21_Medallion_FromTemplate_ProductInSlots_PlacedOnTheFloor()
     {
-        OpenRoom("j21pinhua", "13800002101");
-        PickProduct("102");
+        app.OpenRoom("j21pinhua", "mode123", "13800002101");
+        app.PickProduct("102");
         const string W = UI + "PinhuaWindows/";
         const string D = W + "DefaultPanel/";
         app.Click(Bottom + "Pinhua");
@@ -125,7 +43,7 @@ public class ModeTests
         app.Run(0.5f);
         Assert.True(PinhuaController.UserController.CreatPinhua);
 
-        Press(new Vector2(500, 150));                                     // on the floor
+        app.Press(new Vector2(500, 150));                                     // on the floor
         app.Until(() => PinhuaController.UserController.PinhuaList.Count == 1, 5f, "the placed medallion");
         GameObject placed = PinhuaController.UserController.PinhuaMode;
         Assert.StartsWith("ph01*", placed.name);
@@ -144,11 +62,11 @@ public class ModeTests
     [Fact]
     public void J22_WaistLine_DrawnPointByPoint_SavedWithTheProduct()
     {
-        OpenRoom("j22line", "13800002201");
+        app.OpenRoom("j22line", "mode123", "13800002201");
         const string B = "Canvas(Clone)/BodaxianUI/";
         app.Click(UI + "Left/ScrollView/Viewport/ButtonList/BodaxianBtn");   // no product picked yet
         Assert.Equal("请先选择一款产品", app.AnswerMessage());
-        PickProduct("102");
+        app.PickProduct("102");
         app.Click(UI + "Left/ScrollView/Viewport/ButtonList/BodaxianBtn");
         app.Run(0.5f);
         Assert.Null(app.Find("Canvas(Clone)/UIWindow"));
@@ -157,7 +75,7 @@ public class ModeTests
         Assert.Equal("请先编辑波导线", app.AnswerMessage());
 
         app.Click(B + "EditWindows/EditButtonList/Brush");
-        foreach (var point in new[] { new Vector2(500, 150), new Vector2(1100, 150), new Vector2(1100, 250) }) Press(point);
+        foreach (var point in new[] { new Vector2(500, 150), new Vector2(1100, 150), new Vector2(1100, 250) }) app.Press(point);
         Assert.Equal(3, DrawWaveLineController.Init.Points.Count);
         Assert.Equal(2, DrawWaveLineController.Init.Lines.Count);
         app.Click(B + "EditWindows/Save");
@@ -190,7 +108,7 @@ public class ModeTests
     [Fact]
     public void J23_RegularTemplate_PavesTheFloor_AndTheLibraryChoosesTheTemplatesShown()
     {
-        OpenRoom("j23mode", "13800002301");
+        app.OpenRoom("j23mode", "mode123", "13800002301");
         string list = Middle + "ConventionPanel/ConventionList";
         app.Click(Bottom + "Convention");
         app.Until(() => app.Get(list).transform.childCount == 3, 5f, "the regular templates");
@@ -198,11 +116,11 @@ public class ModeTests
         app.Until(() => ConventionController.UserConvention.CvMode != null && ConventionController.UserConvention.CvMode.name == "cg02", 5f, "template cg02");
         Assert.Equal("这个模板的砖缝是固定的，所以只能调整砖缝颜色", app.Text("NoticeBoxCanvas/ContentBox/Message"));
         Assert.Equal(2f, ConventionController.UserConvention.WidthScale);
-        PickProduct("102");
+        app.PickProduct("102");
         Material tile = ConventionController.UserConvention.CvMode.transform.Find("Zhuan").GetComponent<MeshRenderer>().materials[0];
         Assert.Equal("102", tile.mainTexture.name);                                  // the template's tiles carry the product
 
-        Drag(Products + "102", new Vector2(960, 100));
+        app.Drag(Products + "102", default, new Vector2(960, 100));
         Material floor = GameObject.Find("keting01/Floor").GetComponent<MeshRenderer>().material;
         Assert.StartsWith("常规铺贴@cg02@102@", floor.mainTexture.name);
         Assert.Equal(1000f / (64 * 2), floor.mainTextureScale.x, 3);
@@ -228,7 +146,7 @@ public class ModeTests
     [Fact]
     public void IrregularTemplate_FillsTheEmptySlots_AndPavesWithItsPicture()
     {
-        OpenRoom("j23irr", "13800002302");
+        app.OpenRoom("j23irr", "mode123", "13800002302");
         const string W = UI + "IrregularWindows/";
         app.Click(Bottom + "Irregular");
         app.Until(() => app.Find(Middle + "IrregularPanel/IrregularList/bg01") != null, 5f, "the irregular templates");
@@ -236,14 +154,14 @@ public class ModeTests
         app.Until(() => IrregularController.UserIrregular.UIMode != null, 5f, "template bg01");
         Assert.Equal("第一块产品尺寸(mm)：60x30", app.Text(W + "FristSizeText"));
         Assert.Equal(3, app.Get(W + "ButtonList").transform.childCount);
-        PickProduct("102");
+        app.PickProduct("102");
         app.Click(W + "SetTexture");                                       // the first slot; its size sets the template's
         Assert.Equal(128, IrregularController.UserIrregular.Width);
         app.Click(W + "Apply");
         app.Run(0.5f);
         Assert.Equal("不规则铺贴@bg01@102$102$102@False", IrregularController.UserIrregular.IrregularTexture.name);
 
-        Press(new Vector2(960, 100));                                      // irregular paving goes on the surface pressed
+        app.Press(new Vector2(960, 100));                                      // irregular paving goes on the surface pressed
         Material floor = GameObject.Find("keting01/Floor").GetComponent<MeshRenderer>().material;
         Assert.Same(IrregularController.UserIrregular.IrregularTexture, floor.mainTexture);
         Assert.Equal(new Vector2(1000f / 128, 1000f / 64), floor.mainTextureScale);
@@ -252,7 +170,7 @@ public class ModeTests
     [Fact]
     public void CombinationPicker_TakesAtMostTheTemplatesSlots_AndSaveKeepsThePicture()
     {
-        OpenRoom("j23comb", "13800002303");
+        app.OpenRoom("j23comb", "mode123", "13800002303");
         const string W = UI + "CombinationWindows/";
         const string Pick = "ProductViewerCanvas(Clone)/Windows/PList/List/";
         app.Click(Bottom + "Combination");
@@ -286,17 +204,17 @@ public class ModeTests
     [Fact]
     public void WaistLine_NameTaken_ShowsTheMessage_AndKeepsTheDrawing()
     {
-        OpenRoom("j22name", "13800002202");
+        app.OpenRoom("j22name", "mode123", "13800002202");
         const string B = "Canvas(Clone)/BodaxianUI/";
-        PickProduct("102");
+        app.PickProduct("102");
         for (int n = 0; n < 2; n++)
         {
             app.Click(UI + "Left/ScrollView/Viewport/ButtonList/BodaxianBtn");
             app.Run(0.5f);
             app.Click(B + "Windows/Creat");
             app.Click(B + "EditWindows/EditButtonList/Brush");
-            Press(new Vector2(500, 150 + 50 * n));
-            Press(new Vector2(1100, 150 + 50 * n));
+            app.Press(new Vector2(500, 150 + 50 * n));
+            app.Press(new Vector2(1100, 150 + 50 * n));
             app.Click(B + "EditWindows/Save");
             app.Type(B + "SaveWindows/NameInputField", "门口");
             app.Click(B + "SaveWindows/Save");

@@ -27,20 +27,7 @@ public class OrderTests
     /// <summary>A paid account (the test's own) signs in and opens the management centre from Main (after what it found there).</summary>
     void SignInToManage(string user, string tel, Action atMain = null)
     {
-        AppFixture.Register(user, "pass123", tel);
-        Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
-        app.LoadScene("Login");
-        app.Type("LoginWindows/UserNameInputField", user);
-        app.Type("LoginWindows/PassWordInputField", "pass123");
-        app.Click("LoginWindows/Login");
-        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
-        if (app.ActiveScene != "Main") app.AnswerMessage();
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (app.Find("MainController/MainPanel/Content/Manage") == null && clock.Elapsed.TotalSeconds < 30)
-        {
-            Engine.Step();
-            Thread.Sleep(5);
-        }
+        app.NewAccountToMain(user, "pass123", tel);
         atMain?.Invoke();
         app.Click("MainController/MainPanel/Content/Manage");
         app.Until(() => app.Find(M + "ContentPanel/Plan") != null, 10f, "the management centre");

@@ -1,6 +1,5 @@
 using System.Data;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using GlobalClass = WELLELOR.GlobalClass;
 
@@ -17,75 +16,17 @@ public class PlanTests
     static readonly Vector2 FloorPoint = new Vector2(960, 100);
     readonly AppFixture app;
 
-    // downloaded rooms are BinaryFormatter blobs, as the Player's runtime config allows
-    static PlanTests() => AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
-
     public PlanTests(AppFixture fixture)
     {
         app = fixture;
         app.Reset();
     }
 
-    /// <summary>A paid account signs in, downloads keting01 in the catalogue and opens it.</summary>
-    void OpenRoom(string user, string tel)
-    {
-        AppFixture.Register(user, "plan123", tel);
-        Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
-        app.LoadScene("Login");
-        app.Type("LoginWindows/UserNameInputField", user);
-        app.Type("LoginWindows/PassWordInputField", "plan123");
-        app.Click("LoginWindows/Login");
-        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
-        if (app.ActiveScene != "Main") app.AnswerMessage();
-        Paced(() => app.ActiveScene == "Main", "Main");
-        app.Click("MainController/MainPanel/Content/PeiZhuan");
-        Paced(() => app.Find(P + "/ScenePage/Next") != null, "the catalogue");
-        app.Click(P + "/ScenePage/Next");
-        app.Until(() => app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null || app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, 5f, "keting01's cell");
-        if (app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null) app.Click(P + "/ScenePage/List/1/DownLoadBtn");
-        Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
-        app.Click(P + "/ScenePage/List/1");
-        app.Until(() => app.Find(Products + "102") != null, 10f, "the design screen and its products");
-    }
-
-    void Paced(Func<bool> cond, string what, double seconds = 30)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!cond())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what + string.Concat(Engine.Errors.Select(e => "\n" + e)));
-            Engine.Step();
-            Thread.Sleep(5);
-        }
-    }
-
     /// <summary>Picks product 102 and drags it onto the floor (the Player's drag).</summary>
     void PaveFloor()
     {
-        app.Click(Products + "102");
-        app.Until(() => TextureController.UserTexture.SelectTextureName == "102", 5f, "product 102");
-        GameObject go = app.Get(Products + "102");
-        Vector2 from = go.transform.position;
-        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from, pointerEnter = go, rawPointerPress = go };
-        Engine.SetMousePosition(from);
-        Engine.SetMouseButton(0, true);
-        data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
-        Engine.Step();
-        var dragged = ExecuteEvents.GetEventHandler<IBeginDragHandler>(go);
-        for (int i = 1; i <= 10; i++)
-        {
-            Vector2 p = from + (FloorPoint - from) * (i / 10f);
-            data.delta = p - data.position;
-            data.position = p;
-            Engine.SetMousePosition(p);
-            if (i == 1) ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
-            ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
-            Engine.Step();
-        }
-        Engine.SetMouseButton(0, false);
-        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-        ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
-        Engine.Step();
+        app.PickProduct("102");
+        app.Drag(Products + "102", default, FloorPoint);
         Assert.Equal("常规铺贴@cg01@102", Floor.mainTexture.name);
     }
 
@@ -107,7 +48,7 @@ public class PlanTests
     [Fact]
     public void J24_LocalPlan_Save_List_PavingList_Restore_Delete()
     {
-        OpenRoom("j24local", "13800002401");
+        app.OpenRoom("j24local", "plan123", "13800002401");
         app.Click(Buttons + "SavePlanBtn");
         Assert.Equal("必须使用一种产品才可以保存方案", app.AnswerMessage());
 
@@ -135,7 +76,7 @@ public class PlanTests
         app.Click(Pav + "Back");
 
         app.Click(Plans + item.name + "/Restore");                    // the plan in its room
-        Paced(() => app.ActiveScene == "keting01" && PlanController.UserPlan != null && !PlanController.IsLoadPlan, "the plan restored");
+        app.Paced(() => app.ActiveScene == "keting01" && PlanController.UserPlan != null && !PlanController.IsLoadPlan, "the plan restored");
         Assert.Equal("常规铺贴@cg01@102", Floor.mainTexture.name);
 
         app.Click(UI + "BackBtn");
@@ -152,7 +93,7 @@ public class PlanTests
     {
         PaveFloor();
         app.Click(Buttons + "SavePlanBtn");
-        Paced(() => app.Find("Canvas(Clone)/OrderUI/OrderWindows/Close") != null, "the plan saved and its order window");
+        app.Paced(() => app.Find("Canvas(Clone)/OrderUI/OrderWindows/Close") != null, "the plan saved and its order window");
         app.Click("Canvas(Clone)/OrderUI/OrderWindows/Close");
         return GlobalClass.GetUserPlan_Path() + "/" + UserDataHelper.GetPlan().Rows[0]["plan_name"];
     }
@@ -160,7 +101,7 @@ public class PlanTests
     [Fact]
     public void OlderPlan_Version4_IsConverted_AndAnUnknownVersionIsRefused()
     {
-        OpenRoom("j24old", "13800002405");
+        app.OpenRoom("j24old", "plan123", "13800002405");
         string dir = SavePlan();
         // a plan left by the app's 4.0 version: grout by index, an old floor-plan medallion (now an Area04)
         File.WriteAllText(dir + "/plan.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><note><scenenumber psbparent=''>keting01</scenenumber>"
@@ -170,7 +111,7 @@ public class PlanTests
         OpenManagePlans();
         string item = FirstPlan.name;
         app.Click(Plans + item + "/Restore");
-        Paced(() => app.ActiveScene == "keting01" && PlanController.UserPlan != null && !PlanController.IsLoadPlan, "the 4.0 plan restored");
+        app.Paced(() => app.ActiveScene == "keting01" && PlanController.UserPlan != null && !PlanController.IsLoadPlan, "the 4.0 plan restored");
         Assert.Equal("常规铺贴@cg01@102", Floor.mainTexture.name);
         Assert.Equal(new Vector2(2, 2), Floor.mainTextureScale);
         var zf = (ZhuanFeng)ModeStaticClass.ModeClass.HaveZhuanFeng["Floor"];
@@ -184,21 +125,21 @@ public class PlanTests
         app.Click(UI + "BackBtn");
         app.Until(() => app.Find(Plans + item) != null, 5f, "the plan list again");
         app.Click(Plans + item + "/Restore");
-        Paced(() => app.Message != null, "the plan refused");
+        app.Paced(() => app.Message != null, "the plan refused");
         Assert.Equal("由于系统功能更新，您当前的方案已经不可用！", app.AnswerMessage());
     }
 
     [Fact]
     public void J24_CloudPlan_Upload_List_Open_Delete()
     {
-        OpenRoom("j24cloud", "13800002402");
+        app.OpenRoom("j24cloud", "plan123", "13800002402");
         PaveFloor();
         app.Click(Buttons + "NetPlanBtn");
         app.Until(() => app.Find("WaitingBoxCanvas") == null, 10f, "the cloud plan list");
         Assert.Equal(0, app.Get(Net + "ScrollView/Viewport/PlanList").transform.childCount);
 
         app.Click(Net + "ButtonPanel/UpLoadBtn");
-        Paced(() => app.Find(Net + "ScrollView/Viewport/PlanList") != null && app.Get(Net + "ScrollView/Viewport/PlanList").transform.childCount == 1 && app.Find("WaitingBoxCanvas") == null, "the plan uploaded and listed");
+        app.Paced(() => app.Find(Net + "ScrollView/Viewport/PlanList") != null && app.Get(Net + "ScrollView/Viewport/PlanList").transform.childCount == 1 && app.Find("WaitingBoxCanvas") == null, "the plan uploaded and listed");
         GameObject item = app.Get(Net + "ScrollView/Viewport/PlanList").transform.GetChild(0).gameObject;
         Assert.Equal("方案1", item.transform.Find("MainPanel/Text").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Contains("id=\"" + item.name + "\"", AppFixture.Post("userGetPlan", ("username", "j24cloud"), ("scene_number", "keting01")));
@@ -207,15 +148,15 @@ public class PlanTests
         app.Click(UI + "Top/ChexiaoBtn");
         Assert.Null(Floor.mainTexture);
         app.Click(Buttons + "NetPlanBtn");
-        Paced(() => app.Find(Net + "ScrollView/Viewport/PlanList/" + item.name) != null && app.Find("WaitingBoxCanvas") == null, "the cloud plan list");
+        app.Paced(() => app.Find(Net + "ScrollView/Viewport/PlanList/" + item.name) != null && app.Find("WaitingBoxCanvas") == null, "the cloud plan list");
         app.Click(Net + "ScrollView/Viewport/PlanList/" + item.name);
-        Paced(() => Floor.mainTexture != null && app.Find("WaitingBoxCanvas") == null, "the cloud plan opened");
+        app.Paced(() => Floor.mainTexture != null && app.Find("WaitingBoxCanvas") == null, "the cloud plan opened");
         Assert.Equal("常规铺贴@cg01@102", Floor.mainTexture.name);
         Assert.True(File.Exists(GlobalClass.persistentDataPath + "/Temp/j24cloud_netplan/plan_" + item.name + "/plan.xml"));
 
         app.Click(Net + "ButtonPanel/DeleteBtn");                            // delete mode: each plan shows its Close
         app.Click(Net + "ScrollView/Viewport/PlanList/" + item.name + "/Close");
-        Paced(() => app.Find(Net + "ScrollView/Viewport/PlanList/" + item.name) == null, "the plan deleted");
+        app.Paced(() => app.Find(Net + "ScrollView/Viewport/PlanList/" + item.name) == null, "the plan deleted");
         Assert.Equal("删除成功", app.Text("NoticeBoxCanvas/ContentBox/Message"));
         Assert.DoesNotContain("<x", AppFixture.Post("userGetPlan", ("username", "j24cloud"), ("scene_number", "keting01")));
         app.Click(Net + "Close");
@@ -229,7 +170,7 @@ public class PlanTests
         app.Until(() => app.Find(P + "/ScenePage/List/3/DownLoadBtn") != null || app.Find(P + "/ScenePage/List/3/UpdateBtn") != null || app.Find(P + "/ScenePage/List/3/DeleteBtn") != null, 5f, "hx01's cell");
         foreach (string button in new[] { "DownLoadBtn", "UpdateBtn" })
             if (app.Find(P + "/ScenePage/List/3/" + button) != null) app.Click(P + "/ScenePage/List/3/" + button);   // the plan and its rooms are fetched by the download queue
-        Paced(() => app.Find(P + "/ScenePage/List/3/DeleteBtn") != null, "hx01's rooms downloaded");
+        app.Paced(() => app.Find(P + "/ScenePage/List/3/DeleteBtn") != null, "hx01's rooms downloaded");
         app.Click(P + "/ScenePage/List/3");
         app.Until(() => app.Find(P + "/HXDetail/HXParent/3/chufang01") != null, 5f, "the floor plan");
         Assert.Equal("厨房", app.Text(P + "/HXDetail/HXParent/3/chufang01/TextBG/Label"));
@@ -238,10 +179,10 @@ public class PlanTests
     [Fact]
     public void J24_FloorPlanLayoutShare_WithTheVRCaptureOfItsRoom()
     {
-        OpenRoom("j24share", "13800002403");
+        app.OpenRoom("j24share", "plan123", "13800002403");
         app.Click(UI + "Top/ShareBtn");                                     // a VR capture of the room (J25)
         app.Click("PhoneShareCanvas/Box/VRShare");
-        Paced(() => app.Find("ShareCanvas/Window/UrlText") != null, "the room's VR capture");
+        app.Paced(() => app.Find("ShareCanvas/Window/UrlText") != null, "the room's VR capture");
         app.Click("ShareCanvas/Window/Close");
         app.Click(UI + "BackBtn");
         app.Until(() => app.Find(P + "/Top/Tabs/HX") != null, 5f, "the catalogue");
@@ -252,7 +193,7 @@ public class PlanTests
         app.Until(() => app.Find(Item) != null, 5f, "the room's capture in the share panel");
         Assert.StartsWith("编号：keting01\n风格：", app.Text(Item + "/Title"));
         app.Click(P + "/HXDetail/SharePanel/Submit");
-        Paced(() => app.Find("ShareCanvas/Window/UrlText") != null, "the layout share");
+        app.Paced(() => app.Find("ShareCanvas/Window/UrlText") != null, "the layout share");
         Assert.Equal("hx01", app.Text("ShareCanvas/Window/Title"));
         string page = System.Net.WebUtility.HtmlDecode(new System.Net.Http.HttpClient().GetStringAsync(app.Text("ShareCanvas/Window/UrlText")).Result);
         Assert.Contains("j24share 的分享 3", page);
@@ -266,6 +207,6 @@ public class PlanTests
         Assert.NotNull(app.Find(P + "/HXDetail/HXParent/3"));
         Assert.Null(app.Find("SkyBox"));
         app.Click(P + "/HXDetail/HXParent/3/chufang01");                    // a room's hotspot opens the room
-        Paced(() => app.ActiveScene == "chufang01" && ModeStaticClass.ModeClass != null, "chufang01 open");
+        app.Paced(() => app.ActiveScene == "chufang01" && ModeStaticClass.ModeClass != null, "chufang01 open");
     }
 }

@@ -1,4 +1,3 @@
-extern alias server;
 using System.Xml;
 using GlobalClass = WELLELOR.GlobalClass;
 using UnityEngine;
@@ -12,9 +11,6 @@ public class SceneTests
     const string P = "MenuController/UIWindow/PeiZhuan";
     readonly AppFixture app;
 
-    // downloaded scene files are MySceneFile blobs (BinaryFormatter), as the Player's runtime config allows
-    static SceneTests() => AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
-
     public SceneTests(AppFixture fixture)
     {
         app = fixture;
@@ -24,31 +20,10 @@ public class SceneTests
     /// <summary>Registers a paid account, signs in (answering the resource check), then opens Main's "场景配装".</summary>
     void OpenCatalogue(string user, string tel, string role = null)
     {
-        AppFixture.Register(user, "scene123", tel);
-        Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
-        if (role != null) server::ServerApp.SetRole(user, role);
-        app.LoadScene("Login");
-        app.Type("LoginWindows/UserNameInputField", user);
-        app.Type("LoginWindows/PassWordInputField", "scene123");
-        app.Click("LoginWindows/Login");
-        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
-        if (app.ActiveScene != "Main") app.AnswerMessage();
-        Paced(() => app.ActiveScene == "Main", "Main");
+        app.NewAccountToMain(user, "scene123", tel, role: role);
         app.Click("MainController/MainPanel/Content/PeiZhuan");
-        Paced(() => app.Find(P + "/ScenePage/List/1") != null || app.Find(P + "/ScenePage/List/6") != null, "the scene cells");
+        app.Paced(() => app.Find(P + "/ScenePage/List/1") != null || app.Find(P + "/ScenePage/List/6") != null, "the scene cells");
         app.Run(1);
-    }
-
-    /// <summary>Frames paced with real time, for work on the app's own threads and downloads.</summary>
-    void Paced(Func<bool> cond, string what, double seconds = 30)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!cond())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what + string.Concat(Engine.Errors.Select(e => "\n" + e)));
-            Engine.Step();
-            Thread.Sleep(5);
-        }
     }
 
     /// <summary>The scene numbers the page shows (after the cells have filled, one a frame).</summary>
@@ -101,7 +76,7 @@ public class SceneTests
         app.Click(P + "/ScenePage/Next");
         app.Until(() => app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null, 5f, "keting01's cell");
         app.Click(P + "/ScenePage/List/1/DownLoadBtn");
-        Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
+        app.Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
 
         string file = GlobalClass.GetApp_FilePath() + "/scene/keting01.unity3d";
         MySceneFile scene = PressData.ByteToStruct(File.ReadAllBytes(file));
@@ -117,7 +92,7 @@ public class SceneTests
         Assert.NotNull(PublicModeClass.UserMode);
         Assert.True(ModeStaticClass.ModeClass.FocusToPanoramic.ContainsKey("Focus01"));   // the scene start ran through
         Assert.All(SceneManager.GetSceneByName("PeiZhuan").GetRootGameObjects(), g => Assert.False(g.activeSelf));   // the catalogue is hidden, not gone
-        Paced(() => UseCount("1") != before, "the opening counted");
+        app.Paced(() => UseCount("1") != before, "the opening counted");
         Assert.Equal(int.Parse(before) + 1, int.Parse(UseCount("1")));
 
         app.Click("keting01/Hotspots/Panel/chufang01");
@@ -139,7 +114,7 @@ public class SceneTests
         app.Run(0.5f);
         app.Click("Product/ProductPanel/ProductPage/List/102");
         const string R = "SceneVR(Clone)/";
-        Paced(() => File.Exists(GlobalClass.GetApp_Temp() + "/d.png"), "the panorama's six faces");
+        app.Paced(() => File.Exists(GlobalClass.GetApp_Temp() + "/d.png"), "the panorama's six faces");
         Assert.Equal("深灰哑光砖", app.Text(R + "Left/ZHNameText"));
         Assert.Contains("产品编号：PG6002", app.Text(R + "Left/InformationText"));
         Assert.NotNull(app.Get(R + "SkyBox").GetComponent<Skybox>().material.GetTexture("_DownTex"));
@@ -165,7 +140,7 @@ public class SceneTests
         app.Click(P + "/ScenePage/Next");
         app.Until(() => app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null || app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, 5f, "keting01's cell");
         if (app.Find(P + "/ScenePage/List/1/DownLoadBtn") != null) app.Click(P + "/ScenePage/List/1/DownLoadBtn");
-        Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
+        app.Paced(() => app.Find(P + "/ScenePage/List/1/DeleteBtn") != null, "keting01 downloaded");
         File.Delete(GlobalClass.GetScene_Path() + "/keting02.unity3d");
         app.Click(P + "/ScenePage/List/1");
         const string L = "keting01/PSBCanvas/ScrollView/Viewport/ProductList/";
@@ -174,7 +149,7 @@ public class SceneTests
         Assert.Equal(0.5f, app.Get(L + "p2").GetComponent<ImageItem>().ImageBase.color.a);   // not downloaded yet
 
         app.Click(L + "p2");
-        Paced(() => app.ActiveScene == "keting02" && ModeStaticClass.ModeClass != null, "keting02 open");
+        app.Paced(() => app.ActiveScene == "keting02" && ModeStaticClass.ModeClass != null, "keting02 open");
         Assert.Equal("1", PressData.ByteToStruct(File.ReadAllBytes(GlobalClass.GetScene_Path() + "/keting02.unity3d")).Version);
         Assert.False(SceneManager.GetSceneByName("keting01").isLoaded);
     }

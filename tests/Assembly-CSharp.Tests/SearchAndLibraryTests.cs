@@ -32,30 +32,8 @@ public class SearchAndLibraryTests : IDisposable
 
     void SignInToMain(string user, string tel)
     {
-        AppFixture.Register(user, "pass123", tel);
-        Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
-        app.LoadScene("Login");
-        app.Type("LoginWindows/UserNameInputField", user);
-        app.Type("LoginWindows/PassWordInputField", "pass123");
-        app.Click("LoginWindows/Login");
-        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
-        if (app.ActiveScene != "Main") app.AnswerMessage();
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (app.ActiveScene != "Main" && clock.Elapsed.TotalSeconds < 30)
-        {
-            Engine.Step();
-            Thread.Sleep(5);
-        }
+        app.NewAccountToMain(user, "pass123", tel);
         app.Until(() => GlobalClass.Products != null, 10f, "the product data");
-    }
-
-    /// <summary>Picks a file in the file chooser that stands in for the phone's album and camera.</summary>
-    void PickFile(string path)
-    {
-        app.Until(() => app.Find("FileDialogCanvas") != null, 5f, "the file chooser");
-        app.Type("FileDialogCanvas/Box/PathInputField", path);
-        app.Click("FileDialogCanvas/Box/Ok");
-        app.Run(0.5f);
     }
 
     string History => File.ReadAllText(CloudController.XMLPath);
@@ -104,7 +82,7 @@ public class SearchAndLibraryTests : IDisposable
         string blank = Path.Combine(files, "blank.png");
         File.WriteAllBytes(blank, new Texture2D(64, 64).EncodeToPNG());
         app.Click("QRViewerCanvas/Windows/Album");
-        PickFile(blank);
+        app.PickFile(blank);
         Assert.Equal("没有识别到二维码", app.AnswerMessage());
         Assert.Equal(0, app.Get(Cloud + "SVG/Viewport/List").transform.childCount);
     }
@@ -157,11 +135,11 @@ public class SearchAndLibraryTests : IDisposable
         app.Run(0.5f);
 
         app.Click("ImageSearchCanvas(Clone)/Box/Album");
-        PickFile(Path.Combine(files, "missing.png"));
+        app.PickFile(Path.Combine(files, "missing.png"));
         Assert.Equal("图片文件不存在", app.AnswerMessage());
 
         app.Click("ImageSearchCanvas(Clone)/Box/Album");
-        PickFile(picture);
+        app.PickFile(picture);
         app.Until(() => app.Find("TransFormCanvas(Clone)") != null, 5f, "the crop window");
         app.Click("TransFormCanvas(Clone)/Box/Save");
         app.Until(() => result != null, 10f, "the search result");
@@ -172,13 +150,14 @@ public class SearchAndLibraryTests : IDisposable
     [Fact]
     public void DesignScreen_ProductPanel_FindsByImage_AndImportsAFolder()
     {
-        new PavingTests(app).OpenRoom("j13room", "13800000135");       // keting01's design screen, series 1 listed
+        MouseInput.IsMove = false;                                        // the drag state another test may have left, as PavingTests' start clears it
+        app.OpenRoom("j13room", "pave123", "13800000135");                 // keting01's design screen, series 1 listed
         const string Panel = "Canvas(Clone)/UIWindow/ProductPanel/";
         string picture = Path.Combine(files, "room-wall.png");
         File.WriteAllBytes(picture, new HttpClient().GetByteArrayAsync(AppFixture.ServerUrl + "/files/312/product/images/p201.png").Result);
         app.Click(Panel + "ProductButtonPanel/ImageSearch");
         app.Click("ImageSearchCanvas(Clone)/Box/Album");
-        PickFile(picture);
+        app.PickFile(picture);
         app.Until(() => app.Find("TransFormCanvas(Clone)") != null, 5f, "the crop window");
         app.Click("TransFormCanvas(Clone)/Box/Save");
         app.Until(() => app.Find(Panel + "Product/ScrollView/Viewport/ProductList/201") != null, 10f, "the wall tile found");
@@ -188,7 +167,7 @@ public class SearchAndLibraryTests : IDisposable
         File.WriteAllBytes(Path.Combine(folder, "c.png"), new Texture2D(60, 20).EncodeToPNG());
         app.Click(Panel + "ProductButtonPanel/ReadCard");
         app.Click("ImportCanvas(Clone)/Box/Dir");
-        PickFile(folder);
+        app.PickFile(folder);
         app.Until(() => app.Find("NoticeBoxCanvas") != null, 10f, "the import");
         Assert.EndsWith("(60x20)", GlobalClass.Products["Dir0"].ZHName);
     }
@@ -216,7 +195,7 @@ public class SearchAndLibraryTests : IDisposable
         string picture = Path.Combine(files, "tile.png");
         File.WriteAllBytes(picture, new Texture2D(200, 100).EncodeToPNG());
         app.Click(Create + "OpenImage");
-        PickFile(picture);
+        app.PickFile(picture);
         Assert.Equal("尺寸：200x100", app.Text(Create + "SizeText"));
         app.Type(Create + "ProductName", "FG-6001");
         app.Type(Create + "Width", "600");
@@ -299,11 +278,11 @@ public class SearchAndLibraryTests : IDisposable
         app.Run(0.2f);
 
         app.Click("ImportCanvas(Clone)/Box/Dir");
-        PickFile(Path.Combine(files, "no-such-folder"));
+        app.PickFile(Path.Combine(files, "no-such-folder"));
         Assert.Equal("文件夹不存在", app.AnswerMessage());
 
         app.Click("ImportCanvas(Clone)/Box/Dir");
-        PickFile(folder);
+        app.PickFile(folder);
         app.Until(() => app.Find("NoticeBoxCanvas") != null, 10f, "the import");
         Assert.Equal("保存成功，请手动刷新产品[文件夹导入]栏目", app.Text("NoticeBoxCanvas/ContentBox/Message"));
         var titles = new[] { GlobalClass.Products["Dir0"].ZHName, GlobalClass.Products["Dir1"].ZHName };

@@ -26,26 +26,6 @@ public class UserCentreTests : IDisposable
         SettingController.Multiple = "1";
     }
 
-    /// <summary>Signs in a paid account (the test's own) and takes the resource download to Main.</summary>
-    void SignInToMain(string user, string tel)
-    {
-        AppFixture.Register(user, "pass123", tel);
-        Assert.True(AppFixture.SetExpiry(user, DateTime.Today.AddDays(30)));
-        app.LoadScene("Login");
-        app.Type("LoginWindows/UserNameInputField", user);
-        app.Type("LoginWindows/PassWordInputField", "pass123");
-        app.Click("LoginWindows/Login");
-        app.Until(() => app.Message != null || app.ActiveScene == "Main", 30f, "the resource check");
-        if (app.ActiveScene != "Main") app.AnswerMessage();
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (app.ActiveScene != "Main" && clock.Elapsed.TotalSeconds < 30)
-        {
-            Engine.Step();
-            Thread.Sleep(5);
-        }
-        app.Until(() => app.Find("MainController/UserPanel/UserName")?.GetComponent<Text>().text.Length > 0, 5f, "Main");
-    }
-
     void OpenFunction(string name)
     {
         app.Click("MainController/MainPanel/Content/" + name);
@@ -80,7 +60,7 @@ public class UserCentreTests : IDisposable
     [Fact]
     public void J30_Profile_NicknameAndSex_PhoneBySms_Face_IcCard()
     {
-        SignInToMain("j30user", "13700000301");
+        app.NewAccountToMain("j30user", "pass123", "13700000301");
         OpenFunction("UserInformation");
         Assert.Equal("j30user", app.Text(Info + "InformationPanel/UsreName/UserNmaeText"));
         Assert.Equal("13700000301", app.Text(Info + "InformationPanel/PhoneNumber/PhoneNumberText"));
@@ -127,7 +107,7 @@ public class UserCentreTests : IDisposable
     [Fact]
     public void Profile_MistakesShowTheCodesMessages()
     {
-        SignInToMain("j30oops", "13700000311");
+        app.NewAccountToMain("j30oops", "pass123", "13700000311");
         OpenFunction("UserInformation");
         app.Click(Info + "InformationPanel/ModifyButton");
         app.Click(Info + "ModifyInformation/Sumbit");
@@ -156,7 +136,7 @@ public class UserCentreTests : IDisposable
         string sent = AppFixture.Post("sendsms", ("coutrycode", "+86"), ("tel", "13700000322"), ("verify", AppFixture.LastCaptcha()));
         Assert.StartsWith("1*", AppFixture.Post("m_reg", ("name", "j30member"), ("coutrycode", "+86"), ("tel", "13700000322"), ("password", "pass123"),
             ("VerificationCode", AppFixture.LastSms()), ("VerificationId", sent.Substring(2)), ("InviteCode", "j30lead")));
-        SignInToMain("j30lead", "13700000321");
+        app.NewAccountToMain("j30lead", "pass123", "13700000321");
         OpenFunction("Team");
         app.Until(() => app.Find(Team + "TeamInformation/Scroll View/Viewport/Content/TeamBase(Clone)") != null, 5f, "the members");
         Assert.Equal("账号:j30lead", app.Text(Team + "TeamInformation/Title/UserText"));
@@ -178,7 +158,7 @@ public class UserCentreTests : IDisposable
     [Fact]
     public void J31_Settings_Help_Calculator_Feedback()
     {
-        SignInToMain("j31user", "13700000331");
+        app.NewAccountToMain("j31user", "pass123", "13700000331");
         OpenFunction("Setting");
         app.Click("FunctionMenu/Content/Setting/Panel/1");
         app.Type("FunctionMenu/Content/Setting/Panel/MultipleInputField", "1.5");
@@ -229,7 +209,7 @@ public class UserCentreTests : IDisposable
     [Fact]
     public void Calculators_RangeAndAreaRules_AndTheManagePanel()
     {
-        SignInToMain("j31calc", "13700000341");
+        app.NewAccountToMain("j31calc", "pass123", "13700000341");
         app.Click("MainController/MainPanel/Content/Manage");
         app.Until(() => app.Find("Manage/JSQ") != null, 5f, "the management centre");
         app.Click("Manage/JSQ");
@@ -278,7 +258,7 @@ public class UserCentreTests : IDisposable
     [Fact]
     public void Feedback_WithoutPhoneOrContent_IsNotSent()
     {
-        SignInToMain("j31fb", "13700000351");
+        app.NewAccountToMain("j31fb", "pass123", "13700000351");
         app.Click("MainController/MainPanel/Content/Product");
         app.Until(() => app.Find("MenuController/Top/MenuButton") != null, 5f, "the menu");
         app.Click("MenuController/Top/MenuButton");
