@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 using GlobalClass = WELLELOR.GlobalClass;
@@ -31,24 +30,10 @@ public class DrawHomeTests
 
     static Vector3 Screen(float x, float z) => CameraController.Init._MainCamera.WorldToScreenPoint(new Vector3(x, 0, z));
 
-    // Press on the drawing at one point, move to another and let go.
-    static void Drag(float x0, float z0, float x1, float z1)
-    {
-        Engine.SetMousePosition(Screen(x0, z0));
-        Engine.SetMouseButton(0, true);
-        Engine.Step();
-        Engine.SetMousePosition(Screen((x0 + x1) / 2, (z0 + z1) / 2));
-        Engine.Step();
-        Engine.SetMousePosition(Screen(x1, z1));
-        Engine.Step();
-        Engine.SetMouseButton(0, false);
-        Engine.Step();
-    }
-
     // A wall drawn by dragging; the keypad then asks for its length (keys typed, or none to keep the dragged one).
     void Wall(float x0, float z0, float x1, float z1, string typedMm = "")
     {
-        Drag(x0, z0, x1, z1);
+        app.Drag(null, Screen(x0, z0), Screen(x1, z1));
         if (app.Find("Keyboard/1") == null) return;   // ended on an existing point: no length asked
         foreach (char c in typedMm) app.Click("Keyboard/" + c);
         app.Click("InputCanvas(Clone)/Panel/Ok");
@@ -91,11 +76,7 @@ public class DrawHomeTests
         Assert.Equal(3.76f * 2.76f, Area(floor), 3);
 
         // a door dragged from the palette onto the first wall
-        var door = app.Get("DW/Door1").GetComponent<UIDrag>();
-        var drag = new PointerEventData(EventSystem.current) { position = Screen(0, -1.45f) };
-        door.OnBeginDrag(drag);
-        Engine.SetMousePosition(Screen(0, -1.45f));
-        door.OnEndDrag(drag);
+        app.Drag("DW/Door1", default, Screen(0, -1.45f));
         string doorName = Assert.Single(Draw.Lines[0].LineGO.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("Door1-")).name;
         string floorName = floor.FloorGO.name;
 
@@ -145,16 +126,12 @@ public class DrawHomeTests
         Open(string.Empty);
         Room();
         app.Click("UI/Delete");
-        Engine.SetMousePosition(Screen(2, 0));
-        Engine.SetMouseButton(0, true);
-        Engine.Step();
-        Engine.SetMouseButton(0, false);
-        Engine.Step();
+        app.Press(Screen(2, 0));
         Assert.Equal(3, Draw.Lines.Count);
         Assert.Empty(Draw.Floors);
 
         app.Click("UI/Brush");
-        Drag(-3, -2.5f, -1, -2.5f);
+        app.Drag(null, Screen(-3, -2.5f), Screen(-1, -2.5f));
         foreach (char c in "123") app.Click("Keyboard/" + c);
         app.Click("InputCanvas(Clone)/Panel/Cancel");
         Assert.Equal(2f, Draw.Lines[^1].Length, 3);

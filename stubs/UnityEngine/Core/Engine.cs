@@ -78,11 +78,28 @@ namespace UnityEngine
             RunCoroutines(false);
             if (OnFrame != null) foreach (Action a in OnFrame.GetInvocationList()) { try { a(); } catch (Exception e) { Report(e); } }
             foreach (var mb in Behaviours()) if (mb.started && mb.enableCalled && !mb.IsDestroyed) Call(mb, "LateUpdate", null);
+            Render();
             RunCoroutines(true);
             for (int i = 0; i < toDestroy.Count; i++)
                 if (toDestroy[i].Value <= Time.time + 1e-4f) { var o = toDestroy[i].Key; toDestroy.RemoveAt(i--); DestroyNow(o); }
             SceneManager.ProcessPending();
             Input.EndFrame();
+        }
+
+        // The render step: what Unity calls on a camera's scripts each frame (nothing is drawn, so the image is blank).
+        static RenderTexture screen;
+        static void Render()
+        {
+            foreach (var cam in Object.FindObjectsOfType<Camera>())
+                if (cam.isActiveAndEnabled) foreach (var mb in cam.GetComponents<MonoBehaviour>())
+                {
+                    if (!mb.started || !mb.enabled || mb.IsDestroyed) continue;
+                    Call(mb, "OnPostRender", null);
+                    var m = mb.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (m == null) continue;
+                    if (screen == null) screen = new RenderTexture(Screen.width, Screen.height, 24);
+                    try { m.Invoke(mb, new object[] { screen, null }); } catch (Exception e) { Report(e); }
+                }
         }
 
         public static void RunFor(float seconds)

@@ -87,9 +87,10 @@ namespace UnityEngine
             if (d > 0.999999f) return identity;
             if (d < -0.999999f)
             {
-                Vector3 axis = Vector3.Cross(Vector3.right, a);
-                if (axis.sqrMagnitude < 1E-06f) axis = Vector3.Cross(Vector3.up, a);
-                return AngleAxis(180f, axis);
+                // half a turn about an axis across `from` and the coordinate axis least aligned with it
+                float ax = Math.Abs(a.x), ay = Math.Abs(a.y), az = Math.Abs(a.z);
+                Vector3 x = ax < ay ? (ax < az ? Vector3.right : Vector3.forward) : (ay < az ? Vector3.up : Vector3.forward);
+                return AngleAxis(180f, Vector3.Cross(a, x));
             }
             return AngleAxis(Vector3.Angle(a, b), Vector3.Cross(a, b));
         }
