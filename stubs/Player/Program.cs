@@ -39,7 +39,6 @@ static class Program
         {
             server = server.TrimEnd('/');
             Engine.UrlMap[DefaultServer] = server;
-            Environment.SetEnvironmentVariable("FRONTEND_SERVER", server);
             var global = app?.GetType("WELLELOR.GlobalClass");
             foreach (var name in new[] { "NetworkUrl", "AppUpdateUrl" })
             {

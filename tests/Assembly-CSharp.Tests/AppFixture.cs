@@ -1,7 +1,6 @@
 extern alias server;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
-using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
@@ -21,8 +20,8 @@ using GlobalClass = WELLELOR.GlobalClass;
 public class AppCollection : ICollectionFixture<AppFixture> { }
 
 /// <summary>
-/// Starts the server stand-in on a free loopback port, points the app at it (GlobalClass URLs and the
-/// TextAssets/Url bootstrap list of a copy of the views) and drives the engine as the Player does.
+/// Starts the server stand-in on a free loopback port, points the app at it (GlobalClass URLs, and the address
+/// the program's settings name, as the Player does) and drives the engine as the Player does.
 /// One server and one data folder for the whole run; Reset() starts each test from an empty engine.
 /// </summary>
 public sealed class AppFixture : IDisposable
@@ -49,8 +48,9 @@ public sealed class AppFixture : IDisposable
             app.StartAsync().GetAwaiter().GetResult();
             ServerUrl = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First().TrimEnd('/');
             DataFolder = Path.Combine(root, "data");
-            AssetsFolder = CopyViews(Path.Combine(repo, "src", "Assets"), Path.Combine(root, "Assets"), ServerUrl);
+            AssetsFolder = Path.Combine(repo, "src", "Assets");
             Engine.Init(DataFolder, AssetsFolder);
+            Engine.UrlMap["http://127.0.0.1:5080"] = ServerUrl;   // as the Player maps the address the program's settings name
         }
     }
 
@@ -62,27 +62,6 @@ public sealed class AppFixture : IDisposable
             for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
                 if (Directory.Exists(Path.Combine(d.FullName, "src", "Assets"))) return d.FullName;
         throw new DirectoryNotFoundException("src/Assets not found");
-    }
-
-    /// <summary>Copies the views (Scenes and Resources folders) and writes the bootstrap address list for this server,
-    /// DES-coded with the Key the Load scene's Server component reads it with.</summary>
-    static string CopyViews(string assets, string to, string url)
-    {
-        foreach (var dir in Directory.GetDirectories(assets, "*", SearchOption.AllDirectories))
-        {
-            string name = Path.GetFileName(dir);
-            if (name != "Resources" && name != "Scenes") continue;
-            foreach (var f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-            {
-                if (f.EndsWith(".cs") || f.EndsWith(".meta")) continue;
-                string target = Path.Combine(to, Path.GetRelativePath(assets, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(f, target, true);
-            }
-        }
-        string key = Regex.Match(File.ReadAllText(Path.Combine(assets, "Scenes", "Load.layout")), @"\bKey=(\S+)").Groups[1].Value;
-        File.WriteAllText(Path.Combine(to, "Resources", "TextAssets", "Url.txt"), DESTool.DESCodePHP(url, key));
-        return to;
     }
 
     /// <summary>Starts a test from an empty engine, with the app pointed at this server.</summary>

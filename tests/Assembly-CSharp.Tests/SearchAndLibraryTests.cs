@@ -20,7 +20,6 @@ public class SearchAndLibraryTests : IDisposable
     {
         app = fixture;
         app.Reset();
-        Environment.SetEnvironmentVariable("FRONTEND_SERVER", AppFixture.ServerUrl);
         Directory.CreateDirectory(files);
     }
 

@@ -13,8 +13,7 @@
 //   Special keys: active=false (object starts inactive), tag=..., layer=N or layer=NAME (the project's layer).
 // - Values: strings (quote "..." when they hold spaces; \" \n escapes), numbers, true/false, enum names
 //   (A|B for flags), vectors (1,2) (1,2,3) (1,2,3,4), colors #RRGGBB or #RRGGBBAA, lists a,b,c; a type with a
-//   one-string constructor from the text (Dropdown options). %NAME% in a string is the environment variable
-//   (the Player sets FRONTEND_SERVER to the server stand-in's URL, for addresses the code keeps in a view).
+//   one-string constructor from the text (Dropdown options).
 //   Object fields: `@Path/To/Object` links an object of this layout by path (from a root object; a path
 //   relative to the first root works too; else an active scene object); the member type picks the
 //   GameObject, its Transform or its component. `@A,@B` fills arrays/lists. A bare name on an Object field
@@ -304,7 +303,7 @@ namespace UnityEngine
 
         static object Convert(string raw, Type t, Context ctx)
         {
-            if (t == typeof(string) || t == typeof(object)) return raw == "null" ? null : Environment.ExpandEnvironmentVariables(Unquote(raw));
+            if (t == typeof(string) || t == typeof(object)) return raw == "null" ? null : Unquote(raw);
             bool quoted = raw.StartsWith("\"");
             if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
