@@ -1,3 +1,4 @@
+// Stand-in for AR paving (a device feature): this device answers that it has no AR.
 using UnityEngine;
 
 /// <summary>

@@ -1,3 +1,4 @@
+// Stand-in for a Bluetooth printer (a device): it logs the picture and answers that no printer is connected.
 using UnityEngine;
 
 /// <summary>

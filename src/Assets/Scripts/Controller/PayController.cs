@@ -1,3 +1,4 @@
+// Stand-in for payment (billing): the pay window shows the pay QR and the order stays unpaid; PayResult is the payment platform's notice.
 using System;
 using UnityEngine;
 using UnityEngine.UI;

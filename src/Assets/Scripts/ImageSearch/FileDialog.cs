@@ -1,3 +1,4 @@
+// Stand-in for the phone's photo picker and camera (devices): the user names an image file or folder.
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
