@@ -96,6 +96,14 @@ public class KioskTests
         Assert.Equal("保存成功", app.Text("NoticeBoxCanvas/ContentBox/Message"));
         Assert.Contains("appname=\"样品库存\"", File.ReadAllText(GlobalClass.AppXmlPath));
 
+        app.Click("Tabs/File");
+        app.Click("Panels/File/OpenFile");
+        app.PickFile(Path.Combine(AppFixture.AssetsFolder, "Resources", "AppIco.png"));
+        app.Type("Panels/File/TimeField", "8");
+        app.Click("Panels/File/AddBtn");
+        Assert.Equal("AppIco\nAppIco.png", app.Text("UserFileList/0/Text"));
+        Assert.True(File.Exists(GlobalClass.GetUser_FilePath() + "/AppIco.png"));
+
         app.Click("Tabs/Download");
         string listed = AppFixture.Post("rlistxml", ("brandid", GlobalClass.Brand));
         Assert.Contains("version=\"" + app.Text("Download/DataVersionText").Replace("数据版本：", "") + "\"", listed);

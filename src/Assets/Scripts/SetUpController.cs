@@ -151,6 +151,21 @@ namespace WELLELOR
 
         public void OpenFile()
         {
+            FileDialog.Show("请输入图片或视频文件路径", (string path) =>
+            {
+                if (!File.Exists(path)) return;
+                FilePath = path;
+                TitleField.text = Path.GetFileNameWithoutExtension(path);
+                if (Path.GetExtension(path).ToLower() == ".mp4")
+                {
+                    GetComponent<MediaPlayer>().OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, path, false);
+                }
+                else
+                {
+                    TimeField.readOnly = false;
+                    FileImage.sprite = ImageTool.LoadSpritSelfZoomByPath(path, 100, 100);
+                }
+            });
         }
 
         public void OnMediaPlayerEvent(MediaPlayer mp, MediaPlayerEvent.EventType et, ErrorCode errorCode)
