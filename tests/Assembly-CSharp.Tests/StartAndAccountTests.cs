@@ -98,6 +98,9 @@ public class StartAndAccountTests
         Assert.Equal(Md5("secret2"), local[0]);
         Assert.Equal("j2user", DataHelper.GetLoginUser()[0]);
 
+        // the next start of the program, the kiosk first, still has them
+        app.LoadScene("Start");
+        app.Until(() => app.ActiveScene == "WELLELORMain", 20f, "the kiosk home");
         app.LoadScene("Login");
         Assert.Equal("j2user", app.Input("LoginWindows/UserNameInputField"));
         Assert.Equal("secret2", app.Input("LoginWindows/PassWordInputField"));

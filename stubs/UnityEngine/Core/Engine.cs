@@ -235,15 +235,27 @@ namespace UnityEngine
             if (obj == null) return;
             if (obj is GameObject go)
             {
-                foreach (var t in go.transform.children.ToArray()) DestroyNow(t.go);
-                foreach (var c in go.components.ToArray()) DestroyComponent(c);
+                // the whole hierarchy gets its callbacks (parent first) before any of it counts as destroyed
+                var tree = new List<GameObject>();
+                Subtree(go, tree);
+                foreach (var g in tree) foreach (var c in g.components.ToArray()) DestroyComponent(c);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);
-                objects.RemoveAll(x => ReferenceEquals(x, go));
-                go.destroyed = true;
+                foreach (var g in tree)
+                {
+                    foreach (var c in g.components) c.destroyed = true;
+                    objects.RemoveAll(x => ReferenceEquals(x, g));
+                    g.destroyed = true;
+                }
             }
             else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted: destroy the GameObject instead.");
-            else if (obj is Component c) { DestroyComponent(c); c.go.components.RemoveAll(x => ReferenceEquals(x, c)); }
+            else if (obj is Component c) { DestroyComponent(c); c.destroyed = true; c.go.components.RemoveAll(x => ReferenceEquals(x, c)); }
             else obj.destroyed = true;
+        }
+
+        static void Subtree(GameObject go, List<GameObject> tree)
+        {
+            tree.Add(go);
+            foreach (var t in go.transform.children.ToArray()) Subtree(t.go, tree);
         }
 
         static void DestroyComponent(Component c)
@@ -254,9 +266,8 @@ namespace UnityEngine
                 if (mb.enableCalled) { mb.enableCalled = false; Call(mb, "OnDisable", null); }
                 StopCoroutines(x => x.owner == mb);
                 invokes.RemoveAll(i => i.owner == mb);
-                if (mb.awoken) Call(mb, "OnDestroy", null);
+                if (mb.awoken) { mb.awoken = false; Call(mb, "OnDestroy", null); }
             }
-            c.destroyed = true;
         }
 
         internal static void StopCoroutines(Predicate<Coroutine> which)

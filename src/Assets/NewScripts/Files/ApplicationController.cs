@@ -365,7 +365,7 @@ namespace WELLELOR
     {
         public Mono.Data.Sqlite.SqliteConnection SqlConn = new Mono.Data.Sqlite.SqliteConnection(Strcn);
 
-        public static string Strcn = "data source=" + GlobalClass.persistentDataPath + "/Data/Data.db";
+        public static string Strcn = "data source=" + GlobalClass.persistentDataPath + "/Data/Message.db";
 
         public DataHelper()
         {
@@ -373,7 +373,7 @@ namespace WELLELOR
         }
         public static void SetConnString()
         {
-            Strcn = "data source=" + GlobalClass.persistentDataPath + "/Data/Data.db";
+            Strcn = "data source=" + GlobalClass.persistentDataPath + "/Data/Message.db";
         }
 
         #region 关闭数据库连接
@@ -536,7 +536,7 @@ namespace WELLELOR
                 {
                     Directory.CreateDirectory(GlobalClass.persistentDataPath + "/Data");
                 }
-                string Path = GlobalClass.persistentDataPath + "/Data/Data.db";
+                string Path = GlobalClass.persistentDataPath + "/Data/Message.db";
 
                 if (!File.Exists(Path))
                 {
