@@ -110,7 +110,7 @@ static class Program
                     break;
                 }
             case "call": Call(Find(NextPath(ref rest)), rest); break;
-            case "press": { var a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries); Press(new Vector2(Num(a[0]), Num(a[1]))); break; }
+            case "press": { var a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries); Engine.Press(new Vector2(Num(a[0]), Num(a[1]))); break; }
             case "drag": Drag(rest); break;
             case "wait": Engine.RunFor(float.Parse(rest, CultureInfo.InvariantCulture)); break;
             case "dump":
@@ -159,29 +159,12 @@ static class Program
         if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == null && ExecuteEvents.GetEventHandler<IPointerDownHandler>(go) == null
             && ExecuteEvents.GetEventHandler<IPointerUpHandler>(go) == null)
             throw new Exception(go.name + " takes no clicks");
-        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = 1, pointerEnter = go, rawPointerPress = go };
-        Engine.SetMousePosition(go.transform.position);
-        Engine.SetMouseButton(0, true);
-        data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-        Engine.Step();
-        Engine.SetMouseButton(0, false);
-        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-        if (go.activeInHierarchy) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+        Engine.Click(go);
     }
 
     static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-    // A press and release at a screen point: a finger on the 3D view, where no UI object takes it.
-    static void Press(Vector2 point)
-    {
-        Engine.SetMousePosition(point);
-        Engine.SetMouseButton(0, true);
-        Engine.Step();
-        Engine.SetMouseButton(0, false);
-    }
-
-    // drag PATH X Y | drag X Y X2 Y2: press, move to (X2, Y2) over ten frames, release. An object at the start
-    // gets pointer down/up and the drag events (begin, drag, end) as the event system sends them.
+    // drag PATH X Y | drag X Y X2 Y2
     static void Drag(string rest)
     {
         GameObject go = null;
@@ -194,30 +177,7 @@ static class Program
             a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         }
         else { from = new Vector2(x0, Num(a[1])); a = new[] { a[2], a[3] }; }
-        var to = new Vector2(Num(a[0]), Num(a[1]));
-        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from, pointerEnter = go, rawPointerPress = go };
-        Engine.SetMousePosition(from);
-        Engine.SetMouseButton(0, true);
-        if (go != null) data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
-        Engine.Step();
-        var dragged = go == null ? null : ExecuteEvents.GetEventHandler<IBeginDragHandler>(go);
-        data.pointerDrag = dragged;
-        for (int i = 1; i <= 10; i++)
-        {
-            var p = from + (to - from) * (i / 10f);
-            data.delta = p - data.position;
-            data.position = p;
-            Engine.SetMousePosition(p);
-            if (dragged != null)
-            {
-                if (i == 1) ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
-                ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
-            }
-            Engine.Step();
-        }
-        Engine.SetMouseButton(0, false);
-        if (go != null) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-        if (dragged != null) ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+        Engine.Drag(go, from, new Vector2(Num(a[0]), Num(a[1])));
     }
 
     static void Call(GameObject go, string rest)

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -105,15 +104,7 @@ public sealed class AppFixture : IDisposable
     /// <summary>A press and release on the object, as the Player's click does.</summary>
     public void Click(string path)
     {
-        var go = Get(path);
-        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = 1, pointerEnter = go, rawPointerPress = go };
-        Engine.SetMousePosition(go.transform.position);
-        Engine.SetMouseButton(0, true);
-        data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-        Engine.Step();
-        Engine.SetMouseButton(0, false);
-        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-        if (go.activeInHierarchy) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+        Engine.Click(Get(path));
         Engine.Step();
     }
 
@@ -150,10 +141,7 @@ public sealed class AppFixture : IDisposable
     /// <summary>A press and release at a screen point (the Player's press X Y).</summary>
     public void Press(Vector2 point)
     {
-        Engine.SetMousePosition(point);
-        Engine.SetMouseButton(0, true);
-        Engine.Step();
-        Engine.SetMouseButton(0, false);
+        Engine.Press(point);
         Engine.Step();
     }
 
@@ -161,29 +149,7 @@ public sealed class AppFixture : IDisposable
     public void Drag(string path, Vector2 from, Vector2 to)
     {
         GameObject go = path == null ? null : Get(path);
-        if (go != null) from = go.transform.position;
-        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from, pointerEnter = go, rawPointerPress = go };
-        Engine.SetMousePosition(from);
-        Engine.SetMouseButton(0, true);
-        if (go != null) data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
-        Engine.Step();
-        var dragged = go == null ? null : ExecuteEvents.GetEventHandler<IBeginDragHandler>(go);
-        for (int i = 1; i <= 10; i++)
-        {
-            Vector2 p = from + (to - from) * (i / 10f);
-            data.delta = p - data.position;
-            data.position = p;
-            Engine.SetMousePosition(p);
-            if (dragged != null)
-            {
-                if (i == 1) ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
-                ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
-            }
-            Engine.Step();
-        }
-        Engine.SetMouseButton(0, false);
-        if (go != null) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-        if (dragged != null) ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+        Engine.Drag(go, go != null ? (Vector2)go.transform.position : from, to);
         Engine.Step();
     }
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -133,6 +134,56 @@ namespace UnityEngine
             foreach (var c in coroutines) io |= !c.done && c.WaitsOnIO;
             if (io) Thread.Sleep(10);
             return io;
+        }
+
+        // The user's pointer as the Player and the tests drive it: what the event system sends for a click, a press, a drag.
+        public static void Click(GameObject go)
+        {
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = 1, pointerEnter = go, rawPointerPress = go };
+            SetMousePosition(go.transform.position);
+            SetMouseButton(0, true);
+            data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            Step();
+            SetMouseButton(0, false);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+            if (go.activeInHierarchy) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        // A press and release at a screen point: a finger on the 3D view, where no UI object takes it.
+        public static void Press(Vector2 point)
+        {
+            SetMousePosition(point);
+            SetMouseButton(0, true);
+            Step();
+            SetMouseButton(0, false);
+        }
+
+        // Press (on go when given), move to `to` over ten frames, release; go gets pointer down/up and the drag events.
+        public static void Drag(GameObject go, Vector2 from, Vector2 to)
+        {
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from, pointerEnter = go, rawPointerPress = go };
+            SetMousePosition(from);
+            SetMouseButton(0, true);
+            if (go != null) data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            Step();
+            var dragged = go == null ? null : ExecuteEvents.GetEventHandler<IBeginDragHandler>(go);
+            data.pointerDrag = dragged;
+            for (int i = 1; i <= 10; i++)
+            {
+                var p = from + (to - from) * (i / 10f);
+                data.delta = p - data.position;
+                data.position = p;
+                SetMousePosition(p);
+                if (dragged != null)
+                {
+                    if (i == 1) ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+                    ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+                }
+                Step();
+            }
+            SetMouseButton(0, false);
+            if (go != null) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+            if (dragged != null) ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
         }
 
         public static void SetMousePosition(Vector3 position) { Input.mousePos = position; }
