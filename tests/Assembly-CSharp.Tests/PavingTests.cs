@@ -88,6 +88,15 @@ public class PavingTests
         Assert.Null(app.Find(UI + "RejectWindows"));
         Assert.Equal(0.3f, RejectController.Init.FloorReflectionDepth, 3);
         Assert.False(RejectController.Init.IsEnableShadow);
+
+        const string Faces = UI + "ProductPanel/NFace/ScrollView/Viewport/NFaceList/";
+        app.Click(Products + "101");                         // a product with a variant face lists its faces
+        app.Until(() => app.Find(Faces + "1011") != null, 5f, "101's faces");
+        Assert.NotNull(app.Find(Faces + "101"));
+        app.Click(Faces + "1011");
+        app.Until(() => TextureController.UserTexture.SelectTextureName == "1011" && TextureController.UserTexture.SelectTexture != null, 5f, "face 1011");
+        app.Drag(Faces + "1011", default, FloorPoint);
+        Assert.Equal("常规铺贴@cg01@1011", floor.mainTexture.name);
     }
 
     [Fact]
