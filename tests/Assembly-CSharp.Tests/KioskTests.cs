@@ -88,10 +88,13 @@ public class KioskTests
     [Fact]
     public void J35_Settings_SaveApps_DataSync_Activation()
     {
+        string program = Path.Combine(Path.GetTempPath(), "kiosk-app-" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".sh");
+        File.WriteAllText(program, "#!/bin/sh\ntouch \"$0.started\"\n");
+        File.SetUnixFileMode(program, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
         Home();
         app.Click("Main/SetUpBtn");
         app.Type("AppList/2/NameField", "样品库存");
-        app.Type("AppList/2/PathField", "/opt/apps/stock");
+        app.Type("AppList/2/PathField", program);
         app.Click("Panels/App/Save");
         Assert.Equal("保存成功", app.Text("NoticeBoxCanvas/ContentBox/Message"));
         Assert.Contains("appname=\"样品库存\"", File.ReadAllText(GlobalClass.AppXmlPath));
@@ -120,6 +123,8 @@ public class KioskTests
 
         app.Click("SetupCanvas(Clone)/Close");
         Assert.Equal("样品库存", app.Text("AppList/2/NameText"));
+        app.Click("Main/Dock/AppList/2");                  // the dock starts the app's program
+        app.Paced(() => File.Exists(program + ".started"), "the app's program to run");
     }
 
     [Fact]

@@ -754,7 +754,7 @@ namespace WELLELOR
             }
             else
             {
-
+                System.Diagnostics.Process.Start(AppPath);
             }
         }
     }
