@@ -287,6 +287,7 @@ public class SearchAndLibraryTests : IDisposable
         var titles = new[] { GlobalClass.Products["Dir0"].ZHName, GlobalClass.Products["Dir1"].ZHName };
         Assert.Contains(titles, t => t.EndsWith("(80x40)"));
         Assert.Contains(titles, t => t.EndsWith("(30x30)"));
+        Assert.True(File.Exists(GlobalClass.Products["Dir0"].MinPath) && File.Exists(GlobalClass.Products["Dir0"].PavPath));
         Assert.Contains("cid=\"Dir1\"", File.ReadAllText(GlobalClass.GetUser_DirImportPath() + "/products_content.xml"));
         Assert.Null(app.Find("ImportCanvas(Clone)"));
     }

@@ -255,7 +255,10 @@ public class StartAndAccountTests
         var face = new Texture2D(480, 480, TextureFormat.RGB24, false);
         AppFixture.Post("AipFaceAdd", ("username", "j5user"), ("file", Convert.ToBase64String(face.EncodeToJPG(100))));
 
-        app.LoadScene("Login");
+        AppFixture.Register("j5typed", "pass56", "13800000006");
+        Fill("j5typed", "wrong56");                             // a failed password sign-in first: the card's sign-in is not taken for it
+        app.Click("LoginWindows/Login");
+        Assert.Equal("密码错误", app.AnswerMessage());
         app.Click("LoginWindows/ICButton");
         NFC_USB.NFCController.CardId = "not-a-card";
         Assert.Equal("IC卡未绑定账号", app.AnswerMessage());

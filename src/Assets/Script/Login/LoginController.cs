@@ -297,6 +297,7 @@ public class LoginController : MonoBehaviour {
     /// </summary>
     public void FaceLogin()
     {
+        UserName = null;
         InputPhoneNumber.Show((string PhoneNumber) =>
         {
             FaceController.ShowLogin((WWW result) =>
@@ -1052,6 +1053,7 @@ public class LoginController : MonoBehaviour {
     /// </summary>
     public void IC_Login()
     {
+        UserName = null;
         NFC_USB.NFCController.Show((string id,string brandid) =>
         {
             WWWForm LoginForm = new WWWForm();

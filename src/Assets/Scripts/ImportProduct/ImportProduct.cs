@@ -124,8 +124,8 @@ public class ImportProduct : MonoBehaviour
                     xmlEle.SetAttribute("protype", protype);
                     xmlEle.SetAttribute("size", size);
                     note.AppendChild(xmlEle);
-                    ProductData AddItem = new ProductData(Id, parentid, protype, Title, string.Empty, string.Empty, filePath + "/" + src, filePath + "/" + src,
-                    filePath + "/" + puthumb, filePath + "/" + bigthumb, size, string.Empty, string.Empty, string.Empty, "0", string.Empty,
+                    ProductData AddItem = new ProductData(Id, parentid, protype, Title, string.Empty, string.Empty, src, src,
+                    puthumb, bigthumb, size, string.Empty, string.Empty, string.Empty, "0", string.Empty,
                     ptitle, string.Empty, string.Empty, string.Empty, string.Empty, null, null, null, null, null, null);
                     if (!AddData.ContainsKey(Id))
                     {
