@@ -8,7 +8,7 @@ namespace WELLELOR
     {
         private void Awake()
         {
-            string imagePath = GlobalClass.GetApp_FilePath() + "/bg.jpg";
+            string imagePath = GlobalClass.GetKiosk_FilePath() + "/bg.jpg";
             if (File.Exists(imagePath))
             {
                 GetComponent<Image>().sprite = ImageTool.LoadSpritByPath(imagePath, true);

@@ -134,9 +134,15 @@ namespace WELLELOR
             return GetPath(configPath);
         }
 
+        public static string GetKiosk_FilePath()
+        {
+            string configPath = persistentDataPath + "/KioskFiles";
+            return GetPath(configPath);
+        }
+
         public static string GetApp_XmlFilePath()
         {
-            string configPath = persistentDataPath + "/Files/xml";
+            string configPath = persistentDataPath + "/KioskFiles/xml";
             return GetPath(configPath);
         }
 

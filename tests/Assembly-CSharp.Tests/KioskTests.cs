@@ -26,7 +26,7 @@ public class KioskTests
         app.Until(() => app.ActiveScene == "WELLELORMain", 20f, "the kiosk home");
     }
 
-    static string Files => GlobalClass.GetApp_FilePath();
+    static string Files => GlobalClass.GetKiosk_FilePath();
 
     /// <summary>The kiosk home, with the server's files synced (the first visit downloads them; the next one plays them).</summary>
     void Home()
@@ -133,6 +133,26 @@ public class KioskTests
         Kiosk();
         app.Until(() => File.Exists(Files + "/adv/adv2.png") && !FileDownload.Init.IsDownStart, 20f, "the missing file");
         Assert.False(File.Exists(Files + "/adv/old.png"));
+    }
+
+    [Fact]
+    public void FileSync_KeepsTheTileAppsResources()
+    {
+        string user = "sync" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        app.NewAccountToMain(user, "pw123456", "139" + new System.Random().Next(10000000, 99999999));
+        string[] resources = Directory.GetFiles(GlobalClass.GetApp_FilePath(), "*", SearchOption.AllDirectories);
+
+        Home();
+        File.WriteAllText(Files + "/adv/old.png", "gone from the server");
+        app.Click("Main/SetUpBtn");
+        app.Click("Tabs/Download");
+        app.Click("Panels/Download/DownBtn");
+        app.Until(() => app.Find("NoticeBoxCanvas/ContentBox/Message")?.GetComponent<Text>().text == "数据同步完成", 20f, "the sync");
+        Assert.False(File.Exists(Files + "/adv/old.png"));
+        Assert.All(resources, f => Assert.True(File.Exists(f), f));
+
+        app.SignIn(user, "pw123456");
+        Assert.Equal("Main", app.ActiveScene);
     }
 
     [Fact]

@@ -92,7 +92,7 @@ namespace WELLELOR
                     }
                     break;
                 case 4:
-                    string fp = GlobalClass.GetApp_FilePath() + "/about_us.txt";
+                    string fp = GlobalClass.GetKiosk_FilePath() + "/about_us.txt";
                     if (File.Exists(fp))
                     {
                         AboutText.text = File.ReadAllText(fp);

@@ -146,7 +146,7 @@ namespace WELLELOR
                 foreach (System.Xml.XmlNode xmlNode in xmlNodeList)
                 {
                     string id = xmlNode.Attributes["id"].Value;
-                    string filepath = GlobalClass.GetApp_FilePath() + "/" + xmlNode.Attributes["filepath"].Value;
+                    string filepath = GlobalClass.GetKiosk_FilePath() + "/" + xmlNode.Attributes["filepath"].Value;
                     FileInfo fileInfo = new FileInfo(filepath);
 
                     string title = xmlNode.Attributes["title"] != null ? xmlNode.Attributes["title"].Value : fileInfo.Name.Replace(fileInfo.Extension, string.Empty);

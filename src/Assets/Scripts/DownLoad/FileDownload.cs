@@ -59,8 +59,8 @@ namespace WELLELOR
                 Destroy(gameObject);
             }
 
-            FilePath = GlobalClass.GetApp_FilePath();
-            ZipsPath = GlobalClass.GetApp_FilePath() + "/zips.xml";
+            FilePath = GlobalClass.GetKiosk_FilePath();
+            ZipsPath = GlobalClass.GetKiosk_FilePath() + "/zips.xml";
             TempZipsPath = GlobalClass.GetApp_TempPath() + "/zips.xml";
         }
 
