@@ -223,4 +223,34 @@ public class PavingTests
         var qr = new ZXing.BarcodeReaderGeneric().Decode(new ZXing.RGBLuminanceSource(rgb, poster.width, poster.height, ZXing.RGBLuminanceSource.BitmapFormat.RGB24));
         Assert.Contains("sceneid=keting01&uid=", qr.Text);
     }
+
+    [Fact]
+    public void J25_MyVR_ListsTheVRSharesNewestFirst_ClickViewsThePanorama()
+    {
+        const string List = "MenuController/UIWindow/VR/ScrollView/Viewport/List/";
+        app.OpenRoom("j25myvr", "pave123", "13800002502");
+        for (int i = 0; i < 2; i++)
+        {
+            app.Click(UI + "Top/ShareBtn");
+            app.Click("PhoneShareCanvas/Box/VRShare");
+            app.Paced(() => app.Find("ShareCanvas/Window/UrlText") != null, "the VR share");
+            app.Click("ShareCanvas/Window/Close");
+        }
+        app.Click(UI + "BackBtn");
+        app.Until(() => app.Find("MenuController/Top/MenuButton") != null, 10f, "the scene catalogue");
+        app.Click("MenuController/Top/MenuButton");
+        app.Click("MenuController/Menu/List/VR/VR");
+
+        Transform list = app.Get(List.TrimEnd('/')).transform;
+        Assert.Equal(new[] { "1", "0" }, Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).name));
+        Assert.Matches(@"^编号：keting01\n创建时间：\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", app.Text(List + "1/Title"));
+        Assert.NotNull(app.Get(List + "1/VRImage").GetComponent<Image>().sprite);
+
+        app.Click(List + "1");
+        Assert.NotNull(app.Get("SkyBox/Front").GetComponent<MeshRenderer>().material.mainTexture);
+        Assert.Null(app.Find(List + "1"));
+        app.Click("Panoramic/Canvas/Close");
+        Assert.Null(app.Find("Panoramic"));
+        Assert.NotNull(app.Find(List + "0"));
+    }
 }
