@@ -208,5 +208,12 @@ public class PlanTests
         Assert.Null(app.Find("SkyBox"));
         app.Click(P + "/HXDetail/HXParent/3/chufang01");                    // a room's hotspot opens the room
         app.Paced(() => app.ActiveScene == "chufang01" && ModeStaticClass.ModeClass != null, "chufang01 open");
+
+        app.Until(() => app.Find(UI + "BackBtn") != null, 10f, "the design screen");
+        app.Click(UI + "BackBtn");
+        app.Until(() => app.Find("MenuController/Top/MenuButton") != null, 10f, "the catalogue");
+        app.Click("MenuController/Top/MenuButton");
+        app.Click("MenuController/Menu/List/VR/VR");                        // 我的VR: the room's capture, not the layout share
+        Assert.Equal(1, app.Get("MenuController/UIWindow/VR/ScrollView/Viewport/List").transform.childCount);
     }
 }

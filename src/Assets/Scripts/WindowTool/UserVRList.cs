@@ -22,6 +22,10 @@ public class UserVRList : MonoBehaviour
             XmlNodeList nodes = XDT.SelectNodes("note/VR");
             for (int i = nodes.Count - 1; i >= 0; i--)
             {
+                if (nodes[i].Attributes["type"].Value != "0")
+                {
+                    continue;
+                }
                 string Id = nodes[i].Attributes["id"].Value;
                 GameObject go = Instantiate(Resources.Load("PeiZhuan/VRBase")) as GameObject;
                 go.name = Id;
