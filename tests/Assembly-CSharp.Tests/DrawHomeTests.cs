@@ -104,6 +104,43 @@ public class DrawHomeTests
     }
 
     [Fact]
+    public void J29_DrawnHome_PavedAndSavedAsPlan_ReopensFromManage()
+    {
+        const string C = "Canvas(Clone)/UIWindow/";
+        const string Plans = "MenuController/UIWindow/Manage/ContentPanel/Plan/PlanPanel/Mask/List/";
+        app.NewAccountToMain("j29plan", "plan123", "13800002901");
+        app.Click("MainController/MainPanel/Content/PeiZhuan");
+        app.Paced(() => app.Find("PeiZhuan/Top/DrawHome") != null, "the scene catalogue");
+        app.Click("PeiZhuan/Top/DrawHome");
+        app.Until(() => Draw != null && app.Find(C + "ProductPanel/Product/ScrollView/Viewport/ProductList/102") != null, 10f, "the drawing and its paving screen");
+        Room();
+        app.Click("UI/Save");
+        string id = GlobalClass.OpenSceneName;
+        string floor = Draw.Floors[0].FloorGO.name;
+
+        app.PickProduct("102");
+        app.Drag(C + "ProductPanel/Product/ScrollView/Viewport/ProductList/102", default, Screen(0, 0));
+        Assert.Equal("常规铺贴@cg01@102", Draw.Floors[0].FloorGO.GetComponent<MeshRenderer>().material.mainTexture.name);
+        app.Click(C + "Left/ScrollView/Viewport/ButtonList/SavePlanBtn");
+        app.Paced(() => app.Find("Canvas(Clone)/OrderUI/OrderWindows/Close") != null, "the plan saved");
+        app.Click("Canvas(Clone)/OrderUI/OrderWindows/Close");
+        app.Click("UI/Back");
+        Assert.Null(app.Find("Canvas(Clone)"));   // the paving screen leaves with the drawing
+        app.Click("MenuController/Top/MenuButton");
+        app.Click("MenuController/Menu/List/Manage/Manage");
+        app.Until(() => app.Find(Plans.TrimEnd('/')) != null, 5f, "the plan list");
+        app.Run(0.5f);
+        Transform row = app.Get(Plans.TrimEnd('/')).transform.GetChild(0);
+        Assert.Equal(id, row.Find("SceneNumber").GetComponent<UnityEngine.UI.Text>().text);
+
+        app.Click(Plans + row.name + "/Restore");
+        app.Paced(() => Draw != null && Draw.Floors.Count == 1 && PlanController.UserPlan != null && !PlanController.IsLoadPlan, "the plan reopened");
+        Assert.Equal(4, Draw.Lines.Count);
+        Assert.Equal(floor, Draw.Floors[0].FloorGO.name);
+        Assert.Equal("常规铺贴@cg01@102", Draw.Floors[0].FloorGO.GetComponent<MeshRenderer>().material.mainTexture.name);
+    }
+
+    [Fact]
     public void WallEndingOnAnotherWall_SplitsIt_AndMakesTwoRooms()
     {
         Open(string.Empty);

@@ -65,7 +65,7 @@ namespace DrawHome
             {
                 go.SetActive(active);
             }
-            if (active) SceneManager.SetActiveScene(scene);
+            SceneManager.SetActiveScene(active ? scene : gameObject.scene);
             return true;
         }
     }
