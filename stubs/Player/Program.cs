@@ -58,7 +58,6 @@ static class Program
             commands.Enqueue("quit");
         }) { IsBackground = true }.Start();
 
-        var clock = Stopwatch.StartNew();
         while (!Engine.QuitRequested)
         {
             while (commands.TryDequeue(out var cmd) && !Engine.QuitRequested)
@@ -69,12 +68,19 @@ static class Program
                 Console.Out.Flush();
             }
             if (Engine.QuitRequested) break;
-            try { Engine.Step(); } catch (Exception e) { Console.WriteLine("error: " + e.Message); }
-            int wait = (int)(Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);
-            if (wait > 0) Thread.Sleep(wait);
-            clock.Restart();
+            PacedStep();
         }
         return 0;
+    }
+
+    // One frame, paced to real time, so the program's own threads get the seconds its frames count.
+    static readonly Stopwatch clock = Stopwatch.StartNew();
+    static void PacedStep()
+    {
+        try { Engine.Step(); } catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+        int wait = (int)(Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);
+        if (wait > 0) Thread.Sleep(wait);
+        clock.Restart();
     }
 
     static string FindAssets()
@@ -112,7 +118,12 @@ static class Program
             case "call": Call(Find(NextPath(ref rest)), rest); break;
             case "press": { var a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries); Engine.Press(new Vector2(Num(a[0]), Num(a[1]))); break; }
             case "drag": Drag(rest); break;
-            case "wait": Engine.RunFor(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+            case "wait":
+                {
+                    float end = Time.unscaledTime + float.Parse(rest, CultureInfo.InvariantCulture) - 1e-4f;
+                    while (Time.unscaledTime < end) PacedStep();
+                    break;
+                }
             case "dump":
                 if (rest.Length > 0) Dump(Find(NextPath(ref rest)).transform, 0);
                 else foreach (var r in SceneRoots()) Dump(r.transform, 0);

@@ -241,7 +241,39 @@ internal static class Orders
         return pcm == null ? null : pcm[..n];
     }
 
-    /// <summary>/recognize: speech stand-in; the audio's hash looked up in the phrases tests registered, else an empty result.</summary>
+    /// <summary>A 16-bit PCM WAV as the app sends what the microphone hears of it: mixed to mono, resampled (nearest sample) to 16 kHz, at most 10 s.</summary>
+    internal static byte[] Pcm(byte[] wav)
+    {
+        int chans = 1, rate = 16000, bits = 16, pos = 12;
+        while (wav != null && pos + 8 <= wav.Length)
+        {
+            string id = Encoding.ASCII.GetString(wav, pos, 4);
+            int size = BitConverter.ToInt32(wav, pos + 4), body = pos + 8;
+            if (id == "fmt ")
+            {
+                chans = Math.Max(1, (int)BitConverter.ToInt16(wav, body + 2));
+                rate = BitConverter.ToInt32(wav, body + 4);
+                bits = BitConverter.ToInt16(wav, body + 14);
+            }
+            else if (id == "data" && bits == 16)
+            {
+                int frames = Math.Min(size, wav.Length - body) / (2 * chans), count = (int)Math.Min(160000, (long)frames * 16000 / Math.Max(1, rate));
+                var pcm = new byte[count * 2];
+                for (int i = 0; i < count; i++)
+                {
+                    int frame = (int)((long)i * rate / 16000);
+                    float sum = 0;
+                    for (int c = 0; c < chans; c++) sum += BitConverter.ToInt16(wav, body + (frame * chans + c) * 2) / 32768f;
+                    BitConverter.TryWriteBytes(pcm.AsSpan(i * 2), (short)(sum / chans * 32767));
+                }
+                return pcm;
+            }
+            pos = body + size + (size & 1);
+        }
+        return null;
+    }
+
+    /// <summary>/recognize: speech stand-in; the audio's hash looked up in the phrases registered through /admin/phrase, else an empty result.</summary>
     public static IResult Recognize(Req r)
     {
         var p = r.B.Db.Row("SELECT text FROM phrases WHERE hash=$0", Hash(Speech(r.Body)));

@@ -141,12 +141,12 @@ public static class ServerApp
         return null;
     }
 
-    /// <summary>Test hook: registers the text a speech clip (16-bit PCM) stands for (looked up by the hash of the audio less its trailing silence).</summary>
-    public static void AddPhrase(byte[] audio, string text)
+    /// <summary>/admin/phrase?text=.. with a WAV as the body: registers the text the clip stands for (looked up by the hash of the audio, as the app sends it, less its trailing silence).</summary>
+    static bool AddPhrase(Backend b, byte[] audio, string text)
     {
-        lock (live)
-            foreach (var b in live)
-                b.Db.Exec("INSERT OR REPLACE INTO phrases(hash, text) VALUES($0, $1)", Hash(Orders.Speech(audio)), text);
+        if (audio == null) return false;
+        b.Db.Exec("INSERT OR REPLACE INTO phrases(hash, text) VALUES($0, $1)", Hash(Orders.Speech(audio)), text);
+        return true;
     }
 
     internal static string Hash(byte[] data) => Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(data ?? Array.Empty<byte>())).ToLowerInvariant();
@@ -203,6 +203,8 @@ public static class ServerApp
         if (p.Equals("/app/index.php/yaocode", StringComparison.OrdinalIgnoreCase)) return Accounts.BindPage(r);
         if (p.Equals("/admin/role", StringComparison.OrdinalIgnoreCase))
             return Text(SetRole(r.B, r["name"].ToLower(), r["role"]) ? "1" : "-1*账号不存在");
+        if (p.Equals("/admin/phrase", StringComparison.OrdinalIgnoreCase))
+            return Text(AddPhrase(r.B, Orders.Pcm(r.Body), r["text"]) ? "1" : "-1*需要16位PCM的WAV");
         if (p.Equals("/recognize", StringComparison.OrdinalIgnoreCase)) return Orders.Recognize(r);
         if (p.Equals("/front", StringComparison.OrdinalIgnoreCase)) return r.B.Data.FrontPage(r);
         if (p.Equals("/WXfeedback2.html", StringComparison.OrdinalIgnoreCase))

@@ -1,10 +1,8 @@
-extern alias server;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using GlobalClass = WELLELOR.GlobalClass;
-using ServerApp = server::ServerApp;
 
 /// <summary>J13 find products by scanner, camera QR, voice and image; J14 the local product library and the folder import, through the app's own screens.</summary>
 [Collection("App")]
@@ -100,9 +98,8 @@ public class SearchAndLibraryTests : IDisposable
             w.Write(16000); w.Write(32000); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(samples.Length * 2);
             foreach (short s in samples) w.Write(s);
         }
-        var clip = AudioClip.Create("speech", samples.Length, 1, 16000, false);
-        clip.SetData(samples.Select(s => s / 32768f).ToArray(), 0);
-        ServerApp.AddPhrase(ASRController.GetClipData(clip), "现代客厅");
+        var said = new HttpClient().PostAsync(AppFixture.ServerUrl + "/admin/phrase?text=" + Uri.EscapeDataString("现代客厅"), new ByteArrayContent(File.ReadAllBytes(wav))).Result;
+        Assert.Equal("1", said.Content.ReadAsStringAsync().Result);
         Microphone.InputFile = wav;
 
         app.Click("MainController/MainPanel/Content/PeiZhuan");
