@@ -196,6 +196,16 @@ public class SearchAndLibraryTests : IDisposable
         app.Click(Create + "OpenImage");
         app.PickFile(picture);
         Assert.Equal("尺寸：200x100", app.Text(Create + "SizeText"));
+        // crop: the picture shows 600 units wide (3 per pixel); LeftMiddle dragged 150 units right leaves 150 pixels, then a typed height
+        const string Cut = Lib + "CutPanel/OriginalImage/CutMask/";
+        app.Click(Create + "OpneCutBtn");
+        var handle = app.Get(Cut + "LeftMiddle").transform.position;
+        app.Drag(Cut + "LeftMiddle", handle, handle + new Vector3(150 * Screen.width / 1024f, 0));
+        Assert.Equal("原图尺寸：200x100\n切割区域：150x100", app.Text(Cut + "ImageSize"));
+        app.Type(Cut + "CutHeight", "80");
+        Assert.Equal("原图尺寸：200x100\n切割区域：150x80", app.Text(Cut + "ImageSize"));
+        app.Click(Lib + "CutPanel/Save");
+        Assert.Equal("尺寸：150x80", app.Text(Create + "SizeText"));
         app.Type(Create + "ProductName", "FG-6001");
         app.Type(Create + "Width", "600");
         app.Type(Create + "Height", "300");
@@ -206,6 +216,9 @@ public class SearchAndLibraryTests : IDisposable
         Assert.Equal("FG-6001", row.GetAttribute("title"));
         Assert.Equal("仿古砖", row.GetAttribute("ptitle"));
         Assert.True(File.Exists(pictures + "/" + row.GetAttribute("puthumb")) && File.Exists(pictures + "/" + row.GetAttribute("src")));
+        var big = new Texture2D(2, 2);
+        Assert.True(big.LoadImage(File.ReadAllBytes(pictures + "/" + row.GetAttribute("bigthumb"))));
+        Assert.Equal((150, 80), (big.width, big.height));
 
         app.Click(Item + "Edit/Edit");
         Assert.Equal("FG-6001", app.Input(Create + "ProductName"));
