@@ -148,8 +148,11 @@ public class ModeTests
     {
         app.OpenRoom("j23irr", "mode123", "13800002302");
         const string W = UI + "IrregularWindows/";
+        app.Run(1f);                                                           // the room has made its template lists
         app.Click(Bottom + "Irregular");
         app.Until(() => app.Find(Middle + "IrregularPanel/IrregularList/bg01") != null, 5f, "the irregular templates");
+        app.Run(3f);
+        Assert.Null(app.Message);                                              // opening the tab loads no template
         app.Click(Middle + "IrregularPanel/IrregularList/bg01");
         app.Until(() => IrregularController.UserIrregular.UIMode != null, 5f, "template bg01");
         Assert.Equal("第一块产品尺寸(mm)：60x30", app.Text(W + "FristSizeText"));

@@ -67,6 +67,8 @@ namespace UnityEngine
 
         public static void Step()
         {
+            // what the user's input destroyed goes at the end of the input's frame, before the next frame's Start
+            DestroyDue();
             Time.Advance();
             foreach (var mb in Behaviours())
                 if (mb.enableCalled && !mb.started && !mb.IsDestroyed)
@@ -81,10 +83,15 @@ namespace UnityEngine
             foreach (var mb in Behaviours()) if (mb.started && mb.enableCalled && !mb.IsDestroyed) Call(mb, "LateUpdate", null);
             Render();
             RunCoroutines(true);
-            for (int i = 0; i < toDestroy.Count; i++)
-                if (toDestroy[i].Value <= Time.time + 1e-4f) { var o = toDestroy[i].Key; toDestroy.RemoveAt(i--); DestroyNow(o); }
+            DestroyDue();
             SceneManager.ProcessPending();
             Input.EndFrame();
+        }
+
+        static void DestroyDue()
+        {
+            for (int i = 0; i < toDestroy.Count; i++)
+                if (toDestroy[i].Value <= Time.time + 1e-4f) { var o = toDestroy[i].Key; toDestroy.RemoveAt(i--); DestroyNow(o); }
         }
 
         // The render step: what Unity calls on a camera's scripts each frame (nothing is drawn, so the image is blank).
