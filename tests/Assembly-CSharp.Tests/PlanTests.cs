@@ -186,6 +186,13 @@ public class PlanTests
         app.Click("ShareCanvas/Window/Close");
         app.Click(UI + "BackBtn");
         app.Until(() => app.Find(P + "/Top/Tabs/HX") != null, 5f, "the catalogue");
+        foreach (string menu in new[] { "Product", "VR", "PeiZhuan" })      // 我的VR on the way leaves the floor-plan share to 场景配装
+        {
+            app.Click("MenuController/Top/MenuButton");
+            app.Click("MenuController/Menu/List/" + menu + "/" + menu);
+            app.Run(0.5f);
+        }
+        app.Until(() => app.Find(P + "/Top/Tabs/HX") != null, 5f, "场景配装");
 
         OpenFloorPlan();
         app.Click(P + "/HXDetail/Share");
