@@ -195,8 +195,14 @@ public sealed class AppFixture : IDisposable
     /// <summary>A paid account signs in, downloads the room keting01 in the scene catalogue and opens it, up to the design screen's products.</summary>
     public void OpenRoom(string user, string password, string tel)
     {
-        const string P = "MenuController/UIWindow/PeiZhuan/ScenePage/";
         NewAccountToMain(user, password, tel);
+        OpenRoomFromMain();
+    }
+
+    /// <summary>From Main: downloads keting01 in the scene catalogue and opens it, up to the design screen's products.</summary>
+    public void OpenRoomFromMain()
+    {
+        const string P = "MenuController/UIWindow/PeiZhuan/ScenePage/";
         Click("MainController/MainPanel/Content/PeiZhuan");
         Paced(() => Find(P + "Next") != null, "the catalogue");
         Click(P + "Next");

@@ -13,6 +13,7 @@ public class SearchAndLibraryTests : IDisposable
     const string Cloud = "CloudCanvas(Clone)/";
     const string Lib = "FunctionMenu/Content/EditProduct/";
     const string Create = Lib + "EditProductPanel/CreatProductPanel/";
+    const string Products = "Canvas(Clone)/UIWindow/ProductPanel/Product/ScrollView/Viewport/ProductList/";
 
     public SearchAndLibraryTests(AppFixture fixture)
     {
@@ -166,6 +167,16 @@ public class SearchAndLibraryTests : IDisposable
         app.PickFile(folder);
         app.Until(() => app.Find("NoticeBoxCanvas") != null, 10f, "the import");
         Assert.EndsWith("(60x20)", GlobalClass.Products["Dir0"].ZHName);
+
+        app.Click(Panel + "Product/XiLie1/XiLie1List/Dir");                // the 文件夹导入 series: pave one, then delete it
+        app.PickProduct("Dir0");
+        Assert.StartsWith("您确定要删除该产品", app.AnswerMessage(false));      // a click on an imported product also offers to delete it
+        app.Drag(Products + "Dir0", default, new Vector2(960, 100));
+        Assert.Equal("常规铺贴@cg01@Dir0", GameObject.Find("keting01/Floor").GetComponent<MeshRenderer>().material.mainTexture.name);
+        app.Click(Products + "Dir0/DeleteBtn");
+        Assert.StartsWith("您确定要删除该产品", app.AnswerMessage());
+        Assert.Null(app.Find(Products + "Dir0"));
+        Assert.DoesNotContain("cid=\"Dir0\"", File.ReadAllText(GlobalClass.GetUser_DirImportPath() + "/products_content.xml"));
     }
 
     void OpenLibrary()
@@ -216,6 +227,25 @@ public class SearchAndLibraryTests : IDisposable
         var big = new Texture2D(2, 2);
         Assert.True(big.LoadImage(File.ReadAllBytes(pictures + "/" + row.GetAttribute("bigthumb"))));
         Assert.Equal((150, 80), (big.width, big.height));
+
+        app.Click("FunctionMenu/Back");                                      // the series and its product in a room (read at sign-in), then back to the library
+        app.Until(() => app.ActiveScene == "Main", 5f, "Main");
+        app.Click("MainController/UserPanel");
+        app.AnswerMessage();
+        app.SignInToMain("j14lib", "pass123");
+        app.OpenRoomFromMain();
+        app.Click("Canvas(Clone)/UIWindow/ProductPanel/Product/XiLie1/XiLie1List/21");
+        app.Until(() => app.Find(Products + "305") != null, 5f, "the series' product");
+        app.PickProduct("305");
+        Assert.Equal("beijingqiang", LoadProduct.LoadProductObject.ProductType);
+        app.Click("Canvas(Clone)/UIWindow/BackBtn");
+        app.Until(() => app.Find("MenuController/Top/MenuButton") != null, 10f, "the catalogue");
+        app.Click("MenuController/Top/MenuButton");
+        app.Run(0.5f);
+        app.Click("MenuController/Menu/Back");
+        app.Until(() => app.ActiveScene == "Main", 5f, "Main");
+        OpenLibrary();
+        app.Click(Lib + "Menu/SR/Viewport/MenuList/21");
 
         app.Click(Item + "Edit/Edit");
         Assert.Equal("FG-6001", app.Input(Create + "ProductName"));

@@ -274,6 +274,7 @@ public class EditProduct : MonoBehaviour {
 				xl.SetAttribute("parentid", ParentId);
 				xl.SetAttribute("prodiy", Prodiy);
 				xl.SetAttribute("protype", TypeValue);
+				xl.SetAttribute("proputie", "");
 				//添加节点
 				xn.AppendChild(xl);
 				Index++;

@@ -156,6 +156,15 @@ public class LoadProduct : MonoBehaviour
             product.GetComponent<Toggle>().isOn = false;
             product.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(XiLie1_Click);
         }
+        //文件夹导入
+        GameObject DirProduct = Instantiate(Resources.Load("Prefabs/DIYProductXiLieBase")) as GameObject;
+        DirProduct.name = "Dir";
+        DirProduct.GetComponent<RectTransform>().Find("Label").GetComponent<Text>().text = "文件夹导入";
+        DirProduct.GetComponent<Toggle>().group = XiLie1List.GetComponent<ToggleGroup>();
+        DirProduct.GetComponent<RectTransform>().SetParent(XiLie1List, false);
+        DirProduct.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
+        DirProduct.GetComponent<Toggle>().isOn = false;
+        DirProduct.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(XiLie1_Click);
         //刷新当前的产品列表
         //XilieName 为 />id
         string id = XiLie1List.GetChild(0).name;
