@@ -766,6 +766,7 @@ public class PlanController : MonoBehaviour
                     //服务器出错     
                     case "-1":
                         UguiMessageBox.Show("提示", Result[1]);
+                        WindowsUI.SetActive(true);
                         break;
                     //成功
                     case "1":
@@ -785,6 +786,7 @@ public class PlanController : MonoBehaviour
             else
             {
                 UguiMessageBox.Show("提示", "服务器连接失败，请重试");
+                WindowsUI.SetActive(true);
             }
         });
     }
@@ -1741,6 +1743,7 @@ public class PlanController : MonoBehaviour
         }
         else
         {
+            UguiWaitingBox.Close();
             UguiMessageBox.Show("提示", LoadXml.error);
         }
         IsLoadPlan = false;
