@@ -291,7 +291,8 @@ namespace WELLELOR
                 }
             }
 
-            yield return StartCoroutine(PlayAdv());
+            yield return null;
+            StartCoroutine(PlayAdv());
         }
         public void ChangeIndex(int index)
         {
