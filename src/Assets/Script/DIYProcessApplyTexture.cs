@@ -149,6 +149,9 @@ public class DIYProcessApplyTexture : MonoBehaviour
         tex = new Texture2D(w, h, TextureFormat.RGB24, false);
         tex.ReadPixels(new Rect(0, 0, w, h), 0, 0);
         RenderTexture.active = null;
+        GetComponent<Camera>().targetTexture = null;
+        rt.Release();
+        Destroy(rt);
         tex.filterMode = FilterMode.Trilinear;
         tex.Apply();
         CallBack(tex);

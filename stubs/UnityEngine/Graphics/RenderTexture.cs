@@ -30,6 +30,7 @@ namespace UnityEngine
         public override int height { get { return m_Height; } set { if (value != m_Height) { m_Height = value; m_Pixels = null; } } }
 
         public bool Create() { m_Created = true; return true; }
+        public void Release() { m_Created = false; }
 
         public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0, RenderTextureFormat.Default); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
