@@ -57,9 +57,26 @@ public class ImageCodeView : MonoBehaviour {
         yield return NetworkObject;
         if(string.IsNullOrEmpty(NetworkObject.error))
         {
-            CodeImage.texture = NetworkObject.textureNonReadable;
-            CodeImage.gameObject.SetActive(true);
-            Loading.SetActive(false);
+            if(NetworkObject.responseHeaders["CONTENT-TYPE"] == "image/png")
+            {
+                CodeImage.texture = NetworkObject.textureNonReadable;
+                CodeImage.gameObject.SetActive(true);
+                Loading.SetActive(false);
+            }
+            else
+            {
+                string[] Result = NetworkObject.text.Split(new char[] { '*' });
+                if(Result[0]=="-1")
+                {
+                    UguiMessageBox.Show("提示", Result[1]);
+                    CodeImage.gameObject.SetActive(false);
+                    Loading.SetActive(false);
+                }
+                else
+                {
+                    UguiMessageBox.Show("提示", "加载失败，请重试");
+                }
+            }
         }
         else
         {
