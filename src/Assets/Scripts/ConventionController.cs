@@ -54,6 +54,8 @@ public class ConventionController : MonoBehaviour
     }
     public GameObject CvMode;
     public static ConventionController UserConvention;
+    private Coroutine _loadRoutine;
+    private string _loadingName;
 
     void Awake()
     {
@@ -91,6 +93,13 @@ public class ConventionController : MonoBehaviour
         {
             IrregularController.UserIrregular.IrregularTexture = null;
         }
+        // 正在加载的模版：同个则返回，否则停止加载
+        if (_loadRoutine != null)
+        {
+            if (_loadingName == name) { return; }
+            StopCoroutine(_loadRoutine);
+            _loadRoutine = null;
+        }
         // 存在上一个模式，则删除
         if (CvMode != null)
         {
@@ -111,7 +120,8 @@ public class ConventionController : MonoBehaviour
         // 如果不是基本铺贴
         if (name != "cg01")
         {
-            StartCoroutine(LoadAssetMode(name, GlobalClass.GetAssetBunlde_Path() + "/" + name));
+            _loadingName = name;
+            _loadRoutine = StartCoroutine(LoadAssetMode(name, GlobalClass.GetAssetBunlde_Path() + "/" + name));
         }
         else
         {
@@ -124,6 +134,7 @@ public class ConventionController : MonoBehaviour
     {
         WWW LoadAsset = new WWW("file://" + GlobalClass.EscapeURL(path));
         yield return LoadAsset;
+        _loadRoutine = null;
         if (string.IsNullOrEmpty(LoadAsset.error))
         {
             InstantiateMode(LoadAsset.assetBundle.LoadAsset(realName), realName);
