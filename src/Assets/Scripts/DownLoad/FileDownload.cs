@@ -70,6 +70,8 @@ namespace WELLELOR
         /// <returns></returns>
         public IEnumerator TestingFiles()
         {
+            while (true)
+            {
             if (!IsDownStart)
             {
                 Debug.Log("自动更新数据");
@@ -142,7 +144,7 @@ namespace WELLELOR
                 }
             }
             yield return new WaitForSeconds(60);
-            yield return StartCoroutine(TestingFiles());
+            }
         }
 
         /// <summary>
