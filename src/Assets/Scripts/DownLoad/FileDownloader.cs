@@ -43,6 +43,10 @@ namespace WELLELOR
                 Directory.CreateDirectory(dirPath);
             }
 
+            if (File.Exists(TempFilePath))
+            {
+                using (FileStream tempStream = new FileStream(TempFilePath, FileMode.Open)) { tempStream.SetLength(StartIndex); }
+            }
             MyDownloadHandler _downloadHandler = new MyDownloadHandler(TempFilePath, progress, this);//创建一个自定义的下载类
             www.downloadHandler = _downloadHandler;
             yield return www.SendWebRequest();//开始联网下载数据
@@ -50,7 +54,19 @@ namespace WELLELOR
             {
                 if (www.responseCode == 416)
                 {
-                    File.Create(saveFile).Dispose();
+                    if (File.Exists(TempFilePath))
+                    {
+                        using (FileStream tempStream = new FileStream(TempFilePath, FileMode.Open)) { tempStream.SetLength(StartIndex); }
+                        if (File.Exists(CompleteFilePath))
+                        {
+                            File.Delete(CompleteFilePath);
+                        }
+                        File.Move(TempFilePath, CompleteFilePath);
+                    }
+                    else
+                    {
+                        File.Create(saveFile).Dispose();
+                    }
                 }
                 Debug.Log(www.responseCode + ":" + www.error);
                 yield break;
@@ -118,7 +134,7 @@ namespace WELLELOR
             {
                 TempFilePath = FilePath;
                 Debug.Log(TempFilePath);
-                fs = new FileStream(FilePath, FileMode.OpenOrCreate);
+                fs = new FileStream(FilePath, FileMode.Append);
                 _FileDownloader = filedowner;
                 _progress = progress;
                 string[] paths = TempFilePath.Split('/');
