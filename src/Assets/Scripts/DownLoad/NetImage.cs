@@ -27,6 +27,7 @@ namespace WELLELOR
                 {
                     if (!_isLoadImage)
                     {
+                        Image.gameObject.SetActive(true);
                         StartCoroutine(LoadImage(_url));
                     }
                 }
