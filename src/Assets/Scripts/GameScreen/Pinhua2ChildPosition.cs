@@ -152,12 +152,12 @@ public class Pinhua2ChildPosition : MonoBehaviour
         #region 上下
         if (IsDaZhuanCut)
         {
-            x = centenupcenten.localScale.x / 0.8f;
+            x = (centen.localScale.x / 3 < 0.8f ? centen.localScale.x / 3 : centen.localScale.x - 1.6f) / 0.8f;
             y = (BodaxianWidth * 1000 / Bodaxian.height * ImageTool.PinhuaScale());
         }
         else
         {
-            x = centenupcenten.localScale.x / 0.8f;
+            x = (centen.localScale.x / 3 < 0.8f ? centen.localScale.x / 3 : centen.localScale.x - 1.6f) / 0.8f;
             y = 1;
         }
         if (centen.localScale.x / 3 < 0.8f)
@@ -208,12 +208,12 @@ public class Pinhua2ChildPosition : MonoBehaviour
         #region 左右
         if (IsDaZhuanCut)
         {
-            x = centenleftcenten.localScale.x / 0.8f;
+            x = (centen.localScale.z / 3 < 0.8f ? centen.localScale.z / 3 : centen.localScale.z - 1.6f) / 0.8f;
             y = (BodaxianWidth * 1000 / Bodaxian.height * ImageTool.PinhuaScale());
         }
         else
         {
-            x = centenleftcenten.localScale.x / 0.8f;
+            x = (centen.localScale.z / 3 < 0.8f ? centen.localScale.z / 3 : centen.localScale.z - 1.6f) / 0.8f;
             y = 1;
         }
         if (centen.localScale.z / 3 < 0.8f)
