@@ -57,7 +57,13 @@ public static class ImageTool
     public static Sprite LoadSpritSelfZoomByPath(string path, int width, int height, bool keepAspect = true, bool noEnlarge = true, bool mipmap = false)
     {
         Texture2D tex = LoadTexture2DByPath(path);
-        return tex == null ? null : LoadSpritSelfZoomByPath(tex, width, height, keepAspect, noEnlarge, mipmap);
+        if (tex == null)
+        {
+            return null;
+        }
+        Sprite sprite = LoadSpritSelfZoomByPath(tex, width, height, keepAspect, noEnlarge, mipmap);
+        Object.Destroy(tex);
+        return sprite;
     }
 
     /// <summary>
