@@ -64,7 +64,7 @@ public class ImportProduct : MonoBehaviour
         {
 
             FileInfo file = new FileInfo(filePaths[i]);
-            if (file.Extension == ".jpg" || file.Extension == ".png")
+            if (file.Extension.ToLower() == ".jpg" || file.Extension.ToLower() == ".png")
             {
                 LoadTexture = new WWW("file://" + GlobalClass.EscapeURL(file.FullName));
                 yield return LoadTexture;
@@ -94,11 +94,15 @@ public class ImportProduct : MonoBehaviour
                         Texture2D BigTex = ImageTool.ZoomTextureByTexture(Tex, Mathf.FloorToInt(Tex.width / MaxBigThumb),
                       Mathf.FloorToInt(Tex.height / MaxBigThumb), false, false);
                         File.WriteAllBytes(filePath + "/" + bigthumbStr, BigTex.EncodeToJPG(100));
+                        Destroy(BigTex);
                     }
                     else
                     {
                         File.WriteAllBytes(filePath + "/" + bigthumbStr, Tex.EncodeToJPG(100));
                     }
+                    Destroy(OrgTex);
+                    Destroy(THumbTex);
+                    Destroy(Tex);
 
 
                     //写入数据
