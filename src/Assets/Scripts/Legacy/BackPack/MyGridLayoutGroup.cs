@@ -124,10 +124,10 @@ public class MyGridLayoutGroup : LayoutGroup
         float _ChildW = padding.left;//子物体的总宽
         float _ChildPosX = 0;//起点位置
         float _ChildPosY = 0;//所在行
-        for (int i = 0; i < rectTransform.childCount; i++)
+        for (int i = 0; i < rectChildren.Count; i++)
         {
             _ChildPosY = _Line;
-            float _ChildCellW = rectTransform.GetChild(i).GetComponent<LayoutElement>().preferredWidth;
+            float _ChildCellW = rectChildren[i].GetComponent<LayoutElement>().preferredWidth;
             if (_ChildW == padding.left)
             {
                 //第一个
@@ -168,7 +168,7 @@ public class MyGridLayoutGroup : LayoutGroup
                         _Line++;
                         _ChildPosX = _ChildW - _ChildCellW;
                         _ChildW = padding.left;
-                        Debug.Log(rectTransform.GetChild(i).name + ":" + _ChildPosX);
+                        Debug.Log(rectChildren[i].name + ":" + _ChildPosX);
                     }
                     else
                     {
