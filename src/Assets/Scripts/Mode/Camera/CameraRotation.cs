@@ -38,6 +38,16 @@ public class CameraRotation : MonoBehaviour
         }
     }
 
+    void Start()
+    {
+        if (Cam != null)
+        {
+            Vector3 euler = Cam.transform.rotation.eulerAngles;
+            Yaw = euler.y;
+            Pitch = euler.x > 180f ? euler.x - 360f : euler.x;
+        }
+    }
+
     void Update()
     {
         if (Cam == null)
