@@ -68,7 +68,7 @@ public class PSBLoadProduct : MonoBehaviour {
             StartCoroutine(LoadScene(Tog.name));
         }
         else {
-            Tog.interactable = false;
+            Tog.interactable = true;
         }
 
     }
