@@ -345,6 +345,7 @@ public class PinhuaController : MonoBehaviour
             RaycastHit hit;
             if (Physics.Raycast(ray, out hit, 100f) && hit.collider.tag == "floor" && CreatPinhua)
             {
+                CreatPinhua = false;
                 StartCoroutine(LoadAssetBundle(hit));
             }
         }
@@ -442,9 +443,12 @@ public class PinhuaController : MonoBehaviour
                 break;
         }
 
-        PinhuaMode = Pinhua;
         CreatPinhua = false;
-        PinhuaList.Add(new PinhuaData(GetRTPixelsPinhuaImage(PublicModeClass.UserMode.PinhuaCamera.GetComponent<Camera>().targetTexture), Pinhua));
+        if (Pinhua != null)
+        {
+            PinhuaMode = Pinhua;
+            PinhuaList.Add(new PinhuaData(GetRTPixelsPinhuaImage(PublicModeClass.UserMode.PinhuaCamera.GetComponent<Camera>().targetTexture), Pinhua));
+        }
 
         Destroy(UIPinhua);
     }
