@@ -47,11 +47,20 @@ public class PrintListController : MonoBehaviour
     {
         foreach (string[] sheet in sheets)
         {
-            string file = GetPrint_Path() + "/" + sheet[1] + "_" + sheet[3];
+            string file = GetPrint_Path() + "/" + SafeFileName(sheet[1] + "_" + sheet[3]);
             File.WriteAllBytes(file + ".png", QRTool.CreatQRTextureForString(sheet[0]).EncodeToPNG());
             File.WriteAllText(file + ".txt", sheet[2] + "\n" + sheet[1] + "\n规格：" + sheet[3] + "\n价格：￥" + sheet[4] + "\n" + sheet[0]);
         }
         UguiMessageBox.Show("提示", "已发送" + sheets.Length + "张打印单到打印机");
+    }
+
+    private static string SafeFileName(string name)
+    {
+        foreach (char c in Path.GetInvalidFileNameChars())
+        {
+            name = name.Replace(c, '_');
+        }
+        return name;
     }
 
     void Start()
