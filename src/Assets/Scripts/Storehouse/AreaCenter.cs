@@ -54,7 +54,7 @@ public class AreaCenter : AreaEntity
                     GetComponent<MeshRenderer>().material.mainTextureScale = DefaultTextureScale;
                     GetComponent<MeshRenderer>().material.SetFloat("_OpenZF", 1);
                     GetComponent<MeshRenderer>().material.SetFloat("_Single", 0);
-                    GetComponent<MeshRenderer>().material.SetVector("_ZhuanFeng", new Vector4(DefaultTextureScale.x, DefaultTextureScale.y, Size.x, Size.y));
+                    GetComponent<MeshRenderer>().material.SetVector("_ZhuanFeng", new Vector4(DefaultTextureScale.x * ZFScale.x, DefaultTextureScale.y * ZFScale.y, Size.x, Size.y));
                 }
             }
         }
