@@ -20,6 +20,16 @@ public class ImageItem : MonoBehaviour
     public string TempPath;
 
     string LoadedPath;
+    int LoadingCount;
+
+    void OnDisable()
+    {
+        if (LoadingCount > 0)
+        {
+            LoadedPath = null;
+            LoadingCount = 0;
+        }
+    }
 
     void Awake()
     {
@@ -39,6 +49,7 @@ public class ImageItem : MonoBehaviour
             return;
         }
         LoadedPath = ImagePath;
+        LoadingCount++;
         StartCoroutine(ILoad(ImagePath));
     }
 
@@ -56,6 +67,10 @@ public class ImageItem : MonoBehaviour
         }
         WWW www = new WWW(url);
         yield return www;
+        if (LoadingCount > 0)
+        {
+            LoadingCount--;
+        }
         if (string.IsNullOrEmpty(www.error) && www.texture != null)
         {
             if (cache != null)
