@@ -58,6 +58,11 @@ public class IrregularController : MonoBehaviour {
     void OnDestroy()
     {
         IrregularTexture = null;
+        if (OverRenderTexture != null)
+        {
+            OverRenderTexture.Release();
+            Destroy(OverRenderTexture);
+        }
         OverRenderTexture = null;
     }
     /// <summary>
@@ -147,6 +152,7 @@ public class IrregularController : MonoBehaviour {
         float OutTextureSize = Mathf.Max(Width, Height);
         OutTextureSize = Mathf.Clamp(OutTextureSize, 300, 2000);
 
+        RenderTexture OldRenderTexture = OverRenderTexture;
         OverRenderTexture = new RenderTexture(Mathf.FloorToInt(OutTextureSize), Mathf.FloorToInt(OutTextureSize * 0.75f), 0,RenderTextureFormat.ARGB32);
         OverRenderTexture.antiAliasing =antiAliasing;
 
@@ -154,6 +160,11 @@ public class IrregularController : MonoBehaviour {
         OverRenderTexture.filterMode = FilterMode.Trilinear;
         PublicModeClass.UserMode.IrregularCamera.GetComponent<Camera>().targetTexture = OverRenderTexture;
         IrregularObject.GetComponent<RawImage>().texture = OverRenderTexture;
+        if (OldRenderTexture != null)
+        {
+            OldRenderTexture.Release();
+            Destroy(OldRenderTexture);
+        }
         if (!IrregularObject.gameObject.activeSelf)
         {
             IrregularObject.gameObject.SetActive(true);
@@ -278,11 +289,12 @@ public class IrregularController : MonoBehaviour {
                 if (image.texture == null || image.texture.name.Contains("Irregular") || image.texture.name.Contains("Default"))
                 {
                     int RandomInt = UnityEngine.Random.Range(0, TempTextures.Count);
-                    if (i == 0)
+                    int MatIndex = int.Parse(ButtonList.GetChild(i).name);
+                    if (MatIndex == 0)
                     {
                         FristSizeText.text = "第一块产品尺寸(mm)：" + TempTextures[RandomInt].texture.width + "x" + TempTextures[RandomInt].texture.height;
                     }
-                    UIMode.GetComponent<IrregularMode>().SetTexture(TempTextures[RandomInt].texture, i);
+                    UIMode.GetComponent<IrregularMode>().SetTexture(TempTextures[RandomInt].texture, MatIndex);
                     image.texture = TempTextures[RandomInt].texture;
 
 
