@@ -57,9 +57,11 @@ public class MoveFocus : MonoBehaviour {
     }
 
     IEnumerator IUpdateFocusPosition() {
-        yield return new WaitForEndOfFrame();
-        UpdateFocusPosition();
-        yield return StartCoroutine("IUpdateFocusPosition");
+        while (true)
+        {
+            yield return new WaitForEndOfFrame();
+            UpdateFocusPosition();
+        }
     }
 
     private void UpdateFocusPosition() {
