@@ -96,7 +96,7 @@ public class QRCodeValidationView : MonoBehaviour
             {
                 if (Ubtn == UguiMessageButton.Ok)
                 {
-                    StartCoroutine(ValidationAddress(false));
+                    StartCoroutine(ValidationAddress(Waiting, Reset));
                 }
             });
         }
