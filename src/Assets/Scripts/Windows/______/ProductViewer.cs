@@ -104,7 +104,10 @@ public class ProductViewer : MonoBehaviour
                 }
                 else
                 {
-                    return ShowNode(Node.Attributes["tid"].Value);
+                    if (ShowNode(Node.Attributes["tid"].Value))
+                    {
+                        return true;
+                    }
                 }
             }
         }
