@@ -650,6 +650,8 @@ public class DrawWaveLineController : MonoBehaviour
                 if (isClose)
                 {
                     Lines.Add(new LineData(Points[i].Position, Points[0].Position, LineMaterial, EditLineWidth, this.Canvas3D, up));
+                    Points[i].AddLine(Lines[Lines.Count - 1].Id, 1);
+                    Points[0].AddLine(Lines[Lines.Count - 1].Id, -1);
                     LineIntersection(Points[i].Position);
                     LineIntersection(Points[0].Position);
                 }
@@ -657,6 +659,8 @@ public class DrawWaveLineController : MonoBehaviour
             else
             {
                 Lines.Add(new LineData(Points[i].Position, Points[i + 1].Position, LineMaterial, EditLineWidth, this.Canvas3D, up));
+                Points[i].AddLine(Lines[Lines.Count - 1].Id, 1);
+                Points[i + 1].AddLine(Lines[Lines.Count - 1].Id, -1);
                 LineIntersection(Points[i].Position);
             }
         }
