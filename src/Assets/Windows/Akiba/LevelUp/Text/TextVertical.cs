@@ -16,15 +16,15 @@ public class TextVertical : MonoBehaviour
     {
         string strVertical = string.Empty;
 
-        for (int i = 0; i < GetComponent<Text>().text.Length; i++)
+        for (int i = 0; i < text.Length; i++)
         {
-            if (i != GetComponent<Text>().text.Length - 1)
+            if (i != text.Length - 1)
             {
-                strVertical = strVertical + GetComponent<Text>().text.Substring(i, 1) + "\n";
+                strVertical = strVertical + text.Substring(i, 1) + "\n";
             }
             else
             {
-                strVertical += GetComponent<Text>().text.Substring(i, 1);
+                strVertical += text.Substring(i, 1);
             }
         }
         GetComponent<Text>().text = strVertical;
