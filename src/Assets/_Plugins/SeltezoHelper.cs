@@ -183,7 +183,7 @@ public class SeltezoHelper
 
 		byte[] Buffer = Encoding.UTF8.GetBytes(a_strString);
 
-	    return ToHexString(DESEncrypt.TransformFinalBlock(Buffer, 0, Buffer.Length),8);
+	    return ToHexString(DESEncrypt.TransformFinalBlock(Buffer, 0, Buffer.Length),0);
 
 	}
 
