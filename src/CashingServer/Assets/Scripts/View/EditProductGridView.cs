@@ -17,6 +17,7 @@ public class EditProductGridView : MonoBehaviour
         set
         {
             _items = value;
+            StopCoroutine("ILoadItems");
             StartCoroutine("ILoadItems");
         }
     }
