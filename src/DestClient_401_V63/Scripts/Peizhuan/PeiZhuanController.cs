@@ -347,6 +347,7 @@ public class PeiZhuanController : MonoBehaviour
 				IsVR = false;
 
 				VIPShow = HXVIPToggle.isOn;
+				City = House = "all";
 
 				HXStateList.GetChild(0).GetComponent<Toggle>().isOn = true;
 				HuXingList.GetChild(0).GetComponent<Toggle>().isOn = true;
