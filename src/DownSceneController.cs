@@ -149,7 +149,7 @@ public class DownSceneController : MonoBehaviour
      */
     public void StopDownLoad(Button Btn)
     {
-        if (List.GetChild(0) != null)
+        if (List != null && List.childCount > 0)
         {
             List.GetChild(0).Find("MainPanel/State").gameObject.SetActive(true);
             List.GetChild(0).Find("MainPanel/Edit/DeleteBtn").gameObject.SetActive(true);
@@ -160,9 +160,12 @@ public class DownSceneController : MonoBehaviour
         {
             DownSceneItem.State = SceneItem.ItemState.Waiting;
         }
-        DownScene temp = (DownScene)HTList[0];
-        temp.State = 0;
-        HTList[0] = temp;
+        if (HTList.Count > 0)
+        {
+            DownScene temp = (DownScene)HTList[0];
+            temp.State = 0;
+            HTList[0] = temp;
+        }
         StartBtn.SetActive(true);
         ClearBtn.SetActive(true);
         Btn.gameObject.SetActive(false);
@@ -540,6 +543,33 @@ public class DownSceneController : MonoBehaviour
                 }
                 else
                 {
+                    Screen.sleepTimeout = SleepTimeout.SystemSetting;
+                }
+            }
+            else
+            {
+                int Next = 1;
+                while (Next < HTList.Count && ((DownScene)HTList[Next]).State == -1)
+                {
+                    Next++;
+                }
+                if (Next < HTList.Count)
+                {
+                    for (int i = 0; i < Next; i++)
+                    {
+                        DownScene Failed = (DownScene)HTList[0];
+                        HTList.RemoveAt(0);
+                        HTList.Add(Failed);
+                        if (List != null && List.Find(Failed.Id) != null)
+                        {
+                            List.Find(Failed.Id).SetAsLastSibling();
+                        }
+                    }
+                    yield return StartCoroutine("StartDown");
+                }
+                else
+                {
+                    IsStartDown = false;
                     Screen.sleepTimeout = SleepTimeout.SystemSetting;
                 }
             }
