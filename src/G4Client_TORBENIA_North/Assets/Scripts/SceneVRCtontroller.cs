@@ -45,6 +45,8 @@ public class SceneVRCtontroller : MonoBehaviour
     private int Index;
     //是否接收镜头
     private bool isReceiveFov;
+    private Coroutine loadDataRoutine;
+    private int vrLoadVersion;
 
     //外部打开
     public static void Show(string[] productIds,GameObject hideUI)
@@ -123,8 +125,9 @@ public class SceneVRCtontroller : MonoBehaviour
     {
         if (GlobalClass.Products.ContainsKey(pid))
         {
+            if (loadDataRoutine != null) StopCoroutine(loadDataRoutine);
             GlobalClass.ClearList(ButtonList);
-            StartCoroutine(ILoadData(pid));
+            loadDataRoutine = StartCoroutine(ILoadData(pid));
         }
     }
 
@@ -237,7 +240,9 @@ public class SceneVRCtontroller : MonoBehaviour
             HideVPlayer();
             ClearSkybox();
             SkyBox.GetComponent<CameraRotation>().SetFov(80f);
+            int version = ++vrLoadVersion;
             StopAndPlayGameObject.SetActive(true);
+            FovSlider.gameObject.SetActive(true);
             SkyBox.gameObject.SetActive(true);
 
             RightPanel.SetActive(false);
@@ -274,6 +279,7 @@ public class SceneVRCtontroller : MonoBehaviour
                     }
                 }
 
+                if (version != vrLoadVersion) yield break;
                 if (Tex != null)
                 {
                     Tex.wrapMode = TextureWrapMode.Clamp;
