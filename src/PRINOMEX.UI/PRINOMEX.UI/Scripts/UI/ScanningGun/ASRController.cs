@@ -74,10 +74,18 @@ public class ASRController : MonoBehaviour {
         if (Microphone.devices.Length > 0 && Microphone.IsRecording(MicrophoneDevices))
         {
             isRecording = false;
-            Length = Microphone.GetPosition(MicrophoneDevices);
+            Length = audioTime >= 10 ? m_clip.samples : Microphone.GetPosition(MicrophoneDevices);
             Microphone.End(MicrophoneDevices);
             ListenBtn.transform.Find("Text").GetComponent<Text>().text = "识别中...";
-            StartCoroutine(UploadAli(GetRecordData(m_clip)));
+            if (Length > 0)
+            {
+                StartCoroutine(UploadAli(GetRecordData(m_clip)));
+            }
+            else
+            {
+                TimeText.text = string.Empty;
+                ListenBtn.transform.Find("Text").GetComponent<Text>().text = "按下说话";
+            }
         }
     }
     void Update()
