@@ -53,9 +53,11 @@ public class ProductFocus : MonoBehaviour
 
     IEnumerator IUpdateFocusPosition()
     {
-        yield return null;
-        UpdateFocusPosition();
-        yield return StartCoroutine("IUpdateFocusPosition");
+        while (true)
+        {
+            yield return null;
+            UpdateFocusPosition();
+        }
     }
 
     void UpdateFocusPosition()
