@@ -631,7 +631,7 @@ public class ScenePage : PageListBase
             SceneData temp = (SceneData)Items[ItemsIndex + (pageItems - index - 1)];
             SceneItem sceneItem = GameObjectItems[pageItems - 1].GetComponent<SceneItem>();
             sceneItem.Data = temp;
-            sceneItem.State = SceneItem.ItemState.DownLoaded;
+            UpdateItemState();
         }
     }
 
