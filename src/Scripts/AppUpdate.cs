@@ -137,9 +137,10 @@ namespace WELLELOR
                         appStart.gameObject.SetActive(true);
                     }
                 }
-                catch
+                catch (Exception e)
                 {
-
+                    Debug.LogException(e);
+                    appStart.gameObject.SetActive(true);
                 }
             }
             else
