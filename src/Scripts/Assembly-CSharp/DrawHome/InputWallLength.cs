@@ -103,6 +103,8 @@ namespace DrawHome
                     }
                     break;
                 default:
+                    if (text == "." && _text.Contains("."))
+                        break;
                     if (_text.Length == 1 && _text.Substring(0, 1) == "0")
                     {
                         if (CharacterLimit > 0)
