@@ -56,15 +56,15 @@ namespace DrawHome
             {
                 yret = Mathf.FloorToInt(CutHeight / 2.0f - position.y);
             }
-            if (x < -60)
+            if (x < 0)
             {
-                x = -60;
+                x = 0;
             }
-            if (y < -60)
+            if (y < 0)
             {
-                y = -60;
+                y = 0;
             }
-            int CW = CutWidth, CH = CutHeight;
+            int CW = CutWidth - xret, CH = CutHeight - yret;
             if (rt.width - x < CutWidth)
             {
                 CW = Mathf.FloorToInt(rt.width - x);
