@@ -48,7 +48,7 @@ namespace WELLELOR
             {
                 Debug.Log(NetworkObject.error);
             }
-            yield return StartCoroutine(SendHeartBeat());
+            StartCoroutine(SendHeartBeat());
         }
     }
 }
