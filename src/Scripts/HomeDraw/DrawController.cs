@@ -209,6 +209,12 @@ namespace DrawHome
 					Vector3 endPositon = hit.point;
 					endPositon = AlignmentPoint(endPositon);
 
+					if (TempLineData == null)
+					{
+						SelectPoint = null;
+						return;
+					}
+
 					if (AdsorbentLineData != null)
                     {
 						AddPointToLine(endPositon, AdsorbentLineData);
@@ -321,6 +327,7 @@ namespace DrawHome
 					if (Vector3.Distance(Points[i].Position, focusPosition) < 0.2f)
 					{
 						focusPosition = Points[i].Position;
+						AdsorbentLineData = null;
 
 						return focusPosition;
 					}
@@ -1198,6 +1205,10 @@ namespace DrawHome
 						Vector3 endPoint = GlobalClass.StringToVector3(note.Attributes["endPoint"].Value);
 						LineData lineData = new LineData(startPoint, endPoint, LineMaterial, LineWidth, Canvas3D);
 						Lines.Add(lineData);
+						PointData startData = DataTools.GetPointDataForPoints(Points, startPoint);
+						if (startData == null) Points.Add(new PointData(startPoint, lineData.Id, 1, Canvas3D)); else startData.AddLine(lineData.Id, 1);
+						PointData endData = DataTools.GetPointDataForPoints(Points, endPoint);
+						if (endData == null) Points.Add(new PointData(endPoint, lineData.Id, -1, Canvas3D)); else endData.AddLine(lineData.Id, -1);
 						if (Lines.Count > 1)
 						{
 							LineIntersection(lineData.StartPoint);
