@@ -140,6 +140,7 @@ public class LineData
         if (LineGO != null)
         {
             LineGO.transform.up = Up;
+            StartPoint = startPoint;
             EndPoint = endPoint;
             Direction = (endPoint - startPoint).normalized;
             Length = Vector3.Distance(endPoint, startPoint);//尺寸只改变x轴大小，不缩小位置
@@ -167,7 +168,8 @@ public class LineData
             m_vertices = new Vector3[]{
             c0, p1,p2,c1,p3,p0
         };
-            Mesh mesh = new Mesh();
+            Mesh mesh = LineGO.GetComponent<MeshFilter>().sharedMesh;
+            if (mesh == null) mesh = new Mesh();
             Vector2[] uv = new Vector2[]{
             new Vector2(m_vertices[0].x+0.5f*Length, Width/2+m_vertices[0].z), new Vector2(m_vertices[1].x+Length*0.5f, Width), new Vector2(m_vertices[2].x+Length*0.5f, Width),
              new Vector2(m_vertices[3].x+Length*0.5f, Width/2+m_vertices[3].z), new Vector2(m_vertices[4].x+Length*0.5f,0),new Vector2(m_vertices[5].x+Length*0.5f,0)
