@@ -67,20 +67,20 @@ public class MagnifyingGlass : MonoBehaviour
         {
             y = Mathf.FloorToInt(CutHeight / 2 - position.y);
         }
-        if (worldXCorner < -30)
+        if (worldXCorner < 0)
         {
-            worldXCorner = -30;
+            worldXCorner = 0;
         }
-        if (worldYCorner < -30)
+        if (worldYCorner < 0)
         {
-            worldYCorner = -30;
+            worldYCorner = 0;
         }
-        int width = CutWidth;
+        int width = CutWidth - x;
         if (rt.width - worldXCorner < CutWidth)
         {
             width = Mathf.FloorToInt(rt.width - worldXCorner);
         }
-        int height = CutHeight;
+        int height = CutHeight - y;
         if (rt.height - worldYCorner < CutHeight)
         {
             height = Mathf.FloorToInt(rt.height - worldYCorner);
