@@ -637,7 +637,7 @@ public class TextureController : MonoBehaviour
                         _target.GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(Mx, 1);
                         if (ModeStaticClass.ModeClass.HaveZhuanFeng.ContainsKey(_target.name))
                         {
-                            float MzF = 1000f / width;
+                            float MzF = 1000f / ((float)SelectTexture.width);
                             _target.GetComponent<MeshRenderer>().material.SetVector("_ZhuanFeng", new Vector2(MzF, 1));
                         }
 
