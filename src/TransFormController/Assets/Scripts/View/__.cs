@@ -60,11 +60,11 @@ namespace UnityEngine.cv
 			if(dx1==0&&dy1==0)
 			{
 				matrix.A11=topright.x-topleft.x;
-				matrix.A12=bottomleft.x-bottomright.x;
-				matrix.A13=topleft.x;
-				matrix.A11=topright.y-topleft.y;
-				matrix.A12=bottomleft.y-bottomright.y;
-				matrix.A13=topleft.y;
+				matrix.A21=bottomright.x-topleft.x;
+				matrix.A31=topleft.x;
+				matrix.A12=topright.y-topleft.y;
+				matrix.A22=bottomright.y-topleft.y;
+				matrix.A32=topleft.y;
 				matrix.A33=1;
 			}
 			else
