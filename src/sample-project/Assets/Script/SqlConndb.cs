@@ -375,7 +375,10 @@ public class DataHelper
     public static string SceneNumberToId(string number)
     {
         string strsq = "select id from scenelist where scene_number='"+EscapeSql(number)+"' and scene_layout='0'";
-        return SelectDataBase(strsq).Rows[0][0].ToString();
+        DataTable dt = SelectDataBase(strsq);
+        if (dt == null || dt.Rows.Count == 0)
+            return string.Empty;
+        return dt.Rows[0][0].ToString();
     }
 
     public static DataTable GetSceneClick()
