@@ -47,7 +47,7 @@ namespace WELLELOR
                 ProcessMessage(NetworkObject.downloadHandler.text);
             }
             yield return new WaitForSeconds(60);
-            yield return StartCoroutine(GetIMessage());
+            StartCoroutine(GetIMessage());
         }
 
         void ProcessMessage(string xmlstring)

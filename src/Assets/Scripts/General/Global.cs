@@ -162,7 +162,7 @@ public class ApplicationController : MonoBehaviour
             UpdateClick.Start(UseNumBer);
             GlobalClass.SceneClicks = OSceneClikcs;
         }
-        yield return StartCoroutine("GetSceneClickCount");
+        StartCoroutine("GetSceneClickCount");
 
     }
 
@@ -293,7 +293,7 @@ public class HeartBeatController : MonoBehaviour
         }
         else if(Login)
         {
-            yield return StartCoroutine(SendHeartBeat());
+            StartCoroutine(SendHeartBeat());
         }
     }
 
