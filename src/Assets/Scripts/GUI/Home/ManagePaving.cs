@@ -347,6 +347,7 @@ public class PlanPage : PageListBase
     }
     public override void SetPageOrItems(ArrayList Items)
     {
+        StopCoroutine("ILoadItems");
         StartCoroutine("ILoadItems", Items);
     }
 

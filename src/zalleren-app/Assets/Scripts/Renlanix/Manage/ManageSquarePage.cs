@@ -32,6 +32,7 @@ public class SquarePage : PageListBase
 
     public override void SetPageOrItems(ArrayList Items)
     {
+        StopCoroutine("ILoadItems");
         StartCoroutine("ILoadItems", Items);
     }
 
