@@ -113,6 +113,13 @@ public class SearchAndLibraryTests : IDisposable
         app.Until(() => app.Input("PeiZhuan/Top/Search") != "", 10f, "the recognised text");
         Assert.Equal("现代客厅", app.Input("PeiZhuan/Top/Search"));
 
+        // left to stop by itself after 10 s, the recording keeps all that was said
+        app.Type("PeiZhuan/Top/Search", "");
+        app.Click("ASRCanvas(Clone)/Box/ListenBtn");
+        app.Run(10.5f);
+        app.Until(() => app.Input("PeiZhuan/Top/Search") != "", 10f, "the recognised text");
+        Assert.Equal("现代客厅", app.Input("PeiZhuan/Top/Search"));
+
         Microphone.InputFile = null;
         app.Click("ASRCanvas(Clone)/Box/ListenBtn");
         app.Run(0.5f);
