@@ -172,5 +172,8 @@ public class DrawHomeTests
         foreach (char c in "123") app.Click("Keyboard/" + c);
         app.Click("InputCanvas(Clone)/Panel/Cancel");
         Assert.Equal(2f, Draw.Lines[^1].Length, 3);
+
+        Wall(-3, -3.5f, -1, -3.5f, "1500..7");   // a second decimal point is not taken
+        Assert.Equal(1.501f, Draw.Lines[^1].Length, 3);
     }
 }
