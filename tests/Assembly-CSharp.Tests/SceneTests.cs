@@ -127,6 +127,9 @@ public class SceneTests
         app.Run(0.5f);
         Assert.Null(app.Find(R + "RightPanel/Adv"));
         Assert.True(app.Get(R + "RightPanel/VPlayer").GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>().Control.IsPlaying());
+        app.Click(R + "Left/ButtonList/s1");   // the panorama again, with its zoom
+        app.Run(0.5f);
+        Assert.NotNull(app.Find(R + "FovSlider"));
 
         app.Click(R + "Back");
         Assert.Null(app.Find("SceneVR(Clone)"));
