@@ -319,6 +319,7 @@ public class SearchAndLibraryTests : IDisposable
         Directory.CreateDirectory(folder);
         File.WriteAllBytes(Path.Combine(folder, "a.png"), new Texture2D(80, 40).EncodeToPNG());
         File.WriteAllBytes(Path.Combine(folder, "b.jpg"), new Texture2D(30, 30).EncodeToJPG(90));
+        File.WriteAllBytes(Path.Combine(folder, "c.PNG"), new Texture2D(20, 10).EncodeToPNG());
         File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a picture");
         ImportProduct.Show(id => { });
         app.Run(0.2f);
@@ -334,6 +335,7 @@ public class SearchAndLibraryTests : IDisposable
         var titles = new[] { GlobalClass.Products["Dir0"].ZHName, GlobalClass.Products["Dir1"].ZHName };
         Assert.Contains(titles, t => t.EndsWith("(80x40)"));
         Assert.Contains(titles, t => t.EndsWith("(30x30)"));
+        Assert.Contains(GlobalClass.Products.Values, p => p.ZHName.EndsWith("(20x10)"));   // an upper-case extension
         Assert.True(File.Exists(GlobalClass.Products["Dir0"].MinPath) && File.Exists(GlobalClass.Products["Dir0"].PavPath));
         Assert.Contains("cid=\"Dir1\"", File.ReadAllText(GlobalClass.GetUser_DirImportPath() + "/products_content.xml"));
         Assert.Null(app.Find("ImportCanvas(Clone)"));
