@@ -65,6 +65,9 @@ public class SceneTests
         app.Click(P + "/FilterPanel/City/CityList/701");
         Assert.Equal("珠江新城", app.Text(P + "/FilterPanel/City/HouseList/801/Label"));
         Assert.Equal(new[] { "hx01" }, Numbers());
+        app.Click(P + "/FilterPanel/City/CityList/702");
+        app.Click(P + "/Top/Tabs/HX");   // the floor plans take no city
+        Assert.Equal(new[] { "hx01" }, Numbers());
     }
 
     [Fact]
