@@ -1,4 +1,4 @@
-using DestMath;
+using Dest.Math;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DestMath;
+using Dest.Math;
 using UnityEngine;
 using UnityEngine.UI;
 using MYUI;
