@@ -19,6 +19,8 @@ public class IrregularController : MonoBehaviour {
     public RenderTexture OverRenderTexture;
     [NonSerialized]
     public GameObject UIMode;
+    private Coroutine _loadRoutine;
+    private string _loadingName;
     public Text FristSizeText;
 
     [NonSerialized]
@@ -75,6 +77,13 @@ public class IrregularController : MonoBehaviour {
         {
             ConventionController.UserConvention.ConventionTexture = null;
         }
+        // 正在加载的模版：同个则返回，否则停止加载
+        if (_loadRoutine != null)
+        {
+            if (_loadingName == name) { return; }
+            StopCoroutine(_loadRoutine);
+            _loadRoutine = null;
+        }
         if (UIMode != null)
         {
             if (UIMode.name != name)
@@ -89,7 +98,8 @@ public class IrregularController : MonoBehaviour {
                 return;
             }
         }       
-        StartCoroutine(LoadAssetMode(name, GlobalClass.GetAssetBunlde_Path() + "/" + name));
+        _loadingName = name;
+        _loadRoutine = StartCoroutine(LoadAssetMode(name, GlobalClass.GetAssetBunlde_Path() + "/" + name));
     }
 
 
@@ -97,6 +107,7 @@ public class IrregularController : MonoBehaviour {
     {
         WWW LoadAsset = new WWW("file://" + GlobalClass.EscapeURL(path));
         yield return LoadAsset;
+        _loadRoutine = null;
         if (string.IsNullOrEmpty(LoadAsset.error))
         {
             GameObject GO = Instantiate(LoadAsset.assetBundle.LoadAsset(realName)) as GameObject;
