@@ -56,7 +56,6 @@ namespace WELLELOR
                 {
                     if (File.Exists(TempFilePath))
                     {
-                        using (FileStream tempStream = new FileStream(TempFilePath, FileMode.Open)) { tempStream.SetLength(StartIndex); }
                         if (File.Exists(CompleteFilePath))
                         {
                             File.Delete(CompleteFilePath);
