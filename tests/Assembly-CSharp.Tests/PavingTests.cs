@@ -195,6 +195,22 @@ public class PavingTests
     }
 
     [Fact]
+    public void AreaSelected_AfterOneWithALargerSmallestSize_ShowsItsOwnWidth()
+    {
+        app.OpenRoom("j20min", "pave123", "13800002004");
+        Vector2 small = new Vector2(600, 100);
+        AddArea("Area01", FloorPoint);                                       // its smallest width is 400
+        AddArea("Area04", small);
+        app.Run(0.2f);
+        app.Click(UI + "Top/MoveButton");
+        app.Press(small);
+        app.Type(UI + "UIPanel/WidthInput", "300");
+        app.Press(FloorPoint);
+        app.Press(small);
+        Assert.Equal("300", app.Input(UI + "UIPanel/WidthInput"));
+    }
+
+    [Fact]
     public void J25_Share_Screenshot_VRPanoramaUpload_SceneQR()
     {
         app.OpenRoom("j25share", "pave123", "13800002501");

@@ -242,13 +242,13 @@ public class AreaController : MonoBehaviour
             case "Area01":
                 {
                     Area01 ThisArea = AreaObject.GetComponent<Area01>();
+                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
                     WidthSlider.value = ThisArea.Width * 1000;
                     WidthInput.text = WidthSlider.value.ToString();
-                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
 
+                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
                     HeightSlider.value = ThisArea.Height * 1000;
                     HeightInput.text = HeightSlider.value.ToString();
-                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
 
                     R0Input.text = ThisArea.R0Width.ToString();
                     R1Input.text = ThisArea.R1Width.ToString();
@@ -263,13 +263,13 @@ public class AreaController : MonoBehaviour
             case "Area02":
                 {
                     Area02 ThisArea = AreaObject.GetComponent<Area02>();
+                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
                     WidthSlider.value = ThisArea.Width * 1000;
                     WidthInput.text = WidthSlider.value.ToString();
-                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
 
+                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
                     HeightSlider.value = ThisArea.Height * 1000;
                     HeightInput.text = HeightSlider.value.ToString();
-                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
 
                     R0Input.text = ThisArea.R0Width.ToString();
                     R1Input.text = ThisArea.R1Width.ToString();
@@ -283,13 +283,13 @@ public class AreaController : MonoBehaviour
             case "Area03":
                 {
                     Area03 ThisArea = AreaObject.GetComponent<Area03>();
+                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
                     WidthSlider.value = ThisArea.Width * 1000;
                     WidthInput.text = WidthSlider.value.ToString();
-                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
 
+                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
                     HeightSlider.value = ThisArea.Height * 1000;
                     HeightInput.text = HeightSlider.value.ToString();
-                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
 
                     R0Input.text = ThisArea.R0Width.ToString();
 
@@ -302,12 +302,12 @@ public class AreaController : MonoBehaviour
             case "Area04":
                 {
                     Area04 ThisArea = AreaObject.GetComponent<Area04>();
+                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
                     WidthSlider.value = ThisArea.Width * 1000;
                     WidthInput.text = WidthSlider.value.ToString();
-                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
+                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
                     HeightSlider.value = ThisArea.Height * 1000;
                     HeightInput.text = HeightSlider.value.ToString();
-                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
 
                     RectPanel.SetActive(false);
                     break;
@@ -315,13 +315,13 @@ public class AreaController : MonoBehaviour
             case "Area05":
                 {
                     Area05 ThisArea = AreaObject.GetComponent<Area05>();
+                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
                     WidthSlider.value = ThisArea.Width * 1000;
                     WidthInput.text = WidthSlider.value.ToString();
-                    WidthSlider.minValue = ThisArea.MinSize.x * 1000;
 
+                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
                     HeightSlider.value = ThisArea.Height * 1000;
                     HeightInput.text = HeightSlider.value.ToString();
-                    HeightSlider.minValue = ThisArea.MinSize.y * 1000;
 
                     R0Input.text = ThisArea.RWidth.ToString();
 
