@@ -177,6 +177,19 @@ public class PlanTests
     }
 
     [Fact]
+    public void FloorPlanShare_WithNoVRCapture_IsRefused()
+    {
+        app.NewAccountToMain("j24novr", "plan123", "13800002404");
+        app.Click("MainController/MainPanel/Content/PeiZhuan");
+        app.Paced(() => app.Find(P + "/Top/Tabs/HX") != null, "the catalogue");
+        OpenFloorPlan();
+        app.Click(P + "/HXDetail/Share");
+        app.Run(1f);
+        app.Click(P + "/HXDetail/SharePanel/Submit");
+        Assert.Equal("没有可用的分享组合", app.AnswerMessage());
+    }
+
+    [Fact]
     public void J24_FloorPlanLayoutShare_WithTheVRCaptureOfItsRoom()
     {
         app.OpenRoom("j24share", "plan123", "13800002403");

@@ -136,8 +136,8 @@ public class HXShare : MonoBehaviour
                     }
 
                 }
-                SceneList = TempList;
             }
+            SceneList = TempList;
         }
     }
 
