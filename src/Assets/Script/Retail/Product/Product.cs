@@ -61,8 +61,8 @@ public class Product : MonoBehaviour
                     }
                 }
             }
-            Blocker.SetActive(false);
         }
+        Blocker.SetActive(false);
     }
 
     void Menu_Click(XmlNode _node)
