@@ -494,7 +494,7 @@ namespace WELLELOR
         {
             if (!ExistsMessage(_id))
             {
-                string sql = "insert into messagelist (id,state,title,content,type,action) values (@id,@state,@title,@content,@type,@action)";
+                string sql = "insert into messagelist (id,state,title,url,style) values (@id,@state,@title,@action,@type)";
                 return this.ExecuteNonQueryInit(sql, false,
                     new Mono.Data.Sqlite.SqliteParameter("@id", _id),
                     new Mono.Data.Sqlite.SqliteParameter("@state", _state),
